@@ -1,0 +1,7 @@
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
+{
+    interface IAlohaPreParserSender
+    {
+        void SendChecks();
+    }
+}

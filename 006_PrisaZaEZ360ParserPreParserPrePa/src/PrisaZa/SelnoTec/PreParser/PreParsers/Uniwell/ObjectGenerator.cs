@@ -1,0 +1,30 @@
+using PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell.Models;
+using PrisaZa.BriteFen.Objects.Transactions;
+using System.Linq;
+
+namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell
+{
+    /// <summary>
+    /// Class for generate Transaction and Timeclock objects with filled base properties.
+    /// </summary>
+    internal class ObjectGenerator
+    {
+        /// <summary>
+        /// Base properties come from the first message, so Messages must not be empty.
+        /// </summary>
+        internal T GenerateObject<T>(UniwellObject uniwellObject) where T : IPreParserObject, new()
+        {
+            var message = uniwellObject.Messages.First();
+            var uniwellEntity = new T();
+            // "hh" is the 12-hour clock, so morning and evening times can give the same number,
+            // e.g. 01:00 and 13:00 both give "01".
+            uniwellEntity.NumberRaw = message.UtcTime.ToString("yyMMddhhmmssff");
+            uniwellEntity.Utc = message.Utc;
+            uniwellEntity.UtcTime = message.UtcTime;
+            uniwellEntity.LocalTime = message.LocalTime;
+            uniwellEntity.Location = uniwellObject.Location;
+
+            return uniwellEntity;
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using PrisaZa.SelnoTec.PreParser.Modules;
+using PrisaZa.BriteFen.Objects;
+using PrisaZa.BriteFen.Objects.Data;
+using PrisaZa.BriteFen.Objects.Logging;
+using PrisaZa.BriteFen.Objects.Messages;
+using PrisaZa.BriteFen.Objects.Parsers;
+using PrisaZa.BriteFen.Objects.TimeClocks;
+using PrisaZa.BriteFen.Objects.Transactions;
+using PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell.Models;
+using System.Collections.Generic;
+using System;
+
+namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell
+{
+    internal class UniwellPreParser : PreParser
+    {
+        private readonly MessageProcessor _messageProcessor;
+
+        private readonly ObjectGenerator _objectGenerator;
+
+        private readonly ParserEventModule _parserEventModule;
+
+        private readonly MainLogger _logger;
+
+        internal UniwellPreParser(Repository repository, long processId) : base(repository, processId)
+        {
+            _messageProcessor = new MessageProcessor(Location);
+            _objectGenerator = new ObjectGenerator();
+            _parserEventModule = ParserEventModule.GetInstance();
+            _logger = MainLogger.GetLogger;
+        }
+
+        public override ParserType ParserType => ParserType.Uniwell;
+
+        protected override MessageType SupportedMessageTypes => MessageType.UTransaction;
+
+        /// <summary>
+        /// A failure in one object is logged and skipped so the others are still sent; all messages
+        /// are marked processed afterwards either way.
+        /// </summary>
+        public override void Parse(IEnumerable<Message> messages)
+        {
+            var uniwellObjects = _messageProcessor.ParseMessages(messages);
+
+            foreach (var uniwellObject in uniwellObjects)
+            {
+                try
+                {
+                    SendObject(uniwellObject);
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error("Message sending error.", ex);
+                }
+            }
+
+            // Messages still held in open groups are also marked processed here, even before their
+            // object is sent.
+            _messageProcessor.UpdateMessages(messages);
+        }
+
+        private void SendObject(UniwellObject uniwellObject)
+        {
+            // Types without a case are dropped silently; ParseMessages itself only produces
+            // UTransaction and Data.
+            switch (uniwellObject.MessageType)
+            {
+                case MessageType.UTransaction:
+                    var uTransaction = _objectGenerator.GenerateObject<Transaction>(uniwellObject);
+                    _parserEventModule.OnSendTransaction(ParserType, uTransaction, uniwellObject.GetXElement(), uniwellObject.GetMessageIDs());
+                    break;
+                case MessageType.UTimeClock:
+                    var uTimeClock = _objectGenerator.GenerateObject<TimeClock>(uniwellObject);
+                    _parserEventModule.OnSendTimeClock(ParserType, uTimeClock, uniwellObject.GetXElement(), uniwellObject.GetMessageIDs());
+                    break;
+                case MessageType.Data:
+                    var uData = _objectGenerator.GenerateObject<Data>(uniwellObject);
+                    _parserEventModule.OnSendData(ParserType, uData, uniwellObject.GetXElement(), uniwellObject.GetMessageIDs());
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using PrisaZa.BriteFen.Objects.Messages;
+using System.Collections.Generic;
+
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing
+{
+    /// <summary>
+    /// Accepts a batch of raw messages for parsing.
+    /// </summary>
+    internal interface IMessageParser
+    {
+        void Parse(IEnumerable<Message> messages);
+    }
+}

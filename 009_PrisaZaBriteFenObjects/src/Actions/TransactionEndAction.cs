@@ -1,0 +1,31 @@
+namespace PrisaZa.BriteFen.Objects.Actions {
+
+	using System;
+	using System.Linq;
+	using System.Xml.Linq;
+	using PrisaZa.BriteFen.Objects.Transactions;
+
+	/// <summary>
+	/// The END action. Its XML has the same attribute set as BEGIN.
+	/// </summary>
+	public class TransactionEndAction : TransactionAction {
+
+		public override string Name
+		{
+			get { return "END"; }
+		}
+
+		public override XElement AsXml() {
+			return new XElement("Action",
+								 new XAttribute("name", Name),
+								 new XAttribute("order", this.Order),
+								 new XAttribute("created_on", this.ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")),
+								 new XAttribute("description", ""),
+								 new XAttribute("duration", this.Duration));
+		}
+
+		public override string ToString() {
+			return $"[{GetType().Name}: Name={Name}, Order={Order}, ActionDateTime={ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")}, Transaction={Transaction}]";
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Xml.Linq;
+namespace PrisaZa.BriteFen.Objects.Actions
+{
+	public class TransactionReOpenedAction :TransactionAction
+	{
+		#region Properties
+		public override string Name
+		{
+			// Tag recorded when a closed check is opened again.
+			get { return "REOPEN_CHECK"; }
+		}
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// Only the shared attributes are written; readers must not expect value or description.
+		/// </summary>
+		public override XElement AsXml()
+		{
+			return new XElement("Action",
+				new XAttribute("name", Name),
+				new XAttribute("count", Count),
+				new XAttribute("order", Order),
+				new XAttribute("created_on", ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")),
+				new XAttribute("duration", Duration));
+		}
+
+		public override string ToString()
+		{
+			return $"[{GetType().Name}: Name={Name}, Count={Count}, Order={Order}, ActionDateTime={ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")}, Transaction={Transaction}]";
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Xml.Linq;
+namespace PrisaZa.BriteFen.Objects.Actions
+{
+	public class TransactionUndefinedAction :TransactionAction
+	{
+		#region Properties
+		/// <summary>
+		/// Tag for steps that fit no other kind.
+		/// </summary>
+		public override string Name
+		{
+			get { return "UNDEFINED"; }
+		}
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// Only the shared attributes are written, with no value or description.
+		/// </summary>
+		public override XElement AsXml()
+		{
+			return new XElement("Action",
+				new XAttribute("name", Name),
+				new XAttribute("count", Count),
+				new XAttribute("order", Order),
+				new XAttribute("created_on", ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")),
+				new XAttribute("duration", Duration));
+		}
+
+		public override string ToString()
+		{
+			return $"[{GetType().Name}: Name={Name}, Count={Count}, Order={Order}, ActionDateTime={ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")}, Transaction={Transaction}]";
+		}
+		#endregion
+	}
+}

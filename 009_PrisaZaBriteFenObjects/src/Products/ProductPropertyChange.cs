@@ -1,0 +1,13 @@
+namespace PrisaZa.BriteFen.Objects.Products
+{
+    /// <summary>
+    /// A product change kind that adds nothing to the base.
+    /// </summary>
+    public class ProductPropertyChange : ProductChange
+    {
+        public ProductPropertyChange() : base()
+        {
+
+        }
+    }
+}
