@@ -242,19 +242,19 @@ namespace PrisaZa.EZ360Parser.PreParserService
         {
             switch (args.Priority)
             {
-                case InformationPriority.Trace:
+                case InformationPriority.TRACE:
                     Log.Trace(args.Information);
                     break;
-                case InformationPriority.Info:
+                case InformationPriority.INFORMATION:
                     Log.Info(args.Information);
                     break;
-                case InformationPriority.Warning:
+                case InformationPriority.WARNING:
                     Log.Warn(args.Information);
                     break;
-                case InformationPriority.Error:
+                case InformationPriority.ERROR:
                     Log.Error(args.Information);
                     break;
-                case InformationPriority.Fatal:
+                case InformationPriority.FATAL:
                     Log.Fatal(args.Information);
                     break;
                 default:
