@@ -110,39 +110,39 @@ namespace PrisaZa.DatabaseNotifications
 
                 switch (element.Type)
                 {
-                    case DBNotificationType.Discount:
+                    case DBNotificationType.DISCOUNT:
                         notifier = this.CreateNotifier<ChangeDiscount>(element.ConnectionStringInfo, element.Type, DISCOUNT_IDENTIFICATION);
                         break;
 
-                    case DBNotificationType.Employee:
+                    case DBNotificationType.EMPLOYEE:
                         notifier = this.CreateNotifier<ChangeEmployee>(element.ConnectionStringInfo, element.Type, EMPLOYEE_IDENTIFICATION);
                         break;
 
-                    case DBNotificationType.Location:
+                    case DBNotificationType.LOCATION:
                         notifier = this.CreateNotifier<ChangeLocation>(element.ConnectionStringInfo, element.Type, LOCATION_IDENTIFICATION);
                         break;
 
-                    case DBNotificationType.Payment:
+                    case DBNotificationType.PAYMENT:
                         notifier = this.CreateNotifier<ChangePayment>(element.ConnectionStringInfo, element.Type, PAYMENT_IDENTIFICATION);
                         break;
 
-                    case DBNotificationType.Product:
+                    case DBNotificationType.PRODUCT:
                         notifier = this.CreateNotifier<ChangeProduct>(element.ConnectionStringInfo, element.Type, PRODUCT_IDENTIFICATION);
                         break;
 
-                    case DBNotificationType.Register:
+                    case DBNotificationType.REGISTER:
                         notifier = this.CreateNotifier<ChangeRegister>(element.ConnectionStringInfo, element.Type, REGISTER_IDENTIFICATION);
                         break;
 
-                    case DBNotificationType.Tax:
+                    case DBNotificationType.TAX:
                         notifier = this.CreateNotifier<ChangeTax>(element.ConnectionStringInfo, element.Type, TAX_IDENTIFICATION);
                         break;
 
-                    case DBNotificationType.Camera:
+                    case DBNotificationType.CAMERA:
                         notifier = this.CreateNotifier<ChangeCamera>(element.ConnectionStringInfo, element.Type, CAMERA_IDENTIFICATION);
                         break;
 
-                    case DBNotificationType.ServiceVersion:
+                    case DBNotificationType.SERVICE_VERSION:
                         notifier = this.CreateNotifier<ChangeServiceVersion>(element.ConnectionStringInfo, element.Type, SERVICE_VERSION_IDENTIFICATION);
                         break;
 
@@ -273,24 +273,24 @@ namespace PrisaZa.DatabaseNotifications
         }
 
         /// <summary>
-        /// Any code other than I, U or D maps to DBOperation.None.
+        /// Any code other than I, U or D maps to DBOperation.UNKNOWN.
         /// </summary>
         private DBOperation ConvertToDBOperation(char c)
         {
-            DBOperation operation = DBOperation.None;
+            DBOperation operation = DBOperation.UNKNOWN;
 
             switch (c)
             {
                 case 'I':
-                    operation = DBOperation.Insert;
+                    operation = DBOperation.INSERT;
                     break;
 
                 case 'U':
-                    operation = DBOperation.Update;
+                    operation = DBOperation.UPDATE;
                     break;
 
                 case 'D':
-                    operation = DBOperation.Delete;
+                    operation = DBOperation.DELETE;
                     break;
             }
 

@@ -28,31 +28,31 @@ namespace PrisaZa.DatabaseNotifications
         {
             switch (type)
             {
-                case DBNotificationType.Discount:
+                case DBNotificationType.DISCOUNT:
                     return Discount;
 
-                case DBNotificationType.Employee:
+                case DBNotificationType.EMPLOYEE:
                     return Employee;
 
-                case DBNotificationType.Location:
+                case DBNotificationType.LOCATION:
                     return Location;
 
-                case DBNotificationType.Payment:
+                case DBNotificationType.PAYMENT:
                     return Payment;
 
-                case DBNotificationType.Product:
+                case DBNotificationType.PRODUCT:
                     return Product;
 
-                case DBNotificationType.Register:
+                case DBNotificationType.REGISTER:
                     return Register;
 
-                case DBNotificationType.Tax:
+                case DBNotificationType.TAX:
                     return Tax;
 
-                case DBNotificationType.Camera:
+                case DBNotificationType.CAMERA:
                     return Camera;
 
-                case DBNotificationType.ServiceVersion:
+                case DBNotificationType.SERVICE_VERSION:
                     return ControllerServices;
 
                 // A type missing here is disabled during table verification, because no tracked

@@ -18,7 +18,6 @@ using PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Enums;
 using PrisaZa.BriteFen.Objects.Parsers;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Dictionaries.ExternalMethods;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.SubPreParsers;
-using PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Dictionaries.Models;
 using PrisaZa.BriteFen.Objects.Reports;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers
@@ -58,7 +57,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
 
 		#region Requirement Paremeters
 		public override ParserType ParserType => ParserType.RADIANT;
-		protected override MessageType SupportedMessageTypes => MessageType.POSData | MessageType.Receipt | MessageType.Report;
+		protected override MessageType SupportedMessageTypes => MessageType.DATA | MessageType.TRANSACTION | MessageType.REPORT;
 		#endregion
 
 		#region Before Parse
@@ -307,12 +306,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
 			if (error)
 			{
 				if(ids != null)
-					messages.Where(m => m.Status == MessageStatus.Ready && m.ID == ids.Where(i => i == m.ID).FirstOrDefault()).ForEach(m => m.Status = MessageStatus.Error);
+					messages.Where(m => m.Status == MessageStatus.PROCESSING && m.ID == ids.Where(i => i == m.ID).FirstOrDefault()).ForEach(m => m.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA);
 				else
-					messages.Where(m => m.Status == MessageStatus.Ready).ForEach(m => m.Status = MessageStatus.DONE_NOT_RECOGNIZED);
+					messages.Where(m => m.Status == MessageStatus.PROCESSING).ForEach(m => m.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA);
 			}
 			else
-				messages.Where(m => m.Status == MessageStatus.Ready).ForEach(m => m.Status = MessageStatus.Done);
+				messages.Where(m => m.Status == MessageStatus.PROCESSING).ForEach(m => m.Status = MessageStatus.PARSED);
 		}
 
 		private void HandleTimeClock(IEnumerable<Message> messages, Message message, List<Message> timeCLock, long[] ids)

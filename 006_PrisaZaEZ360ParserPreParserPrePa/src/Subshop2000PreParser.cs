@@ -58,16 +58,16 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
             SubscribePreParserNotifier(preparserNotifier);
         }
 
-        public override ParserType ParserType => ParserType.STAR;
+        public override ParserType ParserType => ParserType.SUBSHOP2000;
 
-        protected override MessageType SupportedMessageTypes => MessageType.HOUR | MessageType.SALE
-            | MessageType.WEATHER | MessageType.REPORT | MessageType.DATA | MessageType.END_OF_DAY;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.CASH_OPERATION
+            | MessageType.TIME_CLOCK | MessageType.REPORT | MessageType.DATA;
 
         public override void AfterParse(IEnumerable<Message> messages)
         {
             // Any message still New after parsing counts as Parsed; statuses set by sub-parsers or
             // by error handling are kept.
-            messages.Where(x => x.Status == MessageStatus.New).ForEach(x => x.Status = MessageStatus.Parsed);
+            messages.Where(x => x.Status == MessageStatus.PROCESSING).ForEach(x => x.Status = MessageStatus.PARSED);
         }
 
         public override void Parse(IEnumerable<Message> messages)
@@ -88,7 +88,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
                         {
                             // A data node with no first child marks the whole message Skipped,
                             // although the remaining nodes are still parsed.
-                            message.Status = MessageStatus.Skipped;
+                            message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                             logger.Warning(string.Format("{0} Couldn't take table xmls from message body (MessageID={1}).", ParserType, message.ID));
                         }
                     }
@@ -100,8 +100,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
 
                 // Applied only when nothing earlier changed the status, so Skipped and error
                 // statuses are not overwritten.
-                if (message.Status == MessageStatus.New)
-                    message.Status = MessageStatus.Parsed;
+                if (message.Status == MessageStatus.PROCESSING)
+                    message.Status = MessageStatus.PARSED;
             }
         }
 
@@ -153,7 +153,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
                 }
                 else
                 {
-                    message.Status = MessageStatus.Skipped;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                     logger.Warning(string.Format("{0} Transmission body doesn't have child nodes (MessageID={1}).", ParserType, message.ID));
                 }
             }
@@ -161,7 +161,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
             {
                 // On a parse failure an empty sequence is returned and the message stays Skipped
                 // instead of the exception propagating.
-                message.Status = MessageStatus.Skipped;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                 logger.Warning(string.Format("{0} Transmission body couldn't have been parsed to XML (MessageID={1}), {2}", ParserType, message.ID, ex.Message));
             }
 
@@ -203,18 +203,18 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
         {
             switch (e.Priority)
             {
-                case InformationPriority.Emergency:
-                case InformationPriority.Error:
+                case InformationPriority.FATAL:
+                case InformationPriority.ERROR:
                     logger.Error(e.Information);
                     break;
-                case InformationPriority.Information:
+                case InformationPriority.INFORMATION:
                     logger.Information(e.Information);
                     break;
                 // SysError is logged as information, not as an error.
-                case InformationPriority.SysError:
+                case InformationPriority.TRACE:
                     logger.Information(e.Information);
                     break;
-                case InformationPriority.Warning:
+                case InformationPriority.WARNING:
                     logger.Warning(e.Information);
                     break;
             }
@@ -289,8 +289,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
             {
                 // Only New or Duplicated messages are marked; a status a sub-parser set before
                 // failing stays as it is.
-                if (message.Status == MessageStatus.New || message.Status == MessageStatus.Duplicated)
-                    message.Status = MessageStatus.SkippedMessageError;
+                if (message.Status == MessageStatus.PROCESSING || message.Status == MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA)
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
 
                 logger.Error(string.Format("{0} An error occured while parsing message (MessageID={1}).", ParserType, message.ID));
             }
@@ -327,20 +327,20 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
                         ParseTimeClock(tableBody, message);
                         break;
                     case "depositTable":
-                        ParseCashOperations(tableBody, message, TransactionPart.CASHDROP, TransactionType.CashDrop);
+                        ParseCashOperations(tableBody, message, TransactionPart.CASHDROP, TransactionType.CASHDROP);
                         break;
                     case "cashincTable":
                     case "dstrcashTable":
-                        ParseCashOperations(tableBody, message, TransactionPart.CASHIN, TransactionType.CashIn);
+                        ParseCashOperations(tableBody, message, TransactionPart.CASHIN, TransactionType.CASHIN);
                         break;
                     case "cashinrgTable":
                     case "dstrrecgTable":
                         // Receipt group rows carry no transaction type of their own; they fill in
                         // the items of a cash-in.
-                        ParseCashOperations(tableBody, message, TransactionPart.CASHIN_ITEMS, TransactionType.None);
+                        ParseCashOperations(tableBody, message, TransactionPart.CASHIN_ITEMS, TransactionType.UNDEFINED);
                         break;
                     case "paidoutTable":
-                        ParseCashOperations(tableBody, message, TransactionPart.PAIDOUT, TransactionType.CashPaid);
+                        ParseCashOperations(tableBody, message, TransactionPart.PAIDOUT, TransactionType.PAIDOUT);
                         break;
                     case "dlyctlTable":
                     case "weekctlTable":
@@ -383,14 +383,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
                         break;
                     default:
                         // Unknown tables are marked as a pre-parse error, not as a message error.
-                        message.Status = MessageStatus.SkippedPreParseError;
+                        message.Status = MessageStatus.PREPARSER_ERROR_UNKNOWN_MESSAGE_TYPE;
                         logger.Warning(string.Format("{0} Message type not recognized: {1} (MessageID={2}).", ParserType, tableBody.Name.LocalName, message.ID));
                         break;
                 }
             }
             else
             {
-                message.Status = MessageStatus.SkippedMessageError;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                 logger.Warning(string.Format("{0} Couldn't get table name from message body (MessageID={1}).", ParserType, message.ID));
             }
         }

@@ -1,4 +1,3 @@
-using PrisaZa.BriteFen.Objects.Labor;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Transactions;
 using System;
@@ -85,24 +84,24 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
 		/// </summary>
 		public bool IsFullyCompleted()
 		{
-			if (Transaction.Type == TransactionType.Sale || Transaction.Type == TransactionType.NoSale) // sale and no sale
+			if (Transaction.Type == TransactionType.SALE || Transaction.Type == TransactionType.NOSALE) // sale and no sale
 			{
 				return Status.HasFlag(Subshop2000.TransactionPart.HEADER) &&
 					Status.HasFlag(Subshop2000.TransactionPart.PAYMENTS) &&
 					Status.HasFlag(Subshop2000.TransactionPart.ITEMS);
 			}
-			else if (Transaction.Type == TransactionType.CashPaid) //cashpaid
+			else if (Transaction.Type == TransactionType.PAIDOUT) //cashpaid
 			{
 				return Status.HasFlag(Subshop2000.TransactionPart.HEADER) &&
 					Status.HasFlag(Subshop2000.TransactionPart.PAIDOUT);
 			}
-			else if (Transaction.Type == TransactionType.CashIn) // cashin
+			else if (Transaction.Type == TransactionType.CASHIN) // cashin
 			{
 				return Status.HasFlag(Subshop2000.TransactionPart.HEADER) &&
 					Status.HasFlag(Subshop2000.TransactionPart.CASHIN) &&
 					Status.HasFlag(Subshop2000.TransactionPart.CASHIN_ITEMS);
 			}
-			else if (Transaction.Type == TransactionType.CashDrop) //cashdrop
+			else if (Transaction.Type == TransactionType.CASHDROP) //cashdrop
 			{
 				return Status.HasFlag(Subshop2000.TransactionPart.HEADER) &&
 					Status.HasFlag(Subshop2000.TransactionPart.CASHDROP);
@@ -118,14 +117,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
 		/// </summary>
 		public bool IsMinimallyCompleted()
 		{
-			if(Transaction.Type == TransactionType.Sale || Transaction.Type == TransactionType.NoSale) // sale and no sale
+			if(Transaction.Type == TransactionType.SALE || Transaction.Type == TransactionType.NOSALE) // sale and no sale
 			{
 				// PAYMENTS is not needed here, so a sale with header and items is sent even
 				// without its payment part.
 				return Status.HasFlag(Subshop2000.TransactionPart.HEADER) &&
 					Status.HasFlag(Subshop2000.TransactionPart.ITEMS);
 			}
-			else if(Transaction.Type == TransactionType.CashPaid || Transaction.Type == TransactionType.CashIn) //cashpaid and cashin
+			else if(Transaction.Type == TransactionType.PAIDOUT || Transaction.Type == TransactionType.CASHIN) //cashpaid and cashin
 			{
 				return Status.HasFlag(Subshop2000.TransactionPart.HEADER);
 			}

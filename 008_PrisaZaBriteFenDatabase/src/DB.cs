@@ -111,7 +111,7 @@ namespace PrisaZa.BriteFen.Database
                 }
             }
         }
-        protected bool Execute(string sqlCommand, SqlParameter[] parameters, string connectionString = null)
+        protected bool Execute(string sqlCommand, SqlParameter[] parameters = null, string connectionString = null)
         {
             return Execute(sqlCommand, parameters, out _, connectionString);
         }
@@ -339,7 +339,7 @@ namespace PrisaZa.BriteFen.Database
             }
             return result;
         }
-        protected T ReadOneRow<T>(Func<IDataRecord, T> factory, string sqlCommand, SqlParameter[] parameters)
+        protected T ReadOneRow<T>(Func<IDataRecord, T> factory, string sqlCommand, SqlParameter[] parameters = null)
         {
             T returnValue = default(T);
             var attempt = 0;
@@ -754,6 +754,84 @@ namespace PrisaZa.BriteFen.Database
         {
             return ReadList(factory, sqlCommand, list1, list2, null);
         }
+        /// <summary>
+        /// Same retry rules as ReadCollection. The rows are keyed by their ID, so a repeated ID in
+        /// the result throws.
+        /// </summary>
+        protected ConcurrentSortedList<long, T> ReadList<T>(Func<IDataRecord, T> factory, string sqlCommand, SqlParameter[] parameters) where T : DBObject
+        {
+            var collection = new ConcurrentSortedList<long, T>();
+            var attempt = 0;
+            var timeout = CommandTimeout;
+            var loop = true;
+            while (loop)
+            {
+                // Drop rows read by a failed attempt so that a retry does not add them twice.
+                if (collection.Any()) { collection.Clear(); }
+                using (var connection = new SqlConnection(ConnectionString))
+                using (var command = new SqlCommand { Connection = connection, CommandType = CommandType.Text, CommandText = sqlCommand, CommandTimeout = timeout })
+                {
+                    if (!parameters.IsNullOrEmpty()) { command.Parameters.AddRange(parameters); }
+                    SqlDataReader reader = null;
+                    try
+                    {
+                        connection.Open();
+                        reader = command.ExecuteReader();
+                        while (reader.Read())
+                        {
+                            var item = factory(reader);
+                            if (item != null) { collection.Add(item.ID, item); }
+                        }
+                        loop = false;
+                    }
+                    catch (SqlException e) when (CanContinueOnException(e.Number))
+                    {
+                        if (command.Parameters.Count > 0)
+                        {
+                            command.Parameters.Clear();
+                        }
+                        attempt++;
+                        loop = ContinueAfterTimeout;
+                        if (attempt < MaxNumberOfLoops)
+                        {
+                            OnWarning(attempt, command, e);
+                            timeout += CommandTimeoutInterval;
+                        }
+                        else
+                        {
+                            OnFatal(attempt, command, e);
+                            throw;
+                        }
+                        Thread.Sleep(DelayAfterError);
+                    }
+                    catch (Exception e)
+                    {
+                        attempt++;
+                        OnFatal(attempt, command, e);
+                        logger.Error(string.Format("--->: {0}.", e.GetFullExceptionMessage()), null);
+                        throw;
+                    }
+                    finally
+                    {
+                        if (reader != null)
+                            reader.Close();
+                    }
+                }
+            }
+            return collection;
+        }
+        protected ConcurrentSortedList<long, T> ReadList<T, K>(Func<IDataRecord, ConcurrentSortedList<long, K>, T> factory, string sqlCommand, ConcurrentSortedList<long, K> list, SqlParameter[] parameters) where T : DBObject
+        {
+            return ReadList<T>(r => factory(r, list), sqlCommand, parameters);
+        }
+        protected ConcurrentSortedList<long, T> ReadList<T, T1, T2>(Func<IDataRecord, ConcurrentSortedList<long, T1>, ConcurrentSortedList<long, T2>, T> factory, string sqlCommand, ConcurrentSortedList<long, T1> list1, ConcurrentSortedList<long, T2> list2, SqlParameter[] parameters) where T : DBObject
+        {
+            return ReadList<T>(r => factory(r, list1, list2), sqlCommand, parameters);
+        }
+        protected ConcurrentSortedList<long, T> ReadList<T, T1, T2, T3>(Func<IDataRecord, ConcurrentSortedList<long, T1>, ConcurrentSortedList<long, T2>, ConcurrentSortedList<long, T3>, T> factory, string sqlCommand, ConcurrentSortedList<long, T1> list1, ConcurrentSortedList<long, T2> list2, ConcurrentSortedList<long, T3> list3, SqlParameter[] parameters) where T : DBObject
+        {
+            return ReadList<T>(r => factory(r, list1, list2, list3), sqlCommand, parameters);
+        }
         protected bool Write( string sqlCommand, SqlParameter[] parameters)
         {
             var result = false;
@@ -924,7 +1002,7 @@ namespace PrisaZa.BriteFen.Database
         public ConcurrentSortedList<long, T> GetObjects<T>(Repository repository, IEnumerable<long> keys, DBOption option) where T : DBObject
         {
             object result = null;
-            typeof(T)
+            new Switch(typeof(T))
                   .Case<Discount>(x => {
                       // WITH(nolock) reads without taking shared locks. Rows may include changes
                       // that are not yet committed.

@@ -1,7 +1,6 @@
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Parsers;
 using System.Data.SqlClient;
-using static PrisaZa.EventBasedCommunication.LogMessage;
 
 namespace PrisaZa.BriteFen.Database
 {

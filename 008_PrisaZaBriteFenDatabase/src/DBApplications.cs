@@ -3,7 +3,6 @@ using PrisaZa.BriteFen.Database.SQLRepository;
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Dictionaries;
 using PrisaZa.BriteFen.Objects.Parsers;
-using static PrisaZa.EventBasedCommunication.LogMessage;
 
 
 namespace PrisaZa.BriteFen.Database

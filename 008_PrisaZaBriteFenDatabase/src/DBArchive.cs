@@ -1,7 +1,6 @@
 using System;
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Parsers;
-using Object = PrisaZa.BriteFen.Database.OBJECT;
 
 namespace PrisaZa.BriteFen.Database
 {

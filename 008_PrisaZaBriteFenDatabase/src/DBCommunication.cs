@@ -14,7 +14,6 @@ using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Communication;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
-using PrisaZa.BriteFen.Objects.Services;
 
 namespace PrisaZa.BriteFen.Database
 {
@@ -440,7 +439,7 @@ namespace PrisaZa.BriteFen.Database
                             ParserType,
                             ProcessID);
                     break;
-                case MessageType.TIME_CLOCKS:
+                case MessageType.TIME_CLOCK:
                     logger.Trace($"{type}: Time clocks to parse {count}.",
                             ParserType,
                             ProcessID);
@@ -475,7 +474,7 @@ namespace PrisaZa.BriteFen.Database
                     logText = result ? $"{type}: Transaction's messages ({count}) have been updated."
                         : $"Transaction's messages have not been updated.";
                     break;
-                case MessageType.TIME_CLOCKS:
+                case MessageType.TIME_CLOCK:
                     logText = result ? $"{type}: Time clock's messages ({count}) have been updated."
                         : $"Time clock's messages have not been updated.";
                     break;
@@ -486,14 +485,6 @@ namespace PrisaZa.BriteFen.Database
                 case MessageType.UNKNOWN:
                     logText = result ? $"{type}: Unknown messages ({count} have been updated."
                         : $"Unknown messages have not been updated.";
-                    break;
-                case MessageType.DISPENSER:
-                    break;
-                case MessageType.EGM:
-                    break;
-                case MessageType.SYSTEM:
-                    break;
-                case MessageType.EMPLOYEE:
                     break;
                 default:
                     break;
@@ -528,21 +519,13 @@ namespace PrisaZa.BriteFen.Database
                     logText = result ? $"{type}: Verify transaction's messages succeeded. Rows affected {( count == -1 ? 0 : count )}."
                         : $"Action's messages have not been updated.";
                     break;
-                case MessageType.TIME_CLOCKS:
+                case MessageType.TIME_CLOCK:
                     logText = result ? $"{type}: Verify time clock's messages succeeded. Rows affected {( count == -1 ? 0 : count )}."
                         : $"Action's messages have not been updated.";
                     break;
                 case MessageType.UNKNOWN:
                     logText = result ? $"{type}: Verify messages succeeded. Rows affected {( count == -1 ? 0 : count )}."
                         : $" Messages have not been updated.";
-                    break;
-                case MessageType.DISPENSER:
-                    break;
-                case MessageType.EGM:
-                    break;
-                case MessageType.SYSTEM:
-                    break;
-                case MessageType.EMPLOYEE:
                     break;
                 default:
                     break;

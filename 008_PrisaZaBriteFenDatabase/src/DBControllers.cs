@@ -1,9 +1,6 @@
 using Dapper;
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Communication;
-using PrisaZa.BriteFen.Objects.Diagnostics;
-using PrisaZa.BriteFen.Objects.Directory;
-using PrisaZa.BriteFen.Objects.Enumerations;
 using PrisaZa.BriteFen.Objects.Parsers;
 using System.Collections.Generic;
 using System.Linq;

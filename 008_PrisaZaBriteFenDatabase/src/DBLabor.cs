@@ -46,7 +46,7 @@ namespace PrisaZa.BriteFen.Database
             var employees = this.ReadList
                 (
                     factory: FACTORY.Create<Employee, Location>,
-                    text: @"SELECT
+                    sqlCommand: @"SELECT
     [EmployeeID] AS [ID]
     , [LocationID]
 	, [Number]
@@ -71,7 +71,7 @@ WHERE
             var managers = this.ReadList
                 (
                     factory: FACTORY.Create<Manager, Location>,
-                    text: @"SELECT
+                    sqlCommand: @"SELECT
                 [LocationID]
                 , [EmployeeID]
 	            , [Number]
@@ -113,7 +113,7 @@ WHERE
                         result = this.Write<Employee>
                         (
                             action: FACTORY.Update<Employee>,
-                            text: @"MERGE INTO
+                            sqlCommand: @"MERGE INTO
 	[Employee].[Employees] AS [E]
 USING 
 	@Employees AS [T]
@@ -177,7 +177,7 @@ OUTPUT
                         result = this.Write<Manager>
                         (
                             action: FACTORY.Update<Manager>,
-                            text: @"MERGE INTO
+                            sqlCommand: @"MERGE INTO
 	            [Employee].[Employees] AS [E]
             USING 
 	            @Managers AS [T]
@@ -256,7 +256,7 @@ OUTPUT
                             result = this.Write<TimeClock>
                                          (
                                              action: FACTORY.Update<TimeClock>,
-                                             text: @"MERGE INTO
+                                             sqlCommand: @"MERGE INTO
 	[Employee].[EmployeeAttendances] AS [E]
 USING
 	@Timeclocks AS [T]
@@ -327,7 +327,7 @@ WHEN NOT MATCHED THEN
                         // ================================================================================================
                         // Time Clock IN - OUT (MANUAL_IN / MANUAL_OUT) 
                         var timeClocks_INOUT_Manual = events
-                            .Where(x => x.Type == TimeClockType.ClockIn && !x.HasClockIN_OUT)
+                            .Where(x => x.Type == TimeClockType.CLOCK_IN && !x.HasClockIN_OUT)
                             .GroupBy(c => new { c.LocalTime, c.Employee, c.Register })
                             .Select(c => c.First())
                             .ToList();
@@ -342,7 +342,7 @@ WHEN NOT MATCHED THEN
                             result = this.Write<TimeClock>
                                          (
                                              action: FACTORY.Update<TimeClock>,
-                                             text: @"MERGE INTO
+                                             sqlCommand: @"MERGE INTO
 	[Employee].[EmployeeAttendances] AS [E]
 USING
 	@Timeclocks AS [T]
@@ -419,7 +419,7 @@ WHEN NOT MATCHED THEN
                         // Time Clock OUT / CLOCK_OUT
 
                         var timeClocks_OUT_Manual = events
-                            .Where(x => x.Type == TimeClockType.ClockOut && !x.HasClockIN_OUT)
+                            .Where(x => x.Type == TimeClockType.CLOCK_OUT && !x.HasClockIN_OUT)
                             .GroupBy(c => new { c.LocalTime, c.Employee, c.Register })
                             .Select(c => c.First())
                             .ToList();
@@ -437,7 +437,7 @@ WHEN NOT MATCHED THEN
                                 // come before Time, or a time window. A row that already has a
                                 // ClockOut can therefore have it replaced. MIN picks the lowest
                                 // attendance ID among the matches.
-                                case ParserType.VerifonePDC:
+                                case ParserType.VERIFONE:
                                     q = @"UPDATE EA
 SET ClockOut = T.[Time]
    ,[ModifiedBy] = @ProcessID
@@ -506,7 +506,7 @@ ON EA.EmployeeAttendanceID = T.EmployeeAttendanceID";
                             result = this.Write<TimeClock>
                                          (
                                              action: FACTORY.Update<TimeClock>,
-                                             text: q,
+                                             sqlCommand: q,
                                              parameters: PARAMS.Prepare<TimeClock>(this.ProcessID, timeClocks_OUT_Manual),
                                              list: timeClocks_OUT_Manual
                                          );
@@ -547,7 +547,7 @@ ON EA.EmployeeAttendanceID = T.EmployeeAttendanceID";
         public bool UpdateEmployeeAttendances(IEnumerable<EmployeeEvent> employeeEvents)
         {
             // Time Clock UPDATE / UPDATE_CLOCK_IN
-            var updateClockInClockInTempTableData = employeeEvents.Where(x => x.TimeClock != null && x.Type == EmployeeEventType.UpdateClockIn);
+            var updateClockInClockInTempTableData = employeeEvents.Where(x => x.TimeClock != null && x.Type == EmployeeEventType.TIMECLOCKUPDATE);
             // Events are tied to their attendance row through the stored EmployeeEvents row with
             // the same RegisterID and Description = MatchingKey, not through EmployeeID. Only
             // stored events of type 1 or 7 that already carry an EmployeeAttendanceID count. The
@@ -555,7 +555,7 @@ ON EA.EmployeeAttendanceID = T.EmployeeAttendanceID";
             if (this.Write
                 (
                     action: FACTORY.Update<EmployeeEvent>,
-                    text: @"MERGE INTO
+                    sqlCommand: @"MERGE INTO
     [Employee].[EmployeeAttendances] AS [E]
 USING
  (
@@ -600,7 +600,7 @@ WHEN MATCHED THEN
             if (this.Write
                 (
                     action: FACTORY.Update<EmployeeEvent>,
-                    text: @"MERGE INTO
+                    sqlCommand: @"MERGE INTO
     [Employee].[EmployeeAttendances] AS [E]
 USING
  (
@@ -643,14 +643,14 @@ WHEN MATCHED THEN
             }
 
             // Time Clock DELETE / DELETE_CLOCK_IN
-            var deleteClockIntempTableData = employeeEvents.Where(x => x.TimeClock != null && x.Type == EmployeeEventType.DeleteClockIn);
+            var deleteClockIntempTableData = employeeEvents.Where(x => x.TimeClock != null && x.Type == EmployeeEventType.TIMECLOCKDELETE);
             // A delete event clears ClockIn to NULL and keeps the attendance row, marked
             // IsCorrected = 1. A row with no ClockIn also drops out of the clock-out matching in
             // Write, which requires ClockIn IS NOT NULL.
             if (this.Write
                 (
                     action: FACTORY.Update<EmployeeEvent>,
-                    text: @"MERGE INTO
+                    sqlCommand: @"MERGE INTO
     [Employee].[EmployeeAttendances]
             AS[E]
 USING
@@ -696,7 +696,7 @@ OUTPUT
             bool result = this.Write
                 (
                     action: FACTORY.Update<EmployeeEvent>,
-                    text: @"MERGE INTO
+                    sqlCommand: @"MERGE INTO
     [Employee].[EmployeeAttendances]
             AS[E]
 USING
@@ -751,7 +751,7 @@ OUTPUT
         {
             bool result = this.Write
                 (
-                text: @"MERGE INTO
+                sqlCommand: @"MERGE INTO
     [Employee].[EmployeeEvents] AS [E]
 USING 
     @EmployeeEvents AS [T]
@@ -826,7 +826,7 @@ WHEN NOT MATCHED THEN
         public bool WriteEmployeeEvents(IEnumerable<EmployeeEvent> employeeEvents)
         {
             // Employee Attendance CLOCK IN FROM EMPLOYEE EVENTS
-            var clockInFromEmployeeEvents = employeeEvents.Where(x => x.TimeClock != null && (x.Type == EmployeeEventType.EmployeeFunctionReconcileClockIn || x.Type == EmployeeEventType.EmployeeFunctionClockEmployeeIn));
+            var clockInFromEmployeeEvents = employeeEvents.Where(x => x.TimeClock != null && (x.Type == EmployeeEventType.AUTOCLOCKIN || x.Type == EmployeeEventType.CLOCKIN));
             // A clock-in event opens a new attendance row keyed by employee, business day,
             // register and Description = MatchingKey. If a row is already there, only its modified
             // stamp changes, so replaying the event does not add a second row. ClockIn is taken
@@ -834,7 +834,7 @@ WHEN NOT MATCHED THEN
             if (this.Write
                 (
                     action: FACTORY.Update<EmployeeEvent>,
-                    text: @"MERGE INTO
+                    sqlCommand: @"MERGE INTO
     [Employee].[EmployeeAttendances] AS [E]
 USING 
     @EmployeeEvents AS [T]
@@ -892,14 +892,14 @@ WHEN NOT MATCHED THEN
                 logger.Error(string.Format("{0}: Employee attendances (clock out) have not been updated.", this.type), this.ParserType, this.ProcessID, null);
             }
 
-            var clockOutFromEmployeeEvents = employeeEvents.Where(x => x.TimeClock != null && (x.Type == EmployeeEventType.EmployeeFunctionReconcileClockOut || x.Type == EmployeeEventType.EmployeeFunctionClockEmployeeOut));
+            var clockOutFromEmployeeEvents = employeeEvents.Where(x => x.TimeClock != null && (x.Type == EmployeeEventType.AUTOCLOCKOUT || x.Type == EmployeeEventType.CLOCKOUT));
             // A clock-out event has no NOT MATCHED branch. It only sets ClockOut on the row the
             // clock-in step created with the same MatchingKey. With no such row, nothing is
             // written.
             if (this.Write
                 (
                     action: FACTORY.Update<EmployeeEvent>,
-                    text: @"MERGE INTO
+                    sqlCommand: @"MERGE INTO
     [Employee].[EmployeeAttendances] AS [E]
 USING 
     @EmployeeEvents AS [T]

@@ -12,10 +12,6 @@ using PrisaZa.BriteFen.Objects.Taxes;
 using System;
 using System.Collections;
 using System.Linq;
-using PrisaZa.BriteFen.Objects.Conditions;
-using Microsoft.SqlServer.Management.SqlParser.Parser;
-using Microsoft.SqlServer.Management.SqlParser.Metadata;
-using Microsoft.SqlServer.Management.SqlParser.SqlCodeDom;
 
 
 namespace PrisaZa.BriteFen.Database

@@ -686,6 +686,7 @@ FROM
             registerModels.ForEach(m => repository.RegisterModels.Add(m.Key, m.Value));
             controllerModels.ForEach(m => repository.ControllerModels.Add(m.Key, m.Value));
             locations.ForEach(l => repository.Locations.Add(l.Key, l.Value));
+            registers.ForEach(r => repository.Registers.Add(r.Key, r.Value));
 
             cameras.ForEach(c => repository.Cameras.Add(c.ID, c));
 

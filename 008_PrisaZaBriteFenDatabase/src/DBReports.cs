@@ -5,14 +5,8 @@ namespace PrisaZa.BriteFen.Database
     using System.Data;
     using System.Linq;
     using PrisaZa.BriteFen.Objects;
-    using PrisaZa.BriteFen.Objects.Commands;
-    using PrisaZa.BriteFen.Objects.Desciptors;
     using PrisaZa.BriteFen.Objects.Dictionaries;
-    using PrisaZa.BriteFen.Objects.Frames;
-    using PrisaZa.BriteFen.Objects.Lists;
-    using PrisaZa.BriteFen.Objects.Migrations;
     using PrisaZa.BriteFen.Objects.Parsers;
-    using PrisaZa.BriteFen.Objects.PartialData;
     using PrisaZa.BriteFen.Objects.Receipts;
     using PrisaZa.BriteFen.Objects.Reports;
 
@@ -59,9 +53,9 @@ namespace PrisaZa.BriteFen.Database
 
             // This replaces the shared tag list wholesale, in ContentTagID order. The read uses
             // NOLOCK, so it may see uncommitted rows.
-            repository.DictionaryStorage.LanguageDictionaryStorageFactory.reportTags = ReadList<TagContent>(FACTORY.Create, "SELECT\n    [ContentTagID] AS [ID]\n    , [Name]\t\n    , [Value]\nFROM\n\t[Register].[ContentTags] WITH(nolock)\nORDER BY \n    [ContentTagID] ASC;");
+            repository.DictionaryStorage.LanguageDictionaryStorageFactory.reportTags = ReadList<TagContent>(FACTORY.Create<TagContent>, "SELECT\n    [ContentTagID] AS [ID]\n    , [Name]\t\n    , [Value]\nFROM\n\t[Register].[ContentTags] WITH(nolock)\nORDER BY \n    [ContentTagID] ASC;");
             logger.Information($"{this.type}: Report tags: {repository.DictionaryStorage.LanguageDictionaryStorageFactory.reportTags.Count}", parserType, this.ProcessID);
-            types = ReadList<ReportType>(FACTORY.Create, "SELECT\n\t[ReportTypeID] AS [ID]\n    , [RegisterModelID]\n\t, [Name]\n    , [DisplayAs]\nFROM\n\t[Register].[ReportTypes] WITH(nolock)\nORDER BY\n    [ReportTypeID] ASC;");
+            types = ReadList<ReportType>(FACTORY.Create<ReportType>, "SELECT\n\t[ReportTypeID] AS [ID]\n    , [RegisterModelID]\n\t, [Name]\n    , [DisplayAs]\nFROM\n\t[Register].[ReportTypes] WITH(nolock)\nORDER BY\n    [ReportTypeID] ASC;");
             logger.Information($"{this.type}: Report types: categories: {types.Count}", parserType, this.ProcessID);
             // Report types are added one key at a time into the existing repository.ReportTypes,
             // which is not cleared first. Whether a repeated call with an already present

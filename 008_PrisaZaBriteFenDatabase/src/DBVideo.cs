@@ -3,10 +3,6 @@ using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Communication;
 using PrisaZa.BriteFen.Objects.Parsers;
 using PrisaZa.BriteFen.Database.SQLRepository;
-using static PrisaZa.EventBasedCommunication.LogMessage;
-using POEKeys = PrisaZa.BriteFen.Communication.Communication.POEKeys;
-using QuIntt = PrisaZa.BriteFen.Communication.Communication.QueryKeyInt;
-using QuStr = PrisaZa.BriteFen.Communication.Communication.QueryKeyStr;
 
 namespace PrisaZa.BriteFen.Database
 {

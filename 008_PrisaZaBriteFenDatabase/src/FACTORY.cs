@@ -9,7 +9,6 @@ using PrisaZa.BriteFen.Objects.EmployeeEvents;
 using PrisaZa.BriteFen.Objects.Payments;
 using PrisaZa.BriteFen.Objects.Taxes;
 using PrisaZa.BriteFen.Objects.Communication;
-using PrisaZa.BriteFen.Objects.Controllers;
 using PrisaZa.BriteFen.Objects.Discounts;
 using PrisaZa.BriteFen.Objects.Dictionaries;
 using PrisaZa.BriteFen.Objects.Locations;
@@ -51,7 +50,7 @@ namespace PrisaZa.BriteFen.Database
                         Body = r.AsString("Body"),
                         UtcTime = r.AsDateTime("UTCTime"),
                         IsNew = r.AsBoolean("IsNew"),
-                        Status = MessageStatus.TO_SEND
+                        Status = MessageStatus.PROCESSING
                     };
             }
             else if (type == typeof(Brand))
@@ -373,11 +372,11 @@ namespace PrisaZa.BriteFen.Database
                 obj = new Message
                 {
                     ID = r.AsInt64("ID"),
-                    MessageType = MessageType.PRODUCTION,
+                    MessageType = MessageType.UNKNOWN,
                     DataType = r.AsString("DataType")?.Trim(),
                     Body = r.AsString("Body")?.Trim(),
                     UtcTime = r.AsDateTime("UTCTime"),
-                    Status = MessageStatus.TO_SEND,
+                    Status = MessageStatus.PROCESSING,
                     Utc = r.AsInt16("UTC"),
                     LocalTime = r.AsDateTime("LocalTime"),
                     Source = r.AsString("Source")?.Trim()

@@ -7,6 +7,8 @@ namespace PrisaZa.BriteFen.Database
     /// <summary>
     /// Runs a delegate over a caller-supplied connection and retries only on timeouts, with sync
     /// and async forms for calls that return a value and calls that do not.
+    /// Each method runs the given query against the caller's connection; the async overloads return
+    /// the query's task.
     /// </summary>
     public interface IQueryExecutor
     {

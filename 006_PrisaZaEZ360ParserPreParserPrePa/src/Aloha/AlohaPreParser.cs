@@ -5,11 +5,9 @@ using PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Repositories;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers;
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Configurations;
-using PrisaZa.BriteFen.Objects.Enums;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
-using PrisaZa.BriteFen.Objects.TimeZones;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -51,9 +49,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha
             Init();
         }
 
-        public override ParserType ParserType => ParserType.Aloha;
+        public override ParserType ParserType => ParserType.ALOHA;
 
-        protected override MessageType SupportedMessageTypes => MessageType.XmlMessage;
+        protected override MessageType SupportedMessageTypes => MessageType.ALL;
 
         /// <summary>
         /// Replays stored historical messages before live parsing starts. Checks rebuilt this way
@@ -88,7 +86,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha
             _logger.Trace("Parser - started parsing messages");
             // Only new messages are forced to the XML type; messages that already carry a status
             // keep their type.
-            messages.Where(m => m.Status == MessageStatus.NotProcessed).ForEach(m => m.MessageType = MessageType.XmlMessage);
+            messages.Where(m => m.Status == MessageStatus.PROCESSING).ForEach(m => m.MessageType = MessageType.ALL);
 
             FindDuplicates(messages);
             _logger.Trace("Finished checking for duplicates.");
@@ -167,7 +165,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha
                 // are never marked, because identical repeats of them can be real separate events.
                 foreach (var duplicateMessages in duplicates.Select(i => messages.Where(m => m.Checksum == i.Item1 && !filter.Contains(_alohaXmlParser.ParseBody(m.Body, "TransactionType"))).Take(i.Item2 - 1)))
                 {
-                    duplicateMessages.ForEach(m => m.Status = MessageStatus.Duplicated);
+                    duplicateMessages.ForEach(m => m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA);
                 }
             }
         }
@@ -200,7 +198,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha
         /// </summary>
         private void PrepareLocalLiveTextOverlay(IEnumerable<Message> messages)
         {
-            foreach (var msg in messages.Where(message => message.Status != MessageStatus.Duplicated))
+            foreach (var msg in messages.Where(message => message.Status != MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA))
             {
                 try
                 {
@@ -227,7 +225,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha
                         // messages are skipped there.
                         if (string.IsNullOrEmpty(spyMessage.TransactionType) || spyMessage.LastActionDate == default(DateTime))
                         {
-                            msg.Status = MessageStatus.Error;
+                            msg.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                             _logger.Error($"Invalid xml (MessageID={msg.ID}).");
                             continue;
                         }
@@ -248,7 +246,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha
         /// </summary>
         private void GroupActions(List<Message> messages)
         {
-          foreach (var message in messages.Where(message => message.Status != MessageStatus.Duplicated))
+          foreach (var message in messages.Where(message => message.Status != MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA))
             {
                 var xElements = _alohaXmlParser.ParseBody(message);
                 if (xElements == null)
@@ -274,10 +272,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha
                         // GND data is only collected here; it is used later by the missing-check
                         // test.
                         _alohaRepository.GndMessages.Add(message);
-                        message.Status = MessageStatus.Processed;
+                        message.Status = MessageStatus.PARSED;
                         break;
                     default:
-                        message.Status = MessageStatus.Ignored;
+                        message.Status = MessageStatus.PREPARSER_ERROR_UNKNOWN_MESSAGE_TYPE;
                         break;
                 }
             }
@@ -516,7 +514,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha
         private void UpdateMessageStatus(List<Message> messages)
         {
             var remainingActions = new List<SpyMessage>();
-            messages.Where(m => m.Status == MessageStatus.NotProcessed || m.Status == MessageStatus.Waiting).ForEach(m => m.Status = MessageStatus.Processed);
+            messages.Where(m => m.Status == MessageStatus.PROCESSING || m.Status == MessageStatus.WAITING).ForEach(m => m.Status = MessageStatus.PARSED);
             foreach (var check in _alohaRepository.CheckRepository.CheckCollection.Where(check => !check.IsProcessed))
             {
                 remainingActions.AddRange(check.Actions);
@@ -525,7 +523,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha
             if (remainingActions.Count != 0)
             {
                 var messagesStillWaitingIDs = remainingActions.Select(x => x.RawDataID).ToList();
-                messages.Where(m => messagesStillWaitingIDs.Contains(m.ID)).ForEach(m => m.Status = MessageStatus.Waiting);
+                messages.Where(m => messagesStillWaitingIDs.Contains(m.ID)).ForEach(m => m.Status = MessageStatus.WAITING);
             }
         }
     }

@@ -63,7 +63,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha
         {
             // A message within 5 seconds of the last one on the same camera stacks on top; e.g. 3
             // s later adds a line, 7 s later clears and rewrites.
-            var mode = (DateTime.UtcNow - lastOverlayDateTime).TotalSeconds < 5 ? TextOverlayMode.AddTopLine : TextOverlayMode.OverrideAllLines;
+            var mode = (DateTime.UtcNow - lastOverlayDateTime).TotalSeconds < 5 ? TextOverlayMode.Append : TextOverlayMode.Replace;
             _parserEventModule.OnPushDataToTextOverlay(message.Body, message.RegisterId, message.LocalDateTime, mode, false);
             _logger.Trace($"Text overlay message: {message.Body} | RegisterID: {message.RegisterId} | LocalDateTime: {message.LocalDateTime} | Mode: {mode.ToString()}");
         }

@@ -36,7 +36,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Alteria
             _preParserObjectCreator = new PreParserObjectCreator(Location);
         }
 
-        public override ParserType ParserType => ParserType.Alteria;
+        public override ParserType ParserType => ParserType.UNKNOWN;
 
         /// <summary>
         /// The try encloses the whole loop, so the first failing message ends the batch. That
@@ -55,7 +55,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Alteria
                     // Set only after SendObject returns, so a message whose creation or dispatch
                     // throws is never marked. A message of Undefined type still reaches this line
                     // and is marked, although nothing was sent.
-                    message.Status = MessageStatus.Processed;
+                    message.Status = MessageStatus.PARSED;
                 }
             }
             catch (Exception ex)
@@ -68,9 +68,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Alteria
         /// These three types are the ones SendObject dispatches.
         /// </summary>
         protected override MessageType SupportedMessageTypes =>
-            MessageType.selfserviceorder |
-                MessageType.timeclock |
-                MessageType.cashoperation;
+            MessageType.TRANSACTION |
+                MessageType.TIME_CLOCK |
+                MessageType.CASH_OPERATION;
 
         private void SendObject(IAlteriaObject alteriaObject)
         {
@@ -78,7 +78,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Alteria
             // sends no event.
             switch (alteriaObject.MessageType)
             {
-                case MessageType.selfserviceorder:
+                case MessageType.TRANSACTION:
                     var transaction = _preParserObjectCreator
                         .Create<Transaction>(alteriaObject);
 
@@ -91,7 +91,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Alteria
                             alteriaObject.XElement,
                             new[] { alteriaObject.Message.ID });
                     break;
-                case MessageType.timeclock:
+                case MessageType.TIME_CLOCK:
                     var timeClock = _preParserObjectCreator
                         .Create<TimeClock>(alteriaObject);
 
@@ -102,7 +102,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Alteria
                             alteriaObject.XElement,
                             new[] { alteriaObject.Message.ID });
                     break;
-                case MessageType.cashoperation:
+                case MessageType.CASH_OPERATION:
                     var cashOperation = _preParserObjectCreator
                         .Create<CashOperation>(alteriaObject);
 

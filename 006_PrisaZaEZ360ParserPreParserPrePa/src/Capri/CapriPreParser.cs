@@ -15,7 +15,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
 
         public override ParserType ParserType => ParserType.CAPRI;
         protected override MessageType SupportedMessageTypes =>
-            MessageType.TLOG | MessageType.UNKNOWN | MessageType.EOT | MessageType.XML;
+            MessageType.TRANSACTION | MessageType.CASH_OPERATION | MessageType.TIME_CLOCK | MessageType.REPORT | MessageType.DATA;
 
         public CapriPreParser(Repository repository, long processId) : base(repository, processId)
         {

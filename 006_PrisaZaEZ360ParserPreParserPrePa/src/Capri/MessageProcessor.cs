@@ -66,7 +66,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
         {
             // Only OPEN messages are closed; messages already set to a FAILED status during
             // parsing keep it.
-            Messages.Where(m => m.Status == MessageStatus.OPEN).ForEach(m => { m.Status = MessageStatus.CLOSED; });
+            Messages.Where(m => m.Status == MessageStatus.PROCESSING).ForEach(m => { m.Status = MessageStatus.PARSED; });
         }
     }
 }

@@ -37,7 +37,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
             // Relay messages are discarded before any XML parsing.
             if (message.Body.Contains("[FileRelay]"))
             {
-                message.Status = MessageStatus.FAILED_DISCARDED;
+                message.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                 return;
             }
 
@@ -52,7 +52,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
             {
                 _logger.Error(string.Format("Cannot parse xml: {0}", e.Message), _baseParser.ParserType,
                     _baseParser.ProcessID);
-                message.Status = MessageStatus.FAILED_ERROR;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 return;
             }
             // LoadXml either succeeds or throws into the catch above, so this else branch is never
@@ -78,7 +78,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
                 {
                     _logger.Error("Cannot parse message body. No XML nodes found.", _baseParser.ParserType,
                         _baseParser.ProcessID);
-                    message.Status = MessageStatus.FAILED_ERROR;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                     return;
                 }
             }
@@ -86,7 +86,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
             {
                 _logger.Error("Cannot parse message body. Unknown XML format.", _baseParser.ParserType,
                     _baseParser.ProcessID);
-                message.Status = MessageStatus.FAILED_ERROR;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 return;
             }
 
@@ -101,7 +101,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
                 {
                     _logger.Error($"Cannot parse message body. Unknown message type: {documentElement.Name.ToString()}",
                         _baseParser.ParserType, _baseParser.ProcessID);
-                    message.Status = MessageStatus.FAILED_IGNORED;
+                    message.Status = MessageStatus.PREPARSER_ERROR_UNKNOWN_MESSAGE_TYPE;
                     return;
                 }
             }
@@ -109,7 +109,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
             {
                 _logger.Error("Cannot parse message body. Unknown XML format.", _baseParser.ParserType,
                     _baseParser.ProcessID);
-                message.Status = MessageStatus.FAILED_ERROR;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 return;
             }
         }

@@ -28,7 +28,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
         {
             Register register = SearchEngine.SearchRegister(ParserType.CAPRI,
                 baseParser.Repository.Registers.Values.ToList(), registerNumber,
-                SearchBy.NUMBER_IN_LOCATION, baseParser.Location);
+                SearchBy.NUMBER, baseParser.Location);
             if (register == null)
             {
                 // When the register is unknown, a register is made with the requested number,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using PrisaZa.EZ360Parser.PreParser.Modules;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI.Models;
-using PrisaZa.EZ360Parser.PreParser.Utilities;
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.CashOperations;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
@@ -15,7 +14,6 @@ using PrisaZa.BriteFen.Objects.TimeClocks;
 using System.Diagnostics;
 using System.Linq;
 using PrisaZa.BriteFen.Objects.Logging;
-using PrisaZa.BriteFen.Objects.Utilities;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
 {
@@ -51,7 +49,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
 
         public override ParserType ParserType => ParserType.DATAEXCHANGEAPI;
 
-        protected override MessageType SupportedMessageTypes => MessageType.Transaction | MessageType.Event | MessageType.CashOperation | MessageType.Status | MessageType.TimeClock | MessageType.Report;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.CASH_OPERATION | MessageType.TIME_CLOCK | MessageType.REPORT;
 
         public override void Parse(IEnumerable<Message> messages)
         {
@@ -63,7 +61,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
 
             // Check for duplicates
             var duplicates = localMessages
-                .Where(x => x.Status == MessageStatus.Unparsed)
+                .Where(x => x.Status == MessageStatus.PROCESSING)
                 .GroupBy(y => y.Checksum)
                 .Where(z => z.Count() > 1)
                 .Select(k => new
@@ -84,14 +82,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
                     // and one is parsed.
                     localMessages.Where(m => m.Checksum == i.Key).Take(i.Count - 1).ForEach(m =>
                     {
-                        m.Status = MessageStatus.DuplicateFound;
+                        m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
                         logger.Trace($"Duplicate found (MessageID={m.ID}) and resolved.");
                     });
                 }
             }
 
             // Enumerate all unparsed messages
-            foreach (var msg in localMessages.Where(m => m.Status == MessageStatus.Unparsed))
+            foreach (var msg in localMessages.Where(m => m.Status == MessageStatus.PROCESSING))
             {
                 // Init new posMessage package
                 var posMessage = new DATAEXCHANGEAPIMessage
@@ -112,7 +110,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
                 catch (Exception ex)
                 {
                     // Log error
-                    msg.Status = MessageStatus.ParsingError;
+                    msg.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                     logger.Error($"Invalid xml (MessageID={msg.ID}).", ex);
                     continue;
                 }
@@ -124,7 +122,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
                 if (firstNode == null)
                 {
                     // Log error
-                    msg.Status = MessageStatus.NotSupportedData;
+                    msg.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                     logger.Warning($"Not supported data (element is null) (MessageID={msg.ID}).");
                     continue;
                 }
@@ -133,7 +131,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
                 if (!long.TryParse(posMessage.Body.Attribute("TransID")?.Value, out var transID))
                 {
                     // Log warning
-                    msg.Status = MessageStatus.ParsingError;
+                    msg.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                     logger.Warning($"Cannot parse TransID value to long (MessageID={msg.ID}).");
                     continue;
                 }
@@ -151,25 +149,25 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
             {
                 switch (events.Value.Type)
                 {
-                    case MessageType.Transaction:
+                    case MessageType.TRANSACTION:
                         SetNumber(events.Value.Package);
                         SendTransaction(events.Value.Package);
                         closedEventPackages.Add(events.Key, events.Value);
 
                         break;
-                    case MessageType.CashOperation:
+                    case MessageType.CASH_OPERATION:
                         SetNumber(events.Value.Package);
                         SendCashDrop(events.Value.Package);
                         closedEventPackages.Add(events.Key, events.Value);
 
                         break;
-                    case MessageType.TimeClock:
+                    case MessageType.TIME_CLOCK:
                         SetNumber(events.Value.Package);
                         SendTimeClock(events.Value.Package);
                         closedEventPackages.Add(events.Key, events.Value);
 
                         break;
-                    case MessageType.Report:
+                    case MessageType.REPORT:
                         SetNumber(events.Value.Package);
                         SendReport(events.Value.Package);
                         closedEventPackages.Add(events.Key, events.Value);
@@ -183,7 +181,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
             closedEventPackages.Clear();
 
             // Update message status
-            localMessages.Where(m => m.Status == MessageStatus.Unparsed).ForEach(m => { m.Status = MessageStatus.Parsed; });
+            localMessages.Where(m => m.Status == MessageStatus.PROCESSING).ForEach(m => { m.Status = MessageStatus.PARSED; });
         }
 
         private void ParseType(DATAEXCHANGEAPIMessage posMessage, XElement typeElement, long transID)

@@ -17,10 +17,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus
     /// </summary>
     internal class FocusPreParser : PreParser
     {
-        public override ParserType ParserType => ParserType.PreParserFocus;
+        public override ParserType ParserType => ParserType.FOCUS;
 
         protected override MessageType SupportedMessageTypes
-            => MessageType.TankData | MessageType.EmvEmergency | MessageType.Transaction | MessageType.TimeClock;
+            => MessageType.DATA | MessageType.TRANSACTION | MessageType.TIME_CLOCK;
 
         private readonly MessageProcessor _messageProcessor;
         private readonly ObjectGenerator _objectGenerator;
@@ -61,19 +61,18 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus
 
         private void SendObject(FocusObject focusObject)
         {
-            // Any other type, EmvEmergency included, is not sent although it is listed as
-            // supported.
+            // Any other type is not sent.
             switch (focusObject.MessageType)
             {
-                case MessageType.Transaction:
+                case MessageType.TRANSACTION:
                     var transaction = _objectGenerator.GenerateObject<Transaction>(focusObject);
                     _parserEventModule.OnSendTransaction(ParserType, transaction, focusObject.GetXelement(), focusObject.GetMessageIDs());
                     break;
-                case MessageType.TimeClock:
+                case MessageType.TIME_CLOCK:
                     var timeClock = _objectGenerator.GenerateObject<PrisaZa.BriteFen.Objects.TimeClocks.TimeClock>(focusObject);
                     _parserEventModule.OnSendTimeClock(ParserType, timeClock, focusObject.GetXelement(), focusObject.GetMessageIDs());
                     break;
-                case MessageType.TankData:
+                case MessageType.DATA:
                     var data = _objectGenerator.GenerateObject<Data>(focusObject);
                     _parserEventModule.OnSendData(ParserType, data, focusObject.GetXelement(), focusObject.GetMessageIDs());
                     break;

@@ -47,7 +47,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus
         /// </summary>
         public IEnumerable<Message> UpdateMessages(IEnumerable<Message> messages,FocusObject focusIbject)
         {
-            focusIbject.MessageCollection.UpdateStatuses(MessageStatus.MessageTranslated);
+            focusIbject.MessageCollection.UpdateStatuses(MessageStatus.PARSED);
             var enumerable = focusIbject.MessageCollection.GetMessages();
             return messages.Union(enumerable);
 
@@ -117,7 +117,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus
                     }
                     catch (Exception ex)
                     {
-                        messageCollection.Value.UpdateStatuses(MessageStatus.GenericParsingError);
+                        messageCollection.Value.UpdateStatuses(MessageStatus.PREPARSER_ERROR_NOT_OUTPUT_DATA);
                         _logger.Error("Message parsing error.", ex);
                     }
         }

@@ -24,9 +24,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Gilbarco
             _messageProcessor = new MessageProcessor(transactionDispositor, transactionRepository, eventProcessor);
         }
 
-        public override ParserType ParserType => ParserType.GilbarcoTransaction;
+        public override ParserType ParserType => ParserType.GILBARCO;
 
-        protected override MessageType SupportedMessageTypes { get; } = MessageType.Transaction | MessageType.CashOperation | MessageType.Report;
+        protected override MessageType SupportedMessageTypes { get; } = MessageType.TRANSACTION | MessageType.CASH_OPERATION | MessageType.REPORT;
 
         public override void Parse(IEnumerable<Message> messages)
         {

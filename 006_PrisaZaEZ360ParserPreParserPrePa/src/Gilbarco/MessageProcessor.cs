@@ -34,7 +34,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Gilbarco
 
                 if (journalEntry == null)
                 {
-                    message.Status = Messages.MessageStatus.Error;
+                    message.Status = Messages.MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                 }
                 else if (string.IsNullOrEmpty(journalEntry.JournalText) || journalEntry.RegisterID == 0 ||
                          journalEntry.TermTransID == 0 || journalEntry.EmployeeID == 0 ||
@@ -42,7 +42,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Gilbarco
                         )
                 {
                     _logger.Warning($"Message body was parsed but lacks important information. (MessageID: {message.ID})");
-                    message.Status = Messages.MessageStatus.Ignore;
+                    message.Status = Messages.MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                 }
                 else
                 {
@@ -79,8 +79,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Gilbarco
 
         public void UpdateMessages(IList<Messages.Message> messages)
         {
-            messages.Where(m => m.Status == Messages.MessageStatus.Unprocessed)
-                .ForEach(m => m.Status = Messages.MessageStatus.Processed);
+            messages.Where(m => m.Status == Messages.MessageStatus.PROCESSING)
+                .ForEach(m => m.Status = Messages.MessageStatus.PARSED);
         }
 
         public IList<Messages.Message> OrderMessages(IEnumerable<Messages.Message> messages)
@@ -141,7 +141,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Gilbarco
                      journalEntry.JournalText.ToUpperInvariant().Contains("REGISTER AUTO SIGNED OFF"))
             {
                 _logger.Trace($"Trash data was skipped: {journalEntry.JournalText}");
-                message.Status = Messages.MessageStatus.Ignore;
+                message.Status = Messages.MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
             }
 
             else
@@ -156,15 +156,15 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Gilbarco
             // classed as CashOperation.
             if (text.Contains("SafeDrop") || text.Contains("PaidOut") || text.Contains("PaidIn"))
             {
-                return Messages.MessageType.CashOperation;
+                return Messages.MessageType.CASH_OPERATION;
             }
 
             if (text.Contains("Tender Count"))
             {
-                return Messages.MessageType.Report;
+                return Messages.MessageType.REPORT;
             }
 
-            return Messages.MessageType.Transaction;
+            return Messages.MessageType.TRANSACTION;
         }
 
         private void TidyRepository()

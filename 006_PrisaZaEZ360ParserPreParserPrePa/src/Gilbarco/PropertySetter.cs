@@ -27,7 +27,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Gilbarco
         {
 
             int registerId = protoTransaction.RegisterId;
-            Register register = SearchEngine.SearchRegister(_baseParser.ParserType, _baseParser.Repository.Registers.Values, registerId, SearchBy.Code, transaction.Location);
+            Register register = SearchEngine.SearchRegister(_baseParser.ParserType, _baseParser.Repository.Registers.Values, registerId, SearchBy.NUMBER, transaction.Location);
 
             // Registers not found in the repository are created on the fly under controller 1 of
             // the location, so the output always has a register.

@@ -23,11 +23,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Gilbarco
         {
             switch (transaction.Type)
             {
-                case Messages.MessageType.CashOperation:
+                case Messages.MessageType.CASH_OPERATION:
                     _messageSender.ParseCashOperation(transaction);
                     _logger.Trace($"Cash operation was generated (TransactionID={transaction.Id})");
                     break;
-                case Messages.MessageType.Report:
+                case Messages.MessageType.REPORT:
                     _messageSender.ParseReport(transaction);
                     _logger.Trace($"Report was generated (TransactionID={transaction.Id})");
                     break;

@@ -31,8 +31,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 		}
 
 
-		public override ParserType ParserType => ParserType.MaitreD;
-		protected override MessageType SupportedMessageTypes => MessageType.TransactionEvent | MessageType.TillManagementEvent | MessageType.TimeClockEvent;
+		public override ParserType ParserType => ParserType.MAITRED;
+		protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.CASH_OPERATION | MessageType.TIME_CLOCK;
 
 		/// <summary>
 		/// One failed send is logged and does not stop the rest of the batch.
@@ -61,20 +61,20 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 			MessageType messageType = maitreDObject.MessageType;
 			switch (messageType)
 			{
-				case MessageType.TransactionEvent:
+				case MessageType.TRANSACTION:
 					Transaction transaction = _objectGenerator.GenerateObject<Transaction>(maitreDObject);
 					// Each object is sent with its raw XML and the IDs of every message in its
 					// group.
 					_parserEventModule.OnSendTransaction(ParserType, transaction, maitreDObject.GetXelement(),maitreDObject.GetMessageIDs());
 					break;
 
-				case MessageType.TimeClockEvent:
+				case MessageType.TIME_CLOCK:
 					TimeClock timeClock = _objectGenerator.GenerateObject<TimeClock>(maitreDObject);
 					_parserEventModule.OnSendTimeClock(ParserType, timeClock, maitreDObject.GetXelement(), maitreDObject.GetMessageIDs());
 					break;
 
 				// Types not listed here, such as TillManagementEvent, are dropped without sending.
-				case MessageType.Binary:
+				case MessageType.DATA:
 					Data data = _objectGenerator.GenerateObject<Data>(maitreDObject);
 					_parserEventModule.OnSendData(ParserType, data, maitreDObject.GetXelement(), maitreDObject.GetMessageIDs());
 					break;

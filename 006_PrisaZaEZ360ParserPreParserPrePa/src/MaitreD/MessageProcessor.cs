@@ -34,7 +34,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 				{
 					if (string.IsNullOrEmpty(message.Body))
 					{
-						UpdateMessage(message, MessageStatus.DataFormatError);
+						UpdateMessage(message, MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA);
 						continue;
 					}
 					GroupMessage(message);
@@ -46,7 +46,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 				}
 				catch (Exception ex)
 				{
-					UpdateMessage(message, MessageStatus.Error);
+					UpdateMessage(message, MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA);
 					_logger.Error("Message parsing error.", ex);
 				}
 			}
@@ -65,12 +65,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 
 		public void UpdateMessages(MaitreDObject maitreDObject)
 		{
-			maitreDObject.Messages.ForEach(x => x.Status = MessageStatus.Parsed);
+			maitreDObject.Messages.ForEach(x => x.Status = MessageStatus.PARSED);
 		}
 
 		public void UpdateMessages(IEnumerable<Message> messages)
 		{
-			messages.Where(x => x.Status == MessageStatus.Unknown).ForEach(x => x.Status = MessageStatus.Parsed);
+			messages.Where(x => x.Status == MessageStatus.PROCESSING).ForEach(x => x.Status = MessageStatus.PARSED);
 		}
 
 		void GroupMessage(Message message)
@@ -80,7 +80,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 			MessageType messageType = MessageTypeSelector.GetMessageType(message.Body);
 
 			// Time clock messages stand alone and are complete at once.
-			if (messageType == MessageType.TimeClockEvent)
+			if (messageType == MessageType.TIME_CLOCK)
 			{
 				var newGroup = new MaitreDMessageGroup()
 				{
@@ -92,10 +92,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 				_groupedMessages.Add(newGroup);
 				return;
 			}
-			if (messageType == MessageType.TransactionEvent)
+			if (messageType == MessageType.TRANSACTION)
 			{
 				// A new transaction start on the same key closes any open transaction there.
-				_groupedMessages.Where(x => x.Key == key && x.MessageType == MessageType.TransactionEvent).ForEach(x => x.Full = true);
+				_groupedMessages.Where(x => x.Key == key && x.MessageType == MessageType.TRANSACTION).ForEach(x => x.Full = true);
 
 				var newGroup = new MaitreDMessageGroup()
 				{
@@ -107,11 +107,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 				_groupedMessages.Add(newGroup);
 				return;
 			}
-			if (messageType == MessageType.Binary)
+			if (messageType == MessageType.DATA)
 			{
 				// An end marker closes the latest transaction for the key; without one it is
 				// discarded.
-				var group = _groupedMessages.LastOrDefault(x => x.Key == key && x.MessageType == MessageType.TransactionEvent);
+				var group = _groupedMessages.LastOrDefault(x => x.Key == key && x.MessageType == MessageType.TRANSACTION);
 				if (group != null)
 				{
 					group.Messages.Add(message);
@@ -121,7 +121,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 			}
 
 			// Other text joins the latest transaction for the key, or is dropped if none exists.
-			var genericTextGroup = _groupedMessages.LastOrDefault(x => x.Key == key && x.MessageType == MessageType.TransactionEvent);
+			var genericTextGroup = _groupedMessages.LastOrDefault(x => x.Key == key && x.MessageType == MessageType.TRANSACTION);
 			genericTextGroup?.Messages.Add(message);
 		}
 

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Location = PrisaZa.BriteFen.Objects.Locations.Location;
 using PrisaZa.BriteFen.Objects.CashOperations;
+using CashDrop = PrisaZa.EZ360Parser.PreParser.PreParsers.Micros.Models.CashDrop;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
 {
@@ -46,8 +47,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
         private TimeClockPreParser TimeClockPreParser { get; }
         private CashDropPreParser CashDropPreParser { get; }
 
-        public override ParserType ParserType => ParserType.Micros;
-        protected override MessageType SupportedMessageTypes => MessageType.All;
+        public override ParserType ParserType => ParserType.MICROS;
+        protected override MessageType SupportedMessageTypes => MessageType.ALL;
 
         private CheckRepository CheckRepository { get; }
         private AttendanceRepository AttendanceRepository { get; }
@@ -67,7 +68,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
             // Only messages still in Entry status count as duplicates. Messages that share a
             // checksum form a group, and every copy but one is marked Duplicate. For a group of 3,
             // the first 2 found in the list are marked and the last is kept.
-            var duplicates = incomingMessages.Where(x => x.Status == MessageStatus.Entry).GroupBy(y => y.Checksum)
+            var duplicates = incomingMessages.Where(x => x.Status == MessageStatus.PROCESSING).GroupBy(y => y.Checksum)
                 .Where(z => z.Count() > 1)
                 .Select(k => new { Key = k.Key, Count = k.Count() });
             if (duplicates.Any())
@@ -78,7 +79,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                     // outside Entry can be among those marked.
                     incomingMessages.Where(m => m.Checksum == i.Key).Take(i.Count - 1).ForEach(m =>
                     {
-                        m.Status = MessageStatus.Duplicate;
+                        m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
                         logger.Trace($"Duplicate found (MessageID={m.ID}) and resolved.");
                     });
                 }
@@ -86,7 +87,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
             logger.Trace("Finished checking for duplicates.");
 
             var newMessagesList = new List<Message>();
-            foreach (var message in incomingMessages.Where(m => m.Status == MessageStatus.Entry))
+            foreach (var message in incomingMessages.Where(m => m.Status == MessageStatus.PROCESSING))
             {
                 XElement mainItem = null;
                 try
@@ -97,7 +98,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                 }
                 catch (Exception)
                 {
-                    message.Status = MessageStatus.XmlError;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                     logger.Error($"Invalid xml (MessageID={message.ID}).");
                     continue;
                 }
@@ -113,7 +114,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                     var newMessage = new Message()
                     {
                         Body = messageItem.ToString(),
-                        Status = MessageStatus.Entry,
+                        Status = MessageStatus.PROCESSING,
                         LocationID = message.LocationID,
                         DeviceID = message.DeviceID,
                         ID = -1,
@@ -140,7 +141,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                 }
                 catch (Exception)
                 {
-                    m.Status = MessageStatus.XmlError;
+                    m.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                     logger.Error($"Invalid xml (MessageID={m.ID}).");
                     continue;
                 }
@@ -149,7 +150,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                 var rootElementName = ((XElement)((XElement)element?.FirstNode)?.FirstNode)?.Name.ToString();
                 if (rootElementName == null)
                 {
-                    m.Status = MessageStatus.NotSupportedData;
+                    m.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                     logger.Warning($"Not supported data (element is null) (MessageID={m.ID}).");
                     continue;
                 }
@@ -165,28 +166,28 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                             ?.FirstOrDefault(y => y?.Name == "type")?.Value ?? string.Empty;
                         if (string.Equals(type, "P", StringComparison.OrdinalIgnoreCase))
                         {
-                            m.MessageType = MessageType.CashDrop;
+                            m.MessageType = MessageType.CASH_OPERATION;
                             continue;
                         }
-                        m.MessageType = MessageType.Transaction;
+                        m.MessageType = MessageType.TRANSACTION;
                         continue;
                     }
                     case "ATTENDANCE":
                     {
-                        m.MessageType = MessageType.TimeClock;
+                        m.MessageType = MessageType.TIME_CLOCK;
                         continue;
                     }
                     default:
                     {
-                        m.MessageType = MessageType.Undefined;
-                        m.Status = MessageStatus.NotSupportedData;
+                        m.MessageType = MessageType.UNKNOWN;
+                        m.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                         break;
                     }
                 }
             }
             // Only messages still in Entry status are turned into records. Duplicates, XML errors
             // and unsupported ones are left alone.
-            foreach (var m in incomingMessages.Where(m => m.Status == MessageStatus.Entry))
+            foreach (var m in incomingMessages.Where(m => m.Status == MessageStatus.PROCESSING))
             {
                 var sm = new SpyMessage
                 {
@@ -210,7 +211,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                 }
                 catch (Exception)
                 {
-                    m.Status = MessageStatus.XmlError;
+                    m.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                     logger.Error($"Invalid xml (MessageID={m.ID}).");
                     continue;
                 }
@@ -236,7 +237,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
 
                 switch (sm.MessageType)
                 {
-                    case MessageType.Transaction:
+                    case MessageType.TRANSACTION:
                         {
                             var type = ((XElement)((XElement)sm?.Body?.LastNode)?.LastNode)?.Elements()
                                 ?.FirstOrDefault(y => y?.Name == "type")?.Value ?? string.Empty;
@@ -257,12 +258,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
 
                             break;
                         }
-                    case MessageType.TimeClock:
+                    case MessageType.TIME_CLOCK:
                         {
                             ParseTimeClock(sm, m);
                             break;
                         }
-                    case MessageType.CashDrop:
+                    case MessageType.CASH_OPERATION:
                         {
                             ParseCashDrop(sm, m);
                             break;
@@ -280,7 +281,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
             SendTransactions(CheckRepository.Checks);
             SendTimeClocks(AttendanceRepository.Attendances);
             SendCashDrops(CashDropRepository.CashDrops);
-            incomingMessages.Where(m => m.Status == MessageStatus.Entry).ForEach(m => { m.Status = MessageStatus.Success; });
+            incomingMessages.Where(m => m.Status == MessageStatus.PROCESSING).ForEach(m => { m.Status = MessageStatus.PARSED; });
             // This only reassigns the local parameter. The caller's sequence does not get the
             // split messages.
             messages = incomingMessages;
@@ -416,7 +417,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
             var body = ((XElement)((XElement)spyMessage?.Body?.LastNode)?.LastNode)?.Elements();
             var terminalName = body?.FirstOrDefault(x => x?.Name == "terminal_name")?.Value ?? string.Empty;
             var registerNumberAsString = body?.FirstOrDefault(x => x?.Name == "uws_seq")?.Value ?? string.Empty;
-            if (spyMessage.MessageType == MessageType.TimeClock)
+            if (spyMessage.MessageType == MessageType.TIME_CLOCK)
             {
                 // For time clocks, the term_id attribute on the last child replaces uws_seq.
                 registerNumberAsString = ((XElement)spyMessage?.Body?.LastNode)?.Attribute("term_id")?.Value ?? string.Empty;
@@ -427,10 +428,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                 // present.
                 if (int.TryParse(registerNumberAsString, out var registerNumber))
                 {
-                    register = SearchEngine.SearchRegister(ParserType.Micros, Repository.Registers.Values, registerNumber, SearchBy.Number, Location);
+                    register = SearchEngine.SearchRegister(ParserType.MICROS, Repository.Registers.Values, registerNumber, SearchBy.NUMBER, Location);
                     if (register == null)
                     {
-                        register = SearchEngine.SearchRegister(ParserType.Micros, Repository.Registers.Values, terminalName, Location);
+                        register = SearchEngine.SearchRegister(ParserType.MICROS, Repository.Registers.Values, terminalName, Location);
                         if (register == null)
                         {
                             register = new Register()

@@ -104,7 +104,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700
                         {
                             _logger.Warning("Duplicated event found.");
                             ParserExtensions.ForEach(@event.Messages, 
-                                m => m.Status = MessageStatus.Duplicated);
+                                m => m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA);
                         }
                     }
 

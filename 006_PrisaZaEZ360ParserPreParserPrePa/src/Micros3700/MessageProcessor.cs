@@ -65,7 +65,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700
                 // One failing event is logged and only its own messages get an error status; the
                 // remaining events are still dispatched.
                 _logger.Error($"Error at processing event {microsEvent.StartMessage.ID}.", exception);
-                microsEvent.Messages.ForEach(m => { m.Status = MessageStatus.PreParsed_Error_ParsingProblem; });
+                microsEvent.Messages.ForEach(m => { m.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA; });
             }
         }
 
@@ -110,7 +110,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700
             {
                 // A repeat of an event already in the transaction is not added again, and its
                 // messages are set to Pending.
-                microsEvent.Messages.ForEach(m => { m.Status = MessageStatus.Pending; });
+                microsEvent.Messages.ForEach(m => { m.Status = MessageStatus.WAITING; });
             }
 
             //close finished transaction
@@ -134,7 +134,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700
         {
             // Only messages still without a status count as parsed; statuses set during processing
             // are kept.
-            messages.Where(m => m.Status == MessageStatus.None).ForEach(m => { m.Status = MessageStatus.ParsedSuccessfully; });
+            messages.Where(m => m.Status == MessageStatus.PROCESSING).ForEach(m => { m.Status = MessageStatus.PARSED; });
         }
 
         public IList<Message> OrderMessages(IEnumerable<Message> messages)

@@ -20,9 +20,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700
             _messageProcessor = new MessageProcessor(_messageSender);
         }
 
-        public override ParserType ParserType => ParserType.Micros3700;
+        public override ParserType ParserType => ParserType.MICROS3700;
 
-        protected override MessageType SupportedMessageTypes => MessageType.FoodAndBeverage_XmlXsl | MessageType.FoodAndBeverage_EndOfTransaction | MessageType.FoodAndBeverage_XmlXsl_EndOfTransaction;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.TIME_CLOCK | MessageType.CASH_OPERATION;
 
         public override void Parse(IEnumerable<Message> messages)
         {

@@ -29,7 +29,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700
         {
             // When no register is found, a new one is built on the location's controller 1;
             // without that controller the object keeps its register.
-            Register register = SearchEngine.SearchRegister(_baseParser.ParserType, _baseParser.Repository.Registers.Values, registerNumber, SearchBy.Number, _baseParser.Location);
+            Register register = SearchEngine.SearchRegister(_baseParser.ParserType, _baseParser.Repository.Registers.Values, registerNumber, SearchBy.NUMBER, _baseParser.Location);
 
             if (register == null)
             {

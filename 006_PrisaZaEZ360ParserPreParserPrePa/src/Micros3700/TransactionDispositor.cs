@@ -20,16 +20,16 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700
             // for that event.
             switch (transaction.Type)
             {
-                case MessageType.FoodAndBeverage_XmlXsl:
+                case MessageType.TRANSACTION:
                     SendTransaction(transaction);
                     break;
-                case MessageType.FoodAndBeverage_EndOfTransaction:
+                case MessageType.TIME_CLOCK:
                     SendTimeClock(transaction);
                     break;
-                case MessageType.BackOffice_CO:
+                case MessageType.CASH_OPERATION:
                     SendCashOperation(transaction);
                     break;
-                case MessageType.None:
+                case MessageType.UNKNOWN:
                     // Transactions of type None are not sent; all their messages are marked
                     // rejected.
                     DisposeJunk(transaction);
@@ -56,7 +56,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700
 
         private static void DisposeJunk(Micros3700Transaction transaction)
         {
-            transaction.Events.SelectMany(e => e.Messages).ForEach(m => { m.Status = MessageStatus.PreParsed_Rejected_notParsed; });
+            transaction.Events.SelectMany(e => e.Messages).ForEach(m => { m.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA; });
         }
     }
 }

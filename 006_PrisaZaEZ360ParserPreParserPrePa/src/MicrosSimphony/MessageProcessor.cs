@@ -44,7 +44,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
         {
             // Transactions marked SAVE in the previous batch become STORED before the new batch is
             // processed.
-            foreach (var transaction in _transactions.Where(transaction => transaction.Status == TransactionStatus.SAVE))
+            foreach (var transaction in _transactions.Where(transaction => transaction.Status == TransactionStatus.NEW))
             {
                 transaction.Status = TransactionStatus.STORED;
             }
@@ -57,7 +57,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
                 var simEvent = _eventCreator.GetEvent(message);
                 if (simEvent == null)
                 {
-                    message.Status = MessageStatus.UNFORMATTED;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                     continue;
                 }
 
@@ -85,9 +85,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
         public void UpdateMessages(IList<Message> messages)
         {
             // ForEach on an IEnumerable is not part of LINQ and comes from an extension method.
-            messages.Where(m => m.Status == MessageStatus.SAVE).ForEach(m =>
+            messages.Where(m => m.Status == MessageStatus.PROCESSING).ForEach(m =>
             {
-                m.Status = MessageStatus.STORED;
+                m.Status = MessageStatus.PARSED;
             });
         }
 
@@ -117,7 +117,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
         {
             if (simphonyEvent.Type.Equals("ReprintClosedCheck"))
             {
-                message.Status = MessageStatus.NOT_SUPPORTED_MESSAGE;
+                message.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_MESSAGE_TYPE;
                 return;
             }
 
@@ -215,7 +215,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
                     _messageSender.SendTransaction(transaction);
                     break;
                 default:
-                    message.Status = MessageStatus.NOT_SUPPORTED_MESSAGE;
+                    message.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_MESSAGE_TYPE;
                     break;
             }
         }

@@ -8,6 +8,7 @@ using PrisaZa.BriteFen.Objects.TimeClocks;
 using PrisaZa.BriteFen.Objects.Transactions;
 using PrisaZa.EZ360Parser.PreParser.Modules;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony.Entities;
+using TransactionStatus = PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony.Entities.TransactionStatus;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
 {
@@ -111,8 +112,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
             // transaction match the last line and the transaction id is not "0".
             var overlayMode = message.DoNotBreak || (_overlayLastRegisterId == message.RegisterId
                 && _overlayLastTransactionId == message.TransactionId && !message.TransactionId.Equals("0")) ?
-                    TextOverlayMode.DontBreakTransaction
-                    : TextOverlayMode.BreakTransaction;
+                    TextOverlayMode.Append
+                    : TextOverlayMode.Default;
 
             _parserEventModule.OnPushDataToTextOverlay(message.Body, message.RegisterId,
                 message.LocalDateTime, overlayMode, false);

@@ -23,8 +23,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
             _messageProcessor = new MessageProcessor(_messageSender, configuration);
         }
 
-        public override ParserType ParserType => ParserType.Simphony;
-        protected override MessageType SupportedMessageTypes => MessageType.ISLClient;
+        public override ParserType ParserType => ParserType.MICROSSIMPHONY;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.TIME_CLOCK | MessageType.CASH_OPERATION;
 
         public override void Parse(IEnumerable<Message> messages)
         {

@@ -31,7 +31,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
         internal void SetRegister(IPreParserObject @object, int registerNumber)
         {
             var register = SearchEngine.SearchRegister(
-                ParserType.Simphony,
+                ParserType.MICROSSIMPHONY,
                 _baseParser.Repository.Registers.Values,
                 registerNumber,
                 SearchBy.ID,

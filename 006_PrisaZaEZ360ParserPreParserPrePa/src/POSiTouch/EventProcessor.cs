@@ -29,7 +29,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
 
         public void ProcessBeginSale(JournalEntry journalEntry, Message message)
         {
-            var protoTransaction = new ProtoTransaction(journalEntry.CheckNumber, MessageType.BeginSale,
+            var protoTransaction = new ProtoTransaction(journalEntry.CheckNumber, MessageType.TRANSACTION,
                 journalEntry.DeviceNumber, journalEntry.UserNumber, journalEntry.Timestamp, message);
             protoTransaction.AddEntry(journalEntry);
             _transactionRepository.AddActiveTransaction(protoTransaction);
@@ -37,7 +37,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
 
         public void PassCashOperationToSender(JournalEntry journalEntry, Message message)
         {
-            var protoTransaction = new ProtoTransaction(journalEntry.CheckNumber, MessageType.CashOperation,
+            var protoTransaction = new ProtoTransaction(journalEntry.CheckNumber, MessageType.CASH_OPERATION,
                 journalEntry.DeviceNumber, journalEntry.UserNumber, journalEntry.Timestamp, message);
             protoTransaction.AddEntry(journalEntry);
             _transactionDispositor.DirectTransactionByType(protoTransaction);
@@ -45,7 +45,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
 
         public void PassTimeClockToSender(JournalEntry journalEntry, Message message)
         {
-            var protoTransaction = new ProtoTransaction(journalEntry.CheckNumber, MessageType.TimeClock,
+            var protoTransaction = new ProtoTransaction(journalEntry.CheckNumber, MessageType.TIME_CLOCK,
                 journalEntry.DeviceNumber, journalEntry.UserNumber, journalEntry.Timestamp, message);
             protoTransaction.AddEntry(journalEntry);
             _transactionDispositor.DirectTransactionByType(protoTransaction);
@@ -71,7 +71,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
         {
             // A transaction opened as BeginSale takes the type of the first later event with a
             // different type; any other type is kept once set.
-            if (matchingTransaction.Type != messageType && matchingTransaction.Type == MessageType.BeginSale)
+            if (matchingTransaction.Type != messageType && matchingTransaction.Type == MessageType.TRANSACTION)
                 matchingTransaction.Type = messageType;
 
             matchingTransaction.AddEntry(journalEntry);

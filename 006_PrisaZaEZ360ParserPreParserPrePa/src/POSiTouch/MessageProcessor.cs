@@ -91,7 +91,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
                         // and skipped.
                         if (journalEntry == null)
                         {
-                            splittedMessage.Status = MessageStatus.PreHasError;
+                            splittedMessage.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                             continue;
                         }
 
@@ -100,14 +100,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
                         if (string.IsNullOrEmpty(journalEntry.ToString()))
                         {
                             _logger.Warning($"Message body was parsed but lacks important information. (MessageID: {splittedMessage.ID})");
-                            splittedMessage.Status = MessageStatus.PreProcessingFailed;
+                            splittedMessage.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                             continue;
                         }
 
                         if (string.IsNullOrEmpty(journalEntry.FunctionName))
                         {
                             _logger.Warning($"Message body was parsed but lacks important information. (MessageID: {splittedMessage.ID})");
-                            splittedMessage.Status = MessageStatus.PreProcessingFailed;
+                            splittedMessage.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                             continue;
                         }
 
@@ -121,21 +121,21 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
 
                     if (journalEntry == null)
                     {
-                        message.Status = MessageStatus.PreHasError;
+                        message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                         continue;
                     }
 
                     if (string.IsNullOrEmpty(journalEntry.ToString()))
                     {
                         _logger.Warning($"Message body was parsed but lacks important information. (MessageID: {message.ID})");
-                        message.Status = MessageStatus.PreProcessingFailed;
+                        message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                         continue;
                     }
 
                     if (string.IsNullOrEmpty(journalEntry.FunctionName))
                     {
                         _logger.Warning($"Message body was parsed but lacks important information. (MessageID: {message.ID})");
-                        message.Status = MessageStatus.PreProcessingFailed;
+                        message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                         continue;
                     }
 
@@ -151,8 +151,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
         public void UpdateMessages(IList<Message> messages)
         {
             // set as pre-parsed only those messages that are processed and fit for parsing
-            messages.Where(m => m.Status == MessageStatus.NotPreParsed)
-                .ForEach(m => m.Status = MessageStatus.PreParsed);
+            messages.Where(m => m.Status == MessageStatus.PROCESSING)
+                .ForEach(m => m.Status = MessageStatus.PARSED);
         }
 
         public IList<Message> OrderMessages(IEnumerable<Message> messages)
@@ -201,14 +201,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
         private static MessageType GetMessageType(string text)
         {
             if (text.Trim().ToUpper().Replace(" ", string.Empty).Contains("PUNCHIN"))
-                return MessageType.TimeClock;
+                return MessageType.TIME_CLOCK;
 
             if (text.Trim().ToUpper().Replace(" ", string.Empty).Contains("PUNCHOUT"))
-                return MessageType.TimeClock;
+                return MessageType.TIME_CLOCK;
 
             return text.Trim().ToUpper().Replace(" ", string.Empty).Contains("CASHOUT")
-                ? MessageType.CashOperation
-                : MessageType.BeginSale;
+                ? MessageType.CASH_OPERATION
+                : MessageType.TRANSACTION;
         }
 
         /// <summary>

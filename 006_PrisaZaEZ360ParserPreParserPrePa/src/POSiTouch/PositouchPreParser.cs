@@ -24,12 +24,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
             _messageProcessor = new MessageProcessor(transactionDispositor, transactionRepository, eventProcessor);
         }
 
-        public override ParserType ParserType => ParserType.POSiTouch;
+        public override ParserType ParserType => ParserType.POSITOUCH;
 
         protected override MessageType SupportedMessageTypes => 
-            MessageType.BeginSale 
-            | MessageType.CashOperation
-            | MessageType.TimeClock;
+            MessageType.TRANSACTION 
+            | MessageType.CASH_OPERATION
+            | MessageType.TIME_CLOCK;
 
         public override void Parse(IEnumerable<Message> messages)
         {
@@ -38,6 +38,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
             var orderedMessages = _messageProcessor.OrderMessages(messages);
             _messageProcessor.ProcessMessages(orderedMessages);
             _messageProcessor.UpdateMessages(orderedMessages);
+            // Ages and flushes transactions left open, as Gilbarco does after each batch.
+            _messageProcessor.SendRemainingTransactions();
         }
     }
 }

@@ -28,7 +28,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
 		{
 			var registerId = protoTransaction.RegisterId;
 			var newRegister = SearchEngine.SearchRegister(_baseParser.ParserType, _baseParser.Repository.Registers.Values, registerId,
-				SearchBy.RegisterDatabase, transaction.Location);
+				SearchBy.NUMBER, transaction.Location);
 
 			if (newRegister == null)
 			{

@@ -30,15 +30,15 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
         {
             switch (transaction.Type)
             {
-                case MessageType.CashOperation:
+                case MessageType.CASH_OPERATION:
                     _messageSender.ParseCashOperation(transaction);
                     _logger.Trace(string.Format("Cash operation was generated (TransactionID={0})", transaction.Id));
                     break;
-                case MessageType.Transaction:
+                case MessageType.TRANSACTION:
                     _messageSender.ParseTransaction(transaction);
                     _logger.Trace(string.Format("Transaction was generated (TransactionID={0})", transaction.Id));
                     break;
-                case MessageType.TimeClock:
+                case MessageType.TIME_CLOCK:
                     _messageSender.ParseTimeClock(transaction);
                     _logger.Trace(string.Format("Time clock was generated (TransactionID={0})", transaction.Id));
                     break;

@@ -2,19 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 
-using PrisaZa.EZ360Parser.PreParser.Core;
 using PrisaZa.EZ360Parser.PreParser.Modules;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900.SubParsers;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900.Utils;
 using PrisaZa.BriteFen.Objects;
-using PrisaZa.BriteFen.Objects.Cache;
-using PrisaZa.BriteFen.Objects.Cache.Managers;
 using PrisaZa.BriteFen.Objects.CashOperations;
 using PrisaZa.BriteFen.Objects.Logging;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
-using PrisaZa.BriteFen.Objects.Queues.Helpers;
 using PrisaZa.BriteFen.Objects.Data;
 using PrisaZa.BriteFen.Objects.Transactions;
 using PrisaZa.BriteFen.Objects.TimeClocks;
@@ -30,8 +26,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900 {
 		private ISubPreParser subPreParser;
 		private readonly ParserEventModule parserEventModule;
 
-		public override ParserType ParserType => ParserType.Panasonic7900;
-		protected override MessageType SupportedMessageTypes => MessageType.XML;
+		public override ParserType ParserType => ParserType.PANASONIC7900;
+		protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.TIME_CLOCK | MessageType.CASH_OPERATION | MessageType.DATA;
 
 		private readonly ILogging logger = MainLogger.GetLogger;
 
@@ -54,7 +50,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900 {
 				try
 				{
 					parsedMessageBody = ParseMessageBody(message);
-					if(message.Status == MessageStatus.Incomplete)
+					if(message.Status == MessageStatus.PREPARSER_ERROR_NOT_OUTPUT_DATA)
 					{
 						continue;
 					}
@@ -67,7 +63,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900 {
 				{
 					// This handler also catches errors thrown while sending events, so a message
 					// that has already sent some records can still end up Failed.
-					message.Status = MessageStatus.Failed;
+					message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
 					logger.Error($"{ParserType} Invalid xml (MessageID={message.ID}). {ex}, {message}", null);
 				}
 			}
@@ -82,7 +78,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900 {
 
 			if(preParserObjects == null || preParserObjects.Count == 0)
             {
-				message.Status = MessageStatus.Incomplete;
+				message.Status = MessageStatus.PREPARSER_ERROR_NOT_OUTPUT_DATA;
 				return;
             }
 
@@ -112,7 +108,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900 {
 				}
 			}
 
-            message.Status = MessageStatus.Processed;
+            message.Status = MessageStatus.PARSED;
 		}
 
 		/// <summary>
@@ -127,7 +123,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900 {
 
 			if (!xmlHelper.CheckMessageCompleteness(xElement))
 			{
-				message.Status = MessageStatus.Incomplete;
+				message.Status = MessageStatus.PREPARSER_ERROR_NOT_OUTPUT_DATA;
 			}
 
 			return xElement;

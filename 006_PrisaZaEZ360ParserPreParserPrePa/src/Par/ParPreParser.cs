@@ -1,6 +1,4 @@
 using PrisaZa.EZ360Parser.PreParser.Common.Extensions;
-using PrisaZa.EZ360Parser.PreParser.Common.TypedKey;
-using PrisaZa.EZ360Parser.PreParser.Constructs;
 using PrisaZa.EZ360Parser.PreParser.Modules;
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Logging;
@@ -41,8 +39,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
         #region Properties
         public IEnumerable<TokenDefinition> LineDefinitions { get; }
         public IEnumerable<TokenDefinition> MessageDefinitions { get; }
-        public override ParserType ParserType { get { return ParserType.Future_POS; } }
-        protected override MessageType SupportedMessageTypes { get { return MessageType.Text | MessageType.Undefined | MessageType.TimeClock; } }
+        public override ParserType ParserType { get { return ParserType.PAR; } }
+        protected override MessageType SupportedMessageTypes { get { return MessageType.TRANSACTION | MessageType.DATA | MessageType.TIME_CLOCK; } }
 
         #endregion
 
@@ -82,48 +80,48 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
 
                 switch (tokenType)
                 {
-                    case TokenType.ORDER_SALES:
-                        message.MessageType = MessageType.Text;
-                        transActionMessage.Add(new Tuple<TransactionType, Message>(TransactionType.ORDER_SALE, message));
+                    case TokenType.PAR_MESSAGE_ORDER_SALE:
+                        message.MessageType = MessageType.TRANSACTION;
+                        transActionMessage.Add(new Tuple<TransactionType, Message>(TransactionType.SALE, message));
                         break;
 
-                    case TokenType.ORDER_VOID:
-                        message.MessageType = MessageType.Text;
-                        transActionMessage.Add(new Tuple<TransactionType, Message>(TransactionType.ORDER_VOID, message));
+                    case TokenType.PAR_MESSAGE_ORDER_VOID:
+                        message.MessageType = MessageType.TRANSACTION;
+                        transActionMessage.Add(new Tuple<TransactionType, Message>(TransactionType.VOID, message));
                         break;
 
-                    case TokenType.CLOCK_IN:
-                        message.MessageType = MessageType.TimeClock;
+                    case TokenType.PAR_MESSAGE_CLOCK_IN:
+                        message.MessageType = MessageType.TIME_CLOCK;
                         timeClockMessage.Add(new Tuple<TimeClockType, Message>(TimeClockType.CLOCK_IN, message));
                         break;
 
-                    case TokenType.ITEM_CORRECTION:
-                        message.MessageType = MessageType.Text;
+                    case TokenType.PAR_MESSAGE_ITEM_CORRECTION:
+                        message.MessageType = MessageType.TRANSACTION;
                         transActionMessage.Add(new Tuple<TransactionType, Message>(TransactionType.ITEM_CORRECTION, message));
                         break;
 
-                    case TokenType.JOB_IN:
-                        message.MessageType = MessageType.TimeClock;
+                    case TokenType.PAR_MESSAGE_ORDER_TIMECLOCK:
+                        message.MessageType = MessageType.TIME_CLOCK;
                         timeClockMessage.Add(new Tuple<TimeClockType, Message>(TimeClockType.CLOCK_IN, message));
                         break;
 
-                    case TokenType.CLOCK_OUT:
-                        message.MessageType = MessageType.TimeClock;
+                    case TokenType.PAR_MESSAGE_CLOCK_OUT:
+                        message.MessageType = MessageType.TIME_CLOCK;
                         timeClockMessage.Add(new Tuple<TimeClockType, Message>(TimeClockType.CLOCK_OUT, message));
                         break;
 
-                    case TokenType.BREAK_IN:
-                        message.MessageType = MessageType.TimeClock;
+                    case TokenType.PAR_MESSAGE_BREAK_IN:
+                        message.MessageType = MessageType.TIME_CLOCK;
                         timeClockMessage.Add(new Tuple<TimeClockType, Message>(TimeClockType.BREAK_IN, message));
                         break;
 
-                    case TokenType.BREAK_OUT:
-                        message.MessageType = MessageType.TimeClock;
+                    case TokenType.PAR_MESSAGE_BREAK_OUT:
+                        message.MessageType = MessageType.TIME_CLOCK;
                         timeClockMessage.Add(new Tuple<TimeClockType, Message>(TimeClockType.BREAK_OUT, message));
                         break;
 
                     default:
-                        message.MessageType = MessageType.Undefined;
+                        message.MessageType = MessageType.DATA;
                         unknownMessages.Add(message);
                         break;
                 }
@@ -132,7 +130,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
                 transActionMessage.Count, timeClockMessage.Count, unknownMessages.Count));
 
             #region Duplicates
-            var duplicates = from x in messages.Where(x => x.Status == MessageStatus.Initial)
+            var duplicates = from x in messages.Where(x => x.Status == MessageStatus.PROCESSING)
                              group x by new { x.MessageType, x.Checksum } into y
                              where y.Count() > 1
                              select new
@@ -149,79 +147,79 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
                         Take(duplicate.Count - 1).
                         ForEach(message =>
                         {
-                            message.Status = MessageStatus.Duplicate;
+                            message.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
                             logger.Trace(string.Format("Duplicate message (MessageID={0})", message.ID));
                         });
                 }
             }
             #endregion
 
-            if (transActionMessage.Any(t => t.Item1 == TransactionType.ITEM_CORRECTION && t.Item2.Status == MessageStatus.Initial))
+            if (transActionMessage.Any(t => t.Item1 == TransactionType.ITEM_CORRECTION && t.Item2.Status == MessageStatus.PROCESSING))
             {
-                foreach (var transaction in transActionMessage.Where(t => t.Item1 == TransactionType.ITEM_CORRECTION && t.Item2.Status == MessageStatus.Initial))
+                foreach (var transaction in transActionMessage.Where(t => t.Item1 == TransactionType.ITEM_CORRECTION && t.Item2.Status == MessageStatus.PROCESSING))
                 {
                     PreParseItemCorrection(transaction.Item2);
                 }
             }
 
-            if (transActionMessage.Any(t => t.Item1 == TransactionType.ORDER_SALE && t.Item2.Status == MessageStatus.Initial))
+            if (transActionMessage.Any(t => t.Item1 == TransactionType.SALE && t.Item2.Status == MessageStatus.PROCESSING))
             {
-                foreach (var transaction in transActionMessage.Where(t => t.Item1 == TransactionType.ORDER_SALE && t.Item2.Status == MessageStatus.Initial))
+                foreach (var transaction in transActionMessage.Where(t => t.Item1 == TransactionType.SALE && t.Item2.Status == MessageStatus.PROCESSING))
                 {
                     PreParseOrderSales(transaction.Item2);
                 }
             }
 
-            if (transActionMessage.Any(t => t.Item1 == TransactionType.ORDER_VOID && t.Item2.Status == MessageStatus.Initial))
+            if (transActionMessage.Any(t => t.Item1 == TransactionType.VOID && t.Item2.Status == MessageStatus.PROCESSING))
             {
-                foreach (var transaction in transActionMessage.Where(t => t.Item1 == TransactionType.ORDER_VOID && t.Item2.Status == MessageStatus.Initial))
+                foreach (var transaction in transActionMessage.Where(t => t.Item1 == TransactionType.VOID && t.Item2.Status == MessageStatus.PROCESSING))
                 {
                     PreParseOrderVoid(transaction.Item2);
                 }
             }
 
-            if (timeClockMessage.Any(t => t.Item1 == TimeClockType.CLOCK_IN && t.Item2.Status == MessageStatus.Initial))
+            if (timeClockMessage.Any(t => t.Item1 == TimeClockType.CLOCK_IN && t.Item2.Status == MessageStatus.PROCESSING))
             {
-                foreach (var timeClock in timeClockMessage.Where(t => t.Item1 == TimeClockType.CLOCK_IN && t.Item2.Status == MessageStatus.Initial))
+                foreach (var timeClock in timeClockMessage.Where(t => t.Item1 == TimeClockType.CLOCK_IN && t.Item2.Status == MessageStatus.PROCESSING))
                 {
                     PreParseClockIn(timeClock.Item2);
                 }
             }
 
-            if (timeClockMessage.Any(t => t.Item1 == TimeClockType.CLOCK_OUT && t.Item2.Status == MessageStatus.Initial))
+            if (timeClockMessage.Any(t => t.Item1 == TimeClockType.CLOCK_OUT && t.Item2.Status == MessageStatus.PROCESSING))
             {
-                foreach (var timeClock in timeClockMessage.Where(t => t.Item1 == TimeClockType.CLOCK_OUT && t.Item2.Status == MessageStatus.Initial))
+                foreach (var timeClock in timeClockMessage.Where(t => t.Item1 == TimeClockType.CLOCK_OUT && t.Item2.Status == MessageStatus.PROCESSING))
                 {
                     PreParseClockOut(timeClock.Item2);
                 }
             }
 
-            if (timeClockMessage.Any(t => t.Item1 == TimeClockType.BREAK_IN && t.Item2.Status == MessageStatus.Initial))
+            if (timeClockMessage.Any(t => t.Item1 == TimeClockType.BREAK_IN && t.Item2.Status == MessageStatus.PROCESSING))
             {
-                foreach (var timeClock in timeClockMessage.Where(t => t.Item1 == TimeClockType.BREAK_IN && t.Item2.Status == MessageStatus.Initial))
+                foreach (var timeClock in timeClockMessage.Where(t => t.Item1 == TimeClockType.BREAK_IN && t.Item2.Status == MessageStatus.PROCESSING))
                 {
                     PreParseBreakOut(timeClock.Item2);
                 }
             }
 
-            if (timeClockMessage.Any(t => t.Item1 == TimeClockType.BREAK_OUT && t.Item2.Status == MessageStatus.Initial))
+            if (timeClockMessage.Any(t => t.Item1 == TimeClockType.BREAK_OUT && t.Item2.Status == MessageStatus.PROCESSING))
             {
-                foreach (var timeClock in timeClockMessage.Where(t => t.Item1 == TimeClockType.BREAK_OUT && t.Item2.Status == MessageStatus.Initial))
+                foreach (var timeClock in timeClockMessage.Where(t => t.Item1 == TimeClockType.BREAK_OUT && t.Item2.Status == MessageStatus.PROCESSING))
                 {
                     PreParseBreakIn(timeClock.Item2);
                 }
             }
 
-            if (unknownMessages.Any(message => message.Status == MessageStatus.Initial))
+            if (unknownMessages.Any(message => message.Status == MessageStatus.PROCESSING))
             {
-                foreach (var message in unknownMessages.Where(message => message.Status == MessageStatus.Initial))
+                foreach (var message in unknownMessages.Where(message => message.Status == MessageStatus.PROCESSING))
                 {
                     PreParseUnknownData(message);
                 }
             }
 
-            messages.Where(message => message.Status == MessageStatus.Initial).
-                ForEach(message => message.Status = MessageStatus.Parsed);
+            messages.Where(message => message.Status == MessageStatus.PROCESSING).
+                ForEach(message => message.Status = MessageStatus.PARSED);
         }
 
         
@@ -241,7 +239,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
                 RawDataID = message.ID
             };
 
-            parserEventModule.OnSendTimeClock(ParserType, timeClock, ParUtils.GenerateTimeClockXML(timeClock, ParserType.Future_POS),new[] { timeClock.RawDataID });
+            parserEventModule.OnSendTimeClock(ParserType, timeClock, ParUtils.GenerateTimeClockXML(timeClock, ParserType.PAR),new[] { timeClock.RawDataID });
 
         }
 
@@ -259,7 +257,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
                 RawDataID = message.ID
             };
 
-            parserEventModule.OnSendTimeClock(ParserType, timeClock, ParUtils.GenerateTimeClockXML(timeClock, ParserType.Future_POS), new[] { timeClock.RawDataID });
+            parserEventModule.OnSendTimeClock(ParserType, timeClock, ParUtils.GenerateTimeClockXML(timeClock, ParserType.PAR), new[] { timeClock.RawDataID });
         }
 
         public void PreParseClockIn(Message message)
@@ -276,7 +274,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
                 RawDataID = message.ID
             };
 
-            parserEventModule.OnSendTimeClock(ParserType, timeClock, ParUtils.GenerateTimeClockXML(timeClock, ParserType.Future_POS), new[] { timeClock.RawDataID });
+            parserEventModule.OnSendTimeClock(ParserType, timeClock, ParUtils.GenerateTimeClockXML(timeClock, ParserType.PAR), new[] { timeClock.RawDataID });
         }
 
         public void PreParseClockOut(Message message)
@@ -293,7 +291,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
                 RawDataID = message.ID
             };
 
-            parserEventModule.OnSendTimeClock(ParserType, timeClock, ParUtils.GenerateTimeClockXML(timeClock, ParserType.Future_POS), new[] { timeClock.RawDataID });
+            parserEventModule.OnSendTimeClock(ParserType, timeClock, ParUtils.GenerateTimeClockXML(timeClock, ParserType.PAR), new[] { timeClock.RawDataID });
         }
 
         public void PreParseItemCorrection(Message message)
@@ -322,14 +320,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
                 return;
             }
 
-            parserEventModule.OnSendTransaction(ParserType, transaction, ParUtils.GenerateTransactionXML(transaction, ParserType.Future_POS), new[] { transaction.RawDataID });
+            parserEventModule.OnSendTransaction(ParserType, transaction, ParUtils.GenerateTransactionXML(transaction, ParserType.PAR), new[] { transaction.RawDataID });
         }
 
         public void PreParseOrderSales(Message message)
         {
             var transaction = new Transaction
             {
-                Type = TransactionType.ORDER_SALE,
+                Type = TransactionType.SALE,
                 Checksum = message.Checksum,
                 RawData = message.Body,
                 Utc = message.Utc,
@@ -354,16 +352,16 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
             ParUtils.SetTransactionGross(transaction, lines);
 
             if (transaction.Gross < 0)
-                transaction.Type = TransactionType.ORDER_REFUND;
+                transaction.Type = TransactionType.REFUND;
 
-            parserEventModule.OnSendTransaction(ParserType, transaction, ParUtils.GenerateTransactionXML(transaction, ParserType.Future_POS), new[] { transaction.RawDataID });
+            parserEventModule.OnSendTransaction(ParserType, transaction, ParUtils.GenerateTransactionXML(transaction, ParserType.PAR), new[] { transaction.RawDataID });
         }
 
         public void PreParseOrderVoid(Message message)
         {
             var transaction = new Transaction
             {
-                Type = TransactionType.ORDER_VOID,
+                Type = TransactionType.VOID,
                 Checksum = message.Checksum,
                 RawData = message.Body,
                 Utc = message.Utc,
@@ -385,12 +383,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
                 return;
             }
 
-            parserEventModule.OnSendTransaction(ParserType, transaction, ParUtils.GenerateTransactionXML(transaction, ParserType.Future_POS), new[] { transaction.RawDataID });
+            parserEventModule.OnSendTransaction(ParserType, transaction, ParUtils.GenerateTransactionXML(transaction, ParserType.PAR), new[] { transaction.RawDataID });
         }
 
         public void PreParseUnknownData(Message message)
         {
-            message.Status = MessageStatus.UnknownData;
+            message.Status = MessageStatus.PREPARSER_ERROR_UNKNOWN_MESSAGE_TYPE;
 
             var xmlData = new XElement("POSOutput", new XAttribute("vendor", System.Enum.GetName(typeof(ParserType), ParserType)));
             xmlData.Add(new XElement("RawData", message.Body));

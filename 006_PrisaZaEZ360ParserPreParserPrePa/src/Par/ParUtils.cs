@@ -10,6 +10,7 @@ using PrisaZa.BriteFen.Objects.Parsers;
 using PrisaZa.BriteFen.Objects.Tokens;
 using PrisaZa.BriteFen.Objects.TimeClocks;
 using PrisaZa.BriteFen.Objects.Transactions;
+using PrisaZa.EZ360Parser.PreParser.Common.Extensions;
 
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
@@ -61,18 +62,18 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
 
         /// <summary>
         /// Splits the body into non-empty lines and runs only the DateTime and Transaction
-        /// definitions against them. Any line that does not match keeps TokenType.None.
+        /// definitions against them. Any line that does not match keeps TokenType.LINE_NOT_PARSED.
         /// </summary>
         public IList<TokenData> PrepareTransactionLines(Message message, IEnumerable<TokenDefinition> lineDefinitions)
         {
             // Splitting on Environment.NewLine means the line break must match the host. On
             // Windows, a body separated by bare "\n" stays as one line.
             var lines = (from l in message.Body.Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries)
-                         select new TokenData() { TokenType = TokenType.None, Line = l }).ToList();
+                         select new TokenData() { TokenType = TokenType.LINE_NOT_PARSED, Line = l }).ToList();
 
             // This is a deferred query, so it is evaluated again for each line. That costs nothing
             // extra because the definitions do not change during the loop.
-            var recoverable = from d in lineDefinitions where d.Type == TokenType.DateTime || d.Type == TokenType.Transaction select d;
+            var recoverable = from d in lineDefinitions where d.Type == TokenType.PAR_LINE_NUMBER_AND_DATE_TIME || d.Type == TokenType.PAR_LINE_GRAND_TOTAL select d;
 
             // Scanning stops once two lines have matched, since only one date/time line and one
             // transaction line are needed. Lines after that are never tested.
@@ -111,7 +112,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
         public bool SetTransactionDate(Transaction transaction, IList<TokenData> lines)
         {
             var dateTimeSet = false;
-            var dateTimeToken = lines.FirstOrDefault(l => l.TokenType == TokenType.DateTime);
+            var dateTimeToken = lines.FirstOrDefault(l => l.TokenType == TokenType.PAR_LINE_NUMBER_AND_DATE_TIME);
 
             if (dateTimeToken != null)
             {
@@ -153,7 +154,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
         /// </summary>
         public void SetTransactionGross(Transaction transaction, IList<TokenData> lines)
         {
-            var transactionToken = lines.FirstOrDefault(l => l.TokenType == TokenType.Transaction);
+            var transactionToken = lines.FirstOrDefault(l => l.TokenType == TokenType.PAR_LINE_GRAND_TOTAL);
 
             if (transactionToken != null)
             {
@@ -172,9 +173,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
             // Sales Header
             switch (transaction.Type)
             {
-                case TransactionType.SaleHeader:
+                case TransactionType.SALE_HEADER:
                 {
-                    var headerToken = lines.FirstOrDefault(l => l.TokenType == TokenType.DateTime);
+                    var headerToken = lines.FirstOrDefault(l => l.TokenType == TokenType.PAR_LINE_NUMBER_AND_DATE_TIME);
 
                     if (headerToken != null)
                     {
@@ -199,9 +200,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
                     }
                     break;
                 }
-                case TransactionType.NoSaleHeader:
+                case TransactionType.NOSALE:
                 {
-                    var noSaleToken = lines.FirstOrDefault(l => l.TokenType == TokenType.DateTime);
+                    var noSaleToken = lines.FirstOrDefault(l => l.TokenType == TokenType.PAR_LINE_NUMBER_AND_DATE_TIME);
 
                     if (noSaleToken != null)
                     {
@@ -218,7 +219,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
                 }
                 default:
                 {
-                    var headerToken = lines.FirstOrDefault(l => l.TokenType == TokenType.DateTime);
+                    var headerToken = lines.FirstOrDefault(l => l.TokenType == TokenType.PAR_LINE_NUMBER_AND_DATE_TIME);
 
                     if (headerToken != null)
                     {

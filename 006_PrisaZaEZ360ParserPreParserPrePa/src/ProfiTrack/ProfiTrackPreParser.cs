@@ -22,10 +22,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack
 
         #region Base Class Overrides
 
-        public override ParserType ParserType => ParserType.ProfiTrack;
+        public override ParserType ParserType => ParserType.PROFITRACK;
 
         protected override MessageType SupportedMessageTypes =>
-            MessageType.Fdi | MessageType.GetDataResponse | MessageType.TableDiff | MessageType.Retail | MessageType.Idle;
+            MessageType.TRANSACTION | MessageType.REPORT | MessageType.CASH_OPERATION | MessageType.TIME_CLOCK;
 
         public override void Parse(IEnumerable<Message> messages)
         {

@@ -43,9 +43,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT
 
         #region Override Methods
 
-        public override ParserType ParserType => ParserType.RadiantDTT;
+        public override ParserType ParserType => ParserType.RADIANTDTT;
 
-        protected override MessageType SupportedMessageTypes => MessageType.RadiantDTT;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.TIME_CLOCK | MessageType.CASH_OPERATION | MessageType.DATA;
 
         public override void Parse(IEnumerable<Message> messages)
         {

@@ -11,9 +11,7 @@ using PrisaZa.BriteFen.Objects.Parsers;
 using System.Collections.Generic;
 using PrisaZa.EZ360Parser.PreParser.Modules;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Revel.ActionPreParsers;
-using PrisaZa.EZ360Parser.PreParser.PreParsers.Revel.Models.Constants;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.Models;
-using PrisaZa.BriteFen.Objects.Addons.AddItemRequest;
 using PrisaZa.BriteFen.Objects.Transactions;
 // ReSharper disable once PossibleInvalidOperationException
 
@@ -43,9 +41,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
 
         public TimeClockPreParser TimeClockPreParser { get; }
 
-        public override ParserType ParserType => ParserType.Revel;
+        public override ParserType ParserType => ParserType.REVEL;
 
-        protected override MessageType SupportedMessageTypes => MessageType.XML;
+        protected override MessageType SupportedMessageTypes => (MessageType.TRANSACTION | MessageType.TIME_CLOCK);
 
         public override void BeforeParse(IEnumerable<Message> messages)
         {
@@ -55,14 +53,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
         public override void Parse(IEnumerable<Message> messages)
         {
             logger.Trace("Parser - started parsing messages");
-            messages.Where(m => m.Status == MessageStatus.NewMessageStatus).ForEach(m => m.MessageType = MessageType.XML);
+            messages.Where(m => m.Status == MessageStatus.PROCESSING).ForEach(m => m.MessageType = (MessageType.TRANSACTION | MessageType.TIME_CLOCK));
             // Messages sharing a checksum are duplicates; all but the last of each group in
             // enumeration order are marked duplicate, so exactly one copy goes on.
             var duplications = messages.GroupBy(y => y.Checksum).Where(z => z.Count() > 1).Select(k => new { Key = k.Key, Count = k.Count() });
             if (duplications.Any()) 
             {
                 foreach (var i in duplications)
-                    messages.Where(m => m.Checksum == i.Key).Take(i.Count - 1).ForEach(m => m.Status = MessageStatus.MessageDuplicateStatus);
+                    messages.Where(m => m.Checksum == i.Key).Take(i.Count - 1).ForEach(m => m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA);
             }
 
             // Checks and time clocks sent in an earlier call are dropped here; unsent ones stay so
@@ -71,7 +69,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
             TimeClockRepository.TimeClockCollection.RemoveAll(c => c.IsProcessed);
 
             // Grouping messages to checks
-            foreach (var rawData in messages.Where(m => m.Status != MessageStatus.MessageDuplicateStatus))
+            foreach (var rawData in messages.Where(m => m.Status != MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA))
             {
                 SpyMessage spyMessage;
                 XElement message = null;
@@ -87,14 +85,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
                 {
                     // Any parse failure, including a first node that is text or a comment rather
                     // than an element, marks the message invalid and skips it.
-                    rawData.Status = MessageStatus.InvalidStatus;
+                    rawData.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                     logger.Error($"Invalid xml (MessageID={rawData.ID}).");
                     continue;
                 }
 
                 if (message == null)
                 {
-                    rawData.Status = MessageStatus.NotSupportedStatus;
+                    rawData.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                     logger.Warning($"Not supported data (element is null) (MessageID={rawData.ID}).");
                     continue;
                 }
@@ -156,7 +154,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
                                 }
                                 catch (Exception e)
                                 {
-                                    rawData.Status = MessageStatus.InvalidStatus;
+                                    rawData.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
 
                                     logger.Error($"Invalid xml while adding new check (MessageID={rawData.ID}). Exception details {e.Message}.");
                                     continue;
@@ -173,7 +171,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
                                 }
                                 catch (Exception e)
                                 {
-                                    rawData.Status = MessageStatus.InvalidStatus;
+                                    rawData.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                                     logger.Error($"Invalid xml while updating existing check (MessageID={rawData.ID}). Exception details {e.Message}");
                                     continue;
                                 }
@@ -181,7 +179,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
                         }
                         else
                         {
-                            rawData.Status = MessageStatus.InvalidStatus;
+                            rawData.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                         }
 
                         break;
@@ -207,13 +205,13 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
                         }
                         catch (Exception e)
                         {
-                            rawData.Status = MessageStatus.InvalidStatus;
+                            rawData.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
 
                             logger.Error($"Invalid xml while adding new time clock (MessageID={rawData.ID}). Exception details {e.Message}.");
                             continue;
                         }
                     default:
-                        rawData.Status = MessageStatus.NotSupportedStatus;
+                        rawData.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                         break;
                 }
             }
@@ -234,7 +232,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
             logger.Trace("Parser - finished sending messages.");
 
             // Marking message as parsed
-            messages.Where(m => m.Status == MessageStatus.NewMessageStatus || m.Status == MessageStatus.SentStatus).ForEach(m => m.Status = MessageStatus.ParsedMessageStatus);
+            messages.Where(m => m.Status == MessageStatus.PROCESSING || m.Status == MessageStatus.WAITING).ForEach(m => m.Status = MessageStatus.PARSED);
 
             {
                 var messagesStillWaiting = new List<SpyMessage>();
@@ -252,7 +250,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
                 {
                     var messagesStillWaitingIDs = messagesStillWaiting.Select(x => x.RawDataID).ToList();
 
-                    messages.Where(m => messagesStillWaitingIDs.Contains(m.ID)).ForEach(m => m.Status = MessageStatus.SentStatus);
+                    messages.Where(m => messagesStillWaitingIDs.Contains(m.ID)).ForEach(m => m.Status = MessageStatus.WAITING);
 
                 }
 

@@ -4,7 +4,6 @@ using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
 using PrisaZa.BriteFen.Objects.Transactions;
 using PrisaZa.EZ360Parser.PreParser.Modules;
-using PrisaZa.EZ360Parser.PreParser.Interface;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Utilities;
 using System;
 using System.Collections.Generic;
@@ -15,7 +14,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention
     /// Revention pipeline: group the log lines into objects, assign each object a type, then send
     /// one event per object.
     /// </summary>
-    internal class ReventionPreParser : Interface.PreParser
+    internal class ReventionPreParser : PreParser
     {
         private readonly MainLogger _logger;
         private readonly ParserEventModule _parserEventModule;
@@ -33,9 +32,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention
             _objectGenerator = new ObjectGenerator(Location);
         }
 
-        public override ParserType ParserType => ParserType.ReventionPreParser_2_2_3_0042;
+        public override ParserType ParserType => ParserType.REVENTION;
 
-        protected override MessageType SupportedMessageTypes => MessageType.Transaction | MessageType.Data | MessageType.TimeClock;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.DATA | MessageType.TIME_CLOCK;
 
         /// <summary>
         /// Events still open in the collector after this call are not sent; they stay buffered
@@ -70,15 +69,15 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention
             // TimeClock cases run.
             switch (messageType)
             {
-                case MessageType.Transaction:
+                case MessageType.TRANSACTION:
                     var transaction = _objectGenerator.GenerateObject<Transaction>(reventionObject);
                     _parserEventModule.OnSendTransaction(ParserType, transaction, reventionObject.GetXelement(), reventionObject.GetMessageIDs());
                     break;
-                case MessageType.TimeClock:
+                case MessageType.TIME_CLOCK:
                     var timeClock = _objectGenerator.GenerateObject<BriteFen.Objects.TimeClocks.TimeClock>(reventionObject);
                     _parserEventModule.OnSendTimeClock(ParserType, timeClock, reventionObject.GetXelement(), reventionObject.GetMessageIDs());
                     break;
-                case MessageType.Data:
+                case MessageType.DATA:
                     var data = _objectGenerator.GenerateObject<BriteFen.Objects.Data.Data>(reventionObject);
                     _parserEventModule.OnSendData(ParserType, data, reventionObject.GetXelement(), reventionObject.GetMessageIDs());
                     break;

@@ -100,7 +100,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SoftPOS
             {
                 // there could exist more than one pair
                 var groupsOfDuplicates = messages
-                    .Where(x => x.Status == MessageStatus.Pending)
+                    .Where(x => x.Status == MessageStatus.PROCESSING)
                     .GroupBy(y => y.Checksum)
                     .Where(z => z.Count() > 1)
                     .Select(k => new { Key = k.Key, Count = k.Count() });
@@ -119,7 +119,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SoftPOS
 
                         toBeRemoved.ForEach(m =>
                         {
-                            m.Status = MessageStatus.Duplicate;
+                            m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
                             _logger.Warning($"Duplicate (MessageID={m.ID})");
                         });
                     }
@@ -127,7 +127,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SoftPOS
             }
 
             // Deferred query, so it reflects statuses at the moment it is enumerated.
-            return messages.Where(x => x.Status == MessageStatus.Pending);
+            return messages.Where(x => x.Status == MessageStatus.PROCESSING);
         }
 
         /// <summary>
@@ -149,8 +149,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SoftPOS
         {
             // Only messages still Pending become Processed; ones marked Duplicate, Unsupported or
             // IrregularStructure keep their status.
-            messages.Where(m => m.Status == MessageStatus.Pending)
-                .ForEach(m => m.Status = MessageStatus.Processed);
+            messages.Where(m => m.Status == MessageStatus.PROCESSING)
+                .ForEach(m => m.Status = MessageStatus.PARSED);
         }
     }
 }

@@ -56,7 +56,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SoftPOS
                 _logger.Error($"Message body cannot be recognised. Invaild XML (MessageID: {message.ID}).");
                 // Marks the wrapped original messages, not the SoftMessage, so the status reaches
                 // the list that UpdateMessageStatus reads.
-                message.Submessages.ForEach(s => s.Status = MessageStatus.IrregularStructure);
+                message.Submessages.ForEach(s => s.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML);
             }
 
             return false;
@@ -73,33 +73,29 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SoftPOS
 
             switch (messageType)
             {
-                case MessageType.CashOperations:
+                case MessageType.CASH_OPERATION:
                     parser = new CashOperationsPreParser(_baseParser);
                     break;
-                case MessageType.TimeClockData:
+                case MessageType.TIME_CLOCK:
                     parser = new TimeClockPreParser(_baseParser);
                     break;
-                case MessageType.TransactionData:
+                case MessageType.TRANSACTION:
                     parser = new TransactionPreParser(_baseParser);
                     break;
                 // Types listed in SupportedMessageTypes but with no strategy here are flagged
                 // rather than ignored.
-                case MessageType.Image:
-                case MessageType.TransactionVectors:
+                case MessageType.IMAGE:
+                case MessageType.TRANSACTION_VECTORS:
                     _logger.Error($"Unsupported message type. (MessageID: {message.ID})");
-                    message.Submessages.ForEach(s => s.Status = MessageStatus.Unsupported); 
+                    message.Submessages.ForEach(s => s.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_MESSAGE_TYPE); 
                     break;
                 // Heartbeat yields no parser and leaves the status unchanged.
-                case MessageType.Heartbeat:
+                case MessageType.HEARTBEAT:
                     break;
-                case MessageType.Unknown:
-                case MessageType.Activity:
-                case MessageType.DeviceEvent:
-                case MessageType.Command:
-                case MessageType.LoginRequest:
+                case MessageType.UNKNOWN:
                 default:
                     _logger.Error($"Unknown message type. (MessageID: {message.ID})");
-                    message.Submessages.ForEach(s => s.Status = MessageStatus.Unsupported);
+                    message.Submessages.ForEach(s => s.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_MESSAGE_TYPE);
                     break;
             }
 
@@ -112,19 +108,19 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SoftPOS
         /// </summary>
         private MessageType GetMessageType(XElement body, SoftMessage message)
         {
-            var messageType = MessageType.Unknown;
+            var messageType = MessageType.UNKNOWN;
             var root = body.Name.ToString();
 
             switch (root)
             {
                 case "Order":
-                    messageType = MessageType.TransactionData;
+                    messageType = MessageType.TRANSACTION;
                     break;
                 case "TimeClock":
-                    messageType = MessageType.TimeClockData;
+                    messageType = MessageType.TIME_CLOCK;
                     break;
                 case "CashOperation":
-                    messageType = MessageType.CashOperations;
+                    messageType = MessageType.CASH_OPERATION;
                     break;
                 default:
                     _logger.Error($"Unknown message body root node: {root} Invaild XML (MessageID: {message.ID}).");

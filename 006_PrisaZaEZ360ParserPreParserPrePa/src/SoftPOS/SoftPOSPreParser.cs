@@ -1,19 +1,13 @@
-using System.Net.Http;
 using System.Collections.Generic;
 
-using PrisaZa.BriteFen.Objects.Enums;
 using PrisaZa.BriteFen.Objects.Locations;
-using PrisaZa.BriteFen.Objects.Translations;
 using PrisaZa.BriteFen.Objects.Parsers;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.CashOperations;
 using PrisaZa.BriteFen.Objects.Logging;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
-using PrisaZa.BriteFen.Objects.Parsers.Abstraction;
 using PrisaZa.EZ360DataInterface.Objects;
-using PrisaZa.EZ360DataInterface.Objects.Entities;
 using PrisaZa.BriteFen.Objects;
-using PrisaZa.BriteFen.Objects.Settings;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SoftPOS
 {
@@ -28,21 +22,21 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SoftPOS
             _messageListHandler = new MessageListHandler(this);
         }
 
-        public override ParserType ParserType => ParserType.SOFT_POS;
+        public override ParserType ParserType => ParserType.SOFTPOS;
 
         /// <summary>
         /// A flags value; each member must be a distinct bit for the combination to hold.
         /// </summary>
-        protected override MessageType SupportedMessageTypes => MessageType.TransactionData | MessageType.CashOperations | MessageType.Heartbeat | MessageType.TimeClockData;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.CASH_OPERATION | MessageType.HEARTBEAT | MessageType.TIME_CLOCK;
 
         public override void AfterParse(IEnumerable<Message> messages)
         {
-            _logger.Information($"End of parsing messages.", ParserType);
+            _logger.Information($"End of parsing messages.", ParserType, ProcessID);
         }
 
         public override void BeforeParse(IEnumerable<Message> messages)
         {
-            _logger.Information($"Begin of parsing messages.", ParserType);
+            _logger.Information($"Begin of parsing messages.", ParserType, ProcessID);
         }
         
         public override void Parse(IEnumerable<Message> messages)

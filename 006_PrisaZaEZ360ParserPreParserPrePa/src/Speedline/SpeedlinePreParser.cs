@@ -1,9 +1,6 @@
-using PrisaZa.DatabaseNotifications;
-using PrisaZa.EZ360DataInterface.Notifications;
 using PrisaZa.EZ360Parser.PreParser.Modules;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Speedline.ActionPreParsers;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Speedline.Models;
-using PrisaZa.BriteFen.Database;
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.CashOperations;
 using PrisaZa.BriteFen.Objects.Locations;
@@ -12,7 +9,6 @@ using PrisaZa.BriteFen.Objects.Logging.Abstraction;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
 using PrisaZa.BriteFen.Objects.Transactions;
-using PrisaZa.BriteFen.Utility;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -60,8 +56,8 @@ internal class SpeedlinePreParser : PreParser
     public TimeClockPreParser TimeClockPreParser { get; }
     public CashOperationPreParser CashOperationPreParser { get; }
 
-    public override ParserType ParserType => ParserType.Speedline;
-    protected override MessageType SupportedMessageTypes => MessageType.All;
+    public override ParserType ParserType => ParserType.SPEEDLINE;
+    protected override MessageType SupportedMessageTypes => MessageType.ALL;
 
 
     public override void BeforeParse(IEnumerable<Message> messages)
@@ -78,8 +74,8 @@ internal class SpeedlinePreParser : PreParser
         // Runs before duplicate detection, so a New message is retagged as String even if it is
         // later marked as a duplicate.
         messages
-            .Where(m => m.Status == MessageStatus.New)
-            .ForEach(m => m.MessageType = MessageType.String);
+            .Where(m => m.Status == MessageStatus.PROCESSING)
+            .ForEach(m => m.MessageType = MessageType.ALL);
 
         // For each checksum seen more than once, this records how many copies there are. Example:
         // three messages with checksum 42 give {Key=42, Count=3}.
@@ -97,11 +93,11 @@ internal class SpeedlinePreParser : PreParser
                 messages
                     .Where(m => m.Checksum == i.Key)
                     .Take(i.Count - 1)
-                    .ForEach(m => m.Status = MessageStatus.ParsingDuplicate);
+                    .ForEach(m => m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA);
         }
 
         // The filter is re-evaluated here, so only messages left unmarked above are parsed.
-        foreach (var message in messages.Where(m => m.Status != MessageStatus.ParsingDuplicate))
+        foreach (var message in messages.Where(m => m.Status != MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA))
         {
             XElement element = null;
             try
@@ -110,7 +106,7 @@ internal class SpeedlinePreParser : PreParser
             }
             catch (Exception)
             {
-                message.Status = MessageStatus.ParsingFailed;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 logger.Error($"Invalid xml (MessageID={message.ID}).");
                 continue;
             }
@@ -118,7 +114,7 @@ internal class SpeedlinePreParser : PreParser
             // Not supported
             if (element == null)
             {
-                message.Status = MessageStatus.ParsingNotSupported;
+                message.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                 logger.Warning($"Not supported data (element is null) (MessageID={message.ID}).");
                 continue;
             }
@@ -165,7 +161,7 @@ internal class SpeedlinePreParser : PreParser
                     }
                     catch (Exception e)
                     {
-                        message.Status = MessageStatus.ParsingFailed;
+                        message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                         logger.Error(
                             $"Invalid xml while adding new check (MessageID={message.ID}). Exception details {e.Message}.");
                         continue;
@@ -179,7 +175,7 @@ internal class SpeedlinePreParser : PreParser
                     }
                     catch (Exception e)
                     {
-                        message.Status = MessageStatus.ParsingFailed;
+                        message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                         logger.Error(
                             $"Invalid xml while updating existing check (MessageID={message.ID}). Exception details {e.Message}");
                         continue;
@@ -206,7 +202,7 @@ internal class SpeedlinePreParser : PreParser
                         break;
 
                     default:
-                        message.Status = MessageStatus.ParsingNotSupported;
+                        message.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                         continue;
                 }
 
@@ -237,7 +233,7 @@ internal class SpeedlinePreParser : PreParser
                 }
                 catch (Exception e)
                 {
-                    message.Status = MessageStatus.ParsingFailed;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                     logger.Error(
                         $"Invalid xml while adding new time clock (MessageID={message.ID}). Exception details {e.Message}.");
                     continue;
@@ -266,8 +262,8 @@ internal class SpeedlinePreParser : PreParser
         // Every message still New or PreparsingInit is provisionally marked finished. The block
         // below sets PreparsingInit back on those whose actions still sit in an unprocessed check.
         messages
-            .Where(m => m.Status == MessageStatus.New || m.Status == MessageStatus.PreparsingInit)
-            .ForEach(m => m.Status = MessageStatus.ParsingFinished);
+            .Where(m => m.Status == MessageStatus.PROCESSING || m.Status == MessageStatus.WAITING)
+            .ForEach(m => m.Status = MessageStatus.PARSED);
 
 
         // Messages feeding checks that are not yet sent stay PreparsingInit. This lets the caller
@@ -290,7 +286,7 @@ internal class SpeedlinePreParser : PreParser
                 // message count and the number of waiting actions.
                 messages
                     .Where(m => messagesStillWaitingIDs.Contains(m.ID))
-                    .ForEach(m => m.Status = MessageStatus.PreparsingInit);
+                    .ForEach(m => m.Status = MessageStatus.WAITING);
             }
 
             logger.Trace("Parser - finished marking messages as sent.");

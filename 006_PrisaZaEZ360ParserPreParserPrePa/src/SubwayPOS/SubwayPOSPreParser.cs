@@ -46,9 +46,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
             parserEventModule = ParserEventModule.GetInstance();
         }
 
-        public override ParserType ParserType => ParserType.SubwayPOS;
+        public override ParserType ParserType => ParserType.SUBWAYPOS;
 
-        protected override MessageType SupportedMessageTypes => MessageType.Transaction | MessageType.CashOperation | MessageType.TimeClock | MessageType.RawData | MessageType.Report;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.CASH_OPERATION | MessageType.TIME_CLOCK | MessageType.DATA | MessageType.REPORT;
 
         #region PreParser interface implementation
 
@@ -112,7 +112,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
             {
                 // search for transaction duplicates
                 var transactionDuplicates =
-                    messages.Where(x => x.Status == MessageStatus.New)
+                    messages.Where(x => x.Status == MessageStatus.PROCESSING)
                         .GroupBy(y => y.Checksum)
                         .Where(z => z.Count() > 1)
                         .Select(k => new
@@ -130,7 +130,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
                             .Take(duplicate.Count - 1)
                             .ForEach(m =>
                             {
-                                m.Status = MessageStatus.Duplicate;
+                                m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
                                 logger.Information($"Duplicate message (MessageID={m.ID})");
                             });
                     }
@@ -149,38 +149,38 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
             switch (element.Name.LocalName.ToUpperInvariant())
             {
                 case "ORDERSALE":
-                    message.MessageType = MessageType.Transaction;
-                    transactions.Add(Tuple.Create(TransactionType.LineItemSales, message));
+                    message.MessageType = MessageType.TRANSACTION;
+                    transactions.Add(Tuple.Create(TransactionType.SALE, message));
                     break;
                 case "ORDERREFUNDBYITEM":
-                    message.MessageType = MessageType.Transaction;
-                    transactions.Add(Tuple.Create(TransactionType.LineItemRefund, message));
+                    message.MessageType = MessageType.TRANSACTION;
+                    transactions.Add(Tuple.Create(TransactionType.REFUND, message));
                     break;
                 case "ORDERVOID":
-                    message.MessageType = MessageType.Transaction;
-                    transactions.Add(Tuple.Create(TransactionType.LineItemVoid, message));
+                    message.MessageType = MessageType.TRANSACTION;
+                    transactions.Add(Tuple.Create(TransactionType.VOID, message));
                     break;
                 case "ITEMCORRECTION":
-                    message.MessageType = MessageType.Transaction;
-                    transactions.Add(Tuple.Create(TransactionType.LineItemCorrective, message));
+                    message.MessageType = MessageType.TRANSACTION;
+                    transactions.Add(Tuple.Create(TransactionType.ITEM_CORRECTION, message));
                     break;
                 case "NOSALE":
-                    message.MessageType = MessageType.Transaction;
-                    transactions.Add(Tuple.Create(TransactionType.NoSale, message));
+                    message.MessageType = MessageType.TRANSACTION;
+                    transactions.Add(Tuple.Create(TransactionType.NOSALE, message));
                     break;
                 // Waste, bread credit and their adjustments are all sent as LineItemWaste.
                 case "ORDERWASTEBYITEM":
                 case "ORDERWASTEBYITEMADJUSTMENT":
                 case "ORDERBREADCREDIT":
                 case "ORDERBREADCREDITADJUSTMENT":
-                    message.MessageType = MessageType.Transaction;
-                    transactions.Add(Tuple.Create(TransactionType.LineItemWaste, message));
+                    message.MessageType = MessageType.TRANSACTION;
+                    transactions.Add(Tuple.Create(TransactionType.WASTE, message));
                     break;
                 case "USERCLOCKINGNEW":
                 case "USERCLOCKINGADJUSTMENTNEW":
                 case "USERCLOCKINGADJUSTMENTUPDATE":
                 case "USERCLOCKINGADJUSTMENTDELETE":
-                    message.MessageType = MessageType.TimeClock;
+                    message.MessageType = MessageType.TIME_CLOCK;
                     timeClocks.Add(message);
                     break;
                 case "CONTROLSHEETDAILYREPORTDATA":
@@ -188,7 +188,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
                 case "STOREWIDECASHREPORTDATA":
                 case "WISRREPORTDATA":
                 case "WEEKLYCLOCKINGSREPORTDATA":
-                    message.MessageType = MessageType.Report;
+                    message.MessageType = MessageType.REPORT;
                     reports.Add(message);
                     break;
                 case "DRAWERCOUNTADJUSTMENTUPDATE":
@@ -197,11 +197,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
                 case "CASHDROPNEW":
                 case "PAIDOUTNEW":
                 case "PAIDOUTADJUSTMENTUPDATE":
-                    message.MessageType = MessageType.CashOperation;
+                    message.MessageType = MessageType.CASH_OPERATION;
                     cashOperations.Add(message);
                     break;
                 default:
-                    message.MessageType = MessageType.RawData;
+                    message.MessageType = MessageType.DATA;
                     unknownData.Add(message);
                     break;
             }
@@ -224,7 +224,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
                 }
                 catch (Exception)
                 {
-                    message.Status = MessageStatus.InvalidXml;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                     logger.Error($"Invalid xml (MessageID={message.ID}).");
                     continue;
                 }
@@ -233,7 +233,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
                 // kept out of parsing.
                 if (body.Name.LocalName.ToUpperInvariant() != "SUBWAYPOSTRANSACTION")
                 {
-                    message.Status = MessageStatus.NotOutputData;
+                    message.Status = MessageStatus.PREPARSER_ERROR_NOT_OUTPUT_DATA;
                     logger.Warning($"Not output data <{body.Name}> (MessageID={message.ID}).");
                     continue;
                 }
@@ -243,7 +243,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
                 var content = (XElement) body.FirstNode;
                 if (content == null)
                 {
-                    message.Status = MessageStatus.NotSupportedData;
+                    message.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                     logger.Warning($"Not supported data (element is null) (MessageID={message.ID}).");
                     continue;
                 }
@@ -264,8 +264,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
         {
             // set Waiting status for all transactions with New status
             messages
-                .Where(m => m.Status == MessageStatus.New)
-                .ForEach(m => m.Status = MessageStatus.WaitingForProcess);
+                .Where(m => m.Status == MessageStatus.PROCESSING)
+                .ForEach(m => m.Status = MessageStatus.WAITING);
         }
 
         /// <summary>
@@ -277,10 +277,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
             try
             {
                 // Filtering on New skips duplicates and messages that failed in the earlier steps.
-                if (transactions.Any(t => t.Item1 == transactionType && t.Item2.Status == MessageStatus.New))
+                if (transactions.Any(t => t.Item1 == transactionType && t.Item2.Status == MessageStatus.PROCESSING))
                 {
                     var filteredTransactions = transactions
-                        .Where(t => t.Item1 == transactionType && t.Item2.Status == MessageStatus.New);
+                        .Where(t => t.Item1 == transactionType && t.Item2.Status == MessageStatus.PROCESSING);
 
                     foreach (var transaction in filteredTransactions)
                     {
@@ -305,9 +305,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
         {
             try
             {
-                if (timeClocks.Any(m => m.Status == MessageStatus.New))
+                if (timeClocks.Any(m => m.Status == MessageStatus.PROCESSING))
                 {
-                    foreach (var timeClock in timeClocks.Where(m => m.Status == MessageStatus.New))
+                    foreach (var timeClock in timeClocks.Where(m => m.Status == MessageStatus.PROCESSING))
                     {
                         try
                         {
@@ -330,9 +330,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
         {
             try
             {
-                if (unknownData.Any(m => m.Status == MessageStatus.New))
+                if (unknownData.Any(m => m.Status == MessageStatus.PROCESSING))
                 {
-                    foreach (var data in unknownData.Where(m => m.Status == MessageStatus.New))
+                    foreach (var data in unknownData.Where(m => m.Status == MessageStatus.PROCESSING))
                     {
                         try
                         {
@@ -355,9 +355,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
         {
             try
             {
-                if (reports.Any(m => m.Status == MessageStatus.New))
+                if (reports.Any(m => m.Status == MessageStatus.PROCESSING))
                 {
-                    foreach (var report in reports.Where(m => m.Status == MessageStatus.New))
+                    foreach (var report in reports.Where(m => m.Status == MessageStatus.PROCESSING))
                     {
                         try
                         {
@@ -380,9 +380,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
         {
             try
             {
-                if (cashOperations.Any(m => m.Status == MessageStatus.New))
+                if (cashOperations.Any(m => m.Status == MessageStatus.PROCESSING))
                 {
-                    foreach (var cashOperation in cashOperations.Where(m => m.Status == MessageStatus.New))
+                    foreach (var cashOperation in cashOperations.Where(m => m.Status == MessageStatus.PROCESSING))
                     {
                         try
                         {
@@ -410,13 +410,13 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
             try
             {
                 // all transactions => parse and send to server
-                ParseTransactionsByType(TransactionType.LineItemCorrective); // should be parsed before LineItemSales
-                ParseTransactionsByType(TransactionType.LineItemSales);
+                ParseTransactionsByType(TransactionType.ITEM_CORRECTION); // should be parsed before LineItemSales
+                ParseTransactionsByType(TransactionType.SALE);
 
-                ParseTransactionsByType(TransactionType.NoSale);
-                ParseTransactionsByType(TransactionType.LineItemWaste);
-                ParseTransactionsByType(TransactionType.LineItemVoid);
-                ParseTransactionsByType(TransactionType.LineItemRefund);
+                ParseTransactionsByType(TransactionType.NOSALE);
+                ParseTransactionsByType(TransactionType.WASTE);
+                ParseTransactionsByType(TransactionType.VOID);
+                ParseTransactionsByType(TransactionType.REFUND);
 
                 ParseCashOperations();
 
@@ -444,7 +444,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
             var xmlBody = XElement.Parse(m.Body);
             var timeClock = new TimeClock
             {
-                Type = TimeClockType.Regular,
+                Type = TimeClockType.UNDEFINED,
                 Checksum = m.Checksum,
                 RawData = m.Body,
                 // base properties
@@ -473,7 +473,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
         private void ParseUnknownData(Message m)
         {
             // mark as inner raw data
-            m.Status = MessageStatus.NotSupportedData;
+            m.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
 
             var xmlContent = XElement.Parse(m.Body);
 
@@ -579,7 +579,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
             else
             {
                 // status - parse error
-                message.Status = MessageStatus.ParserError;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                 logger.Warning(
                     $"{this.ParserType} Transaction [OrderNumber] attribute is null or empty (MessageID={message.ID}).");
             }
@@ -608,7 +608,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
             else
             {
                 // status - parse error
-                message.Status = MessageStatus.ParserError;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                 logger.Warning(
                     $"{this.ParserType} TimeClock [TransactionId] attribute is null or empty (MessageID={message.ID}).");
             }

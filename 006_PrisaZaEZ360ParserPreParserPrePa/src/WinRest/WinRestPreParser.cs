@@ -30,9 +30,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.WinRest
             _eventRepository = new EventRepository();
         }
 
-        public override ParserType ParserType => ParserType.WinRestPreParser;
+        public override ParserType ParserType => ParserType.WINREST;
 
-        protected override MessageType SupportedMessageTypes => MessageType.Transaction;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION;
 
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.WinRest
                     }
                     switch (winRestObject.MessageType)
                     {
-                        case MessageType.Transaction:
+                        case MessageType.TRANSACTION:
                         {
                             // Takes and removes all stored events of the same process, so each
                             // event is attached to one sale only.
@@ -70,17 +70,17 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.WinRest
                             SendTransaction(winRestObject);
                             break;
                         }
-                        case MessageType.TransactionElement:
+                        case MessageType.ACTION:
                             _eventRepository.AddEvent(winRestObject);
                             break;
                         // Unknown types keep their status and skip the Transformed mark below.
                         default:
-                            message.Status = MessageStatus.UnknownMessageType;
+                            message.Status = MessageStatus.PREPARSER_ERROR_UNKNOWN_MESSAGE_TYPE;
                             continue;
                     }
                     // Set even if sending the transaction failed, since SendTransaction logs its
                     // own errors.
-                    message.Status = MessageStatus.Transformed;
+                    message.Status = MessageStatus.PARSED;
                 }
             }
             catch (System.Exception exception)

@@ -70,7 +70,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Xpient
                 var xpientEvent = _eventCreator.CreateEvent(message);
                 if (xpientEvent == null)
                 {
-                    message.Status = MessageStatus.Unrecognized;
+                    message.Status = MessageStatus.PREPARSER_ERROR_UNKNOWN_MESSAGE_TYPE;
                     continue;
                 }
 
@@ -97,13 +97,13 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Xpient
                 // still enter the checksum history.
                 if (_duplicateGuard.CheckIfDuplicate(xpientEvent.Checksum))
                 {
-                    message.Status = MessageStatus.Duplicate;
+                    message.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
                     return;
                 }
 
                 if (!_transactionDispositor.CheckIfUsable(xpientEvent))
                 {
-                    message.Status = MessageStatus.Ignored;
+                    message.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                     return;
                 }
 
@@ -144,7 +144,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Xpient
             {
                 // A failure only marks this message; the loop goes on with the next one.
                 _logger.Error($"Error at processing event {message.ID}.", ex);
-                message.Status = MessageStatus.Exception;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
             }
         }
 
@@ -188,8 +188,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Xpient
         /// </summary>
         public void UpdateMessages(IList<Message> messages)
         {
-            messages.Where(m => m.Status == MessageStatus.Pending)
-                .ForEach(m => m.Status = MessageStatus.Successful);
+            messages.Where(m => m.Status == MessageStatus.PROCESSING)
+                .ForEach(m => m.Status = MessageStatus.PARSED);
         }
 
         public IList<Message> OrderMessages(IEnumerable<Message> messages)

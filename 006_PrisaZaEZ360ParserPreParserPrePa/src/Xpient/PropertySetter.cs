@@ -35,7 +35,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Xpient
         /// </summary>
         public void SetRegister(IPreParserObject @object, int registerNumber)
         {
-            var register = SearchEngine.SearchRegister(ParserType.Xpient, _baseParser.Repository.Registers.Values, registerNumber, SearchBy.Number, _baseParser.Location);
+            var register = SearchEngine.SearchRegister(ParserType.XPIENT, _baseParser.Repository.Registers.Values, registerNumber, SearchBy.NUMBER, _baseParser.Location);
             if (register == null)
             {
                 var controller = @object.Location.GetController(1);

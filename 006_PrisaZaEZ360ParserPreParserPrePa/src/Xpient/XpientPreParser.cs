@@ -23,8 +23,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Xpient
 
         #region Overrides of PreParser
 
-        public override ParserType ParserType => ParserType.Xpient;
-        protected override MessageType SupportedMessageTypes => MessageType.XpientXMLEvent;
+        public override ParserType ParserType => ParserType.XPIENT;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.TIME_CLOCK | MessageType.CASH_OPERATION;
 
         /// <summary>
         /// Messages are sorted by ID, processed, then untouched ones are marked successful, in that

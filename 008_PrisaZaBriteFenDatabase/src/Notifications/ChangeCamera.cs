@@ -3,7 +3,6 @@ using PrisaZa.BriteFen.Objects.Locations;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static PrisaZa.BriteFen.Database.Sql.SqlSchemaControl;
 namespace PrisaZa.BriteFen.Database.Notifications
 {
     /// <summary>

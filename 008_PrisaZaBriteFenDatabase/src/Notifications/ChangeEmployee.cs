@@ -1,11 +1,8 @@
 using PrisaZa.BriteFen.Objects;
-using PrisaZa.BriteFen.Objects.Items;
 using PrisaZa.BriteFen.Objects.Locations;
-using PrisaZa.BriteFen.Objects.Logs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static PrisaZa.BriteFen.Database.Sql.SqlSchemaControl;
 namespace PrisaZa.BriteFen.Database.Notifications
 {
     /// <summary>

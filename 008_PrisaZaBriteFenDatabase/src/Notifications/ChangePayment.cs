@@ -17,7 +17,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             if (repository.Payments.ContainsKey(ID))
             {
                 // The entry is read before removal so the message can still show its name.
-                Payments.Payment payment = repository.Payments[ID];
+                Objects.Payments.Payment payment = repository.Payments[ID];
                 repository.Payments.Remove(ID);
 
                 action?.Invoke(string.Format("PAYMENT: {0}({1}) has been removed from repository", payment.Name, payment.ID));
@@ -33,7 +33,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
         {
             if (!repository.Payments.ContainsKey(ID))
             {
-                Payments.Payment payment = dbm.Sales.GetPaymentById(repository, ID, DBOption.BY_IDS);
+                Objects.Payments.Payment payment = dbm.Sales.GetPaymentById(repository, ID, DBOption.BY_IDS);
                 // A null result means the row is not in the database any more, for example deleted
                 // again before this notification was handled.
                 if (payment != null)
@@ -45,7 +45,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             }
             else
             {
-                Payments.Payment payment = repository.Payments[ID];
+                Objects.Payments.Payment payment = repository.Payments[ID];
                 action?.Invoke(string.Format("PAYMENT: {0}({1}) has already been loaded into repository.", payment.Name, payment.ID));
             }
         }
@@ -63,10 +63,10 @@ namespace PrisaZa.BriteFen.Database.Notifications
                 {
                     // The database copy is fetched only as a source of new values and is never put
                     // into the cache.
-                    Payments.Payment payment = dbm.Sales.GetPaymentById(repository, ID, DBOption.BY_IDS);
+                    Objects.Payments.Payment payment = dbm.Sales.GetPaymentById(repository, ID, DBOption.BY_IDS);
                     if (payment != null)
                     {
-                        Payments.Payment repositoryPayment = repository.Payments[ID];
+                        Objects.Payments.Payment repositoryPayment = repository.Payments[ID];
 
                         foreach (string column in this.Columns)
                         {

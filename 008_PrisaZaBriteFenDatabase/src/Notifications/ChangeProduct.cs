@@ -15,7 +15,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             // exists.
             if (repository.Products.ContainsKey(ID))
             {
-                Products.Product product = repository.Products[ID];
+                Objects.Products.Product product = repository.Products[ID];
                 repository.Products.Remove(ID);
 
                 action?.Invoke(string.Format("PRODUCT: {0}({1}) has been removed from repository", product.Name, product.ID));
@@ -32,7 +32,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             if (!repository.Products.ContainsKey(ID))
             {
                 // The database copy replaces nothing here. It becomes the cached object itself.
-                Products.Product product = dbm.Sales.GetProductById(repository, ID, DBOption.BY_IDS);
+                Objects.Products.Product product = dbm.Sales.GetProductById(repository, ID, DBOption.BY_IDS);
                 if (product != null)
                 {
                     repository.Products.Add(product.ID, product);
@@ -42,7 +42,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             }
             else
             {
-                Products.Product product = repository.Products[ID];
+                Objects.Products.Product product = repository.Products[ID];
                 action?.Invoke(string.Format("PRODUCT: {0}({1}) has already been loaded into repository.", product.Name, product.ID));
             }
         }
@@ -59,10 +59,10 @@ namespace PrisaZa.BriteFen.Database.Notifications
                 {
                     // The fresh row is read only when the product is already cached, so uncached
                     // products cost no database query on update.
-                    Products.Product product = dbm.Sales.GetProductById(repository, ID, DBOption.BY_IDS);
+                    Objects.Products.Product product = dbm.Sales.GetProductById(repository, ID, DBOption.BY_IDS);
                     if (product != null)
                     {
-                        Products.Product repositoryProduct = repository.Products[ID];
+                        Objects.Products.Product repositoryProduct = repository.Products[ID];
                         foreach (string column in this.Columns)
                         {
                             switch (column)

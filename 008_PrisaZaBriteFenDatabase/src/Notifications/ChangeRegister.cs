@@ -17,7 +17,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             {
                 // The cache may hold a null entry for this ID. In that case the entry is left in
                 // place and no message is sent.
-                Locations.Register register = repository.Registers[ID];
+                Objects.Locations.Register register = repository.Registers[ID];
                 if (register != null)
                 {
                     // The message is sent before removal, while the entry is still readable.
@@ -37,7 +37,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
         {
             if (!repository.Registers.ContainsKey(ID))
             {
-                Locations.Register register;
+                Objects.Locations.Register register;
                 try
                 {
                     // A KeyNotFoundException from the lookup is handled the same way as a missing
@@ -73,7 +73,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             }
             else
             {
-                Locations.Register register = repository.Registers[ID];
+                Objects.Locations.Register register = repository.Registers[ID];
                 action?.Invoke(string.Format("REGISTER: {0}({1}) has already been loaded into repository.", register.Name, register.ID));
             }
         }
@@ -88,12 +88,12 @@ namespace PrisaZa.BriteFen.Database.Notifications
             {
                 if (repository.Registers.ContainsKey(ID))
                 {
-                    Locations.Register repositoryRegister = repository.Registers[ID];
+                    Objects.Locations.Register repositoryRegister = repository.Registers[ID];
                     // A cached null entry is reported as not existing rather than being filled
                     // from the database.
                     if (repositoryRegister != null)
                     {
-                        Locations.Register register;
+                        Objects.Locations.Register register;
                         try
                         {
                             // A KeyNotFoundException from the lookup is again handled like a

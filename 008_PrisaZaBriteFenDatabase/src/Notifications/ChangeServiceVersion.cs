@@ -2,7 +2,6 @@ using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Communication;
 using PrisaZa.BriteFen.Objects.Locations;
 using System;
-using static PrisaZa.BriteFen.Database.Sql.SqlSchemaControl;
 namespace PrisaZa.BriteFen.Database.Notifications
 {
     /// <summary>

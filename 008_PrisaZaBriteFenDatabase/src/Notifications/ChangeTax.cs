@@ -14,7 +14,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             // Delete works from the cache alone, and an unknown ID only produces a message.
             if (repository.Taxes.ContainsKey(ID))
             {
-                Taxes.Tax tax = repository.Taxes[ID];
+                Objects.Taxes.Tax tax = repository.Taxes[ID];
                 repository.Taxes.Remove(ID);
 
                 action?.Invoke(string.Format("TAX: {0}({1}) has been removed from repository", tax.Name, tax.ID));
@@ -30,7 +30,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
         {
             if (!repository.Taxes.ContainsKey(ID))
             {
-                Taxes.Tax tax = dbm.Sales.GetTaxById(repository, ID, DBOption.BY_IDS);
+                Objects.Taxes.Tax tax = dbm.Sales.GetTaxById(repository, ID, DBOption.BY_IDS);
                 if (tax != null)
                 {
                     repository.Taxes.Add(tax.ID, tax);
@@ -40,7 +40,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             }
             else
             {
-                Taxes.Tax tax = repository.Taxes[ID];
+                Objects.Taxes.Tax tax = repository.Taxes[ID];
                 action?.Invoke(string.Format("TAX: {0}({1}) has already been loaded into repository.", tax.Name, tax.ID));
             }
         }
@@ -57,10 +57,10 @@ namespace PrisaZa.BriteFen.Database.Notifications
                 {
                     // The row is fetched only after the cache check, so a tax that is not cached
                     // causes no query.
-                    Taxes.Tax tax = dbm.Sales.GetTaxById(repository, ID, DBOption.BY_IDS);
+                    Objects.Taxes.Tax tax = dbm.Sales.GetTaxById(repository, ID, DBOption.BY_IDS);
                     if (tax != null)
                     {
-                        Taxes.Tax repositoryTax = repository.Taxes[ID];
+                        Objects.Taxes.Tax repositoryTax = repository.Taxes[ID];
                         foreach (string column in this.Columns)
                         {
                             switch (column)

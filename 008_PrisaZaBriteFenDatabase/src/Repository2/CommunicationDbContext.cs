@@ -201,7 +201,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 {
                     var count = Execute(q, SqlParameterFactory.ProcessID(ProcessID));
                     // result is always true at this point, so only the success text is logged.
-                    InformationVerify(MessageType.Undefined, count, result);
+                    InformationVerify(MessageType.UNKNOWN, count, result);
                 }
 
             }
@@ -369,19 +369,19 @@ namespace PrisaZa.BriteFen.Database.Repository2
         {
             switch (messageType)
             {
-                case MessageType.Action:
+                case MessageType.ACTION:
                     LogTrace(string.Format("Actions to parse {0}, including {1} with waiting status.", count, waiting));
                     break;
-                case MessageType.CashOperation:
+                case MessageType.CASH_OPERATION:
                     LogTrace(string.Format("Cash operations to parse {0}.", count));
                     break;
-                case MessageType.Data:
+                case MessageType.DATA:
                     LogTrace(string.Format("Data to parse {0}.", count));
                     break;
-                case MessageType.Transaction:
+                case MessageType.TRANSACTION:
                     LogTrace(string.Format("Transactions to parse {0}.", count));
                     break;
-                case MessageType.TimeClock:
+                case MessageType.TIME_CLOCK:
                     LogTrace(string.Format("Time clocks to parse {0}.", count));
                     break;
             }
@@ -396,25 +396,25 @@ namespace PrisaZa.BriteFen.Database.Repository2
 
             switch (messageType)
             {
-                case MessageType.Action:
+                case MessageType.ACTION:
                     message = result ? string.Format("Action's messages ({0}) have been updated.", count) : "Action's messages have not been updated.";
                     break;
-                case MessageType.CashOperation:
+                case MessageType.CASH_OPERATION:
                     message = result ? string.Format("Cash operation's messages ({0}) have been updated.", count) : "Cash operation's messages have not been updated.";
                     break;
-                case MessageType.Data:
+                case MessageType.DATA:
                     message = result ? string.Format("Data's messages ({0}) have been updated.", count) : "Data's messages have not been updated.";
                     break;
-                case MessageType.Transaction:
+                case MessageType.TRANSACTION:
                     message = result ? string.Format("Transaction's messages ({0}) have been updated.", count) : "Transaction's messages have not been updated.";
                     break;
-                case MessageType.TimeClock:
+                case MessageType.TIME_CLOCK:
                     message = result ? string.Format("Time clock's messages ({0}) have been updated.", count) : "Time clock's messages have not been updated.";
                     break;
-                case MessageType.Report:
+                case MessageType.REPORT:
                     message = result ? string.Format("Report's messages ({0}) have been updated.", count) : "Report's messages have not been updated.";
                     break;
-                case MessageType.Undefined:
+                case MessageType.UNKNOWN:
                     message = result ? string.Format("Unknown messages ({0} have been updated.", count) : "Unknown messages have not been updated.";
                     break;
             }
@@ -431,22 +431,22 @@ namespace PrisaZa.BriteFen.Database.Repository2
 
             switch (messageType)
             {
-                case MessageType.Action:
+                case MessageType.ACTION:
                     message = result ? string.Format("Verify action's messages succeeded. Rows affected {0}.", count == -1 ? 0 : count) : "Action's messages have not been updated.";
                     break;
-                case MessageType.CashOperation:
+                case MessageType.CASH_OPERATION:
                     message = result ? string.Format("Verify cash operatio's messages succeeded. Rows affected {0}.", count == -1 ? 0 : count) : "Action's messages have not been updated.";
                     break;
-                case MessageType.Data:
+                case MessageType.DATA:
                     message = result ? string.Format("Verify data's messages succeeded. Rows affected {0}.", count == -1 ? 0 : count) : "Action's messages have not been updated.";
                     break;
-                case MessageType.Transaction:
+                case MessageType.TRANSACTION:
                     message = result ? string.Format("Verify transaction's messages succeeded. Rows affected {0}.", count == -1 ? 0 : count) : "Action's messages have not been updated.";
                     break;
-                case MessageType.TimeClock:
+                case MessageType.TIME_CLOCK:
                     message = result ? string.Format("Verify time clock's messages succeeded. Rows affected {0}.", count == -1 ? 0 : count) : "Action's messages have not been updated.";
                     break;
-                case MessageType.Undefined:
+                case MessageType.UNKNOWN:
                     message = result ? string.Format("Verify messages succeeded. Rows affected {0}.", count == -1 ? 0 : count) : " Messages have not been updated.";
                     break;
             }

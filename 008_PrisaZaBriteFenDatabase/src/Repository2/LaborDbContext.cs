@@ -295,7 +295,7 @@ OUTPUT
             // punches in one batch are written once.
             ICollection<TimeClock> queueIn =
                 timeClocks
-                    .Where( t => t.Type == TimeClockType.In &&
+                    .Where( t => t.Type == TimeClockType.CLOCK_IN &&
                                  t.HasClockIN_OUT == false )
                     .GroupBy( c => new { c.LocalTime, c.Employee, c.Register } )
                     .Select( c => c.First() )
@@ -303,7 +303,7 @@ OUTPUT
 
             ICollection<TimeClock> queueOut =
                 timeClocks
-                    .Where( t => t.Type == TimeClockType.Out &&
+                    .Where( t => t.Type == TimeClockType.CLOCK_OUT &&
                                  t.HasClockIN_OUT == false )
                     .GroupBy( c => new { c.LocalTime, c.Employee, c.Register } )
                     .Select( c => c.First() )
@@ -495,7 +495,7 @@ WHEN NOT MATCHED THEN
                     // Text-file input has the open-row and 24-hour checks disabled. Any attendance
                     // of the employee with a clock-in and the same description is a candidate, and
                     // the lowest ID is taken.
-                    case ParserType.TextFile:
+                    case ParserType.TEXTFILE:
                         updateSQL = @"UPDATE EA
 SET ClockOut = T.[Time]
    ,[ModifiedBy] = @ProcessID
@@ -525,8 +525,8 @@ ON EA.EmployeeAttendanceID = T.EmployeeAttendanceID";
                     // This dialect only closes open attendances that started less than 24 hours
                     // before the clock-out time and have the same description. The smallest
                     // attendance ID wins.
-                    case ParserType.Toast:
-                    case ParserType.HarbGems:
+                    case ParserType.TOAST:
+                    case ParserType.HARBGEMS:
                         updateSQL = @"UPDATE EA
 SET ClockOut = T.[Time]
     ,[ModifiedBy] = @ProcessID
@@ -681,15 +681,15 @@ WHERE
         {
             List<EmployeeEvent> inEvents = employeeEvents
                 .Where( e => e.TimeClock != null)
-                .Where( e => e.Type == EmployeeEventType.ShiftIn ||
-                             e.Type == EmployeeEventType.ClockIn )
+                .Where( e => e.Type == EmployeeEventType.AUTOCLOCKIN ||
+                             e.Type == EmployeeEventType.CLOCKIN )
                 .OrderBy( e => e.Description )
                 .AsList();
 
             List<EmployeeEvent> outEvents = employeeEvents
                 .Where( e => e.TimeClock != null)
-                .Where( e => e.Type == EmployeeEventType.ShiftOut ||
-                             e.Type == EmployeeEventType.ClockOut )
+                .Where( e => e.Type == EmployeeEventType.AUTOCLOCKOUT ||
+                             e.Type == EmployeeEventType.CLOCKOUT )
                 .AsList();
 
             bool success = true;

@@ -11,11 +11,7 @@ using PrisaZa.BriteFen.Objects.Discounts;
 using PrisaZa.BriteFen.Objects.Receipts;
 using PrisaZa.BriteFen.Objects.Splits;
 using PrisaZa.BriteFen.Objects.Transactions;
-using PrisaZa.BriteFen.Objects.Structures;
 using PrisaZa.BriteFen.Objects.TOSynchronization;
-using PrisaZa.BriteFen.Objects.Trainings;
-using PrisaZa.BriteFen.Objects.Distribution;
-using PrisaZa.BriteFen.Objects.TenderCounts;
 
 namespace PrisaZa.BriteFen.Database.Repository2
 {

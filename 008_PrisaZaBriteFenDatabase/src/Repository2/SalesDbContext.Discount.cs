@@ -22,8 +22,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
             try
             {
                 mergeResults = this.Read<DiscountsMergeModel>(
-                        sql: InsertDiscounts,
-                        param: SqlParameterFactory.DiscountInsert(
+                        sqlCommand: InsertDiscounts,
+                        parameters: SqlParameterFactory.DiscountInsert(
                             processID: this.ProcessID, 
                             discounts: discounts ) );
                 this.LogTrace( $"New discounts ({ discounts.Count }) have been written." );
@@ -71,8 +71,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
             try
             {
                 mergeResults = this.Read<DiscountCategory>(
-                        sql: InsertCategories,
-                        param: SqlParameterFactory.DiscountCategoryInsert(
+                        sqlCommand: InsertCategories,
+                        parameters: SqlParameterFactory.DiscountCategoryInsert(
                             processID: this.ProcessID, 
                             categories: categories ) );
                 this.LogTrace( $"New discount categories ({ categories.Count }) have been written." );

@@ -16,8 +16,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
         {
             try
             {
-                this.Execute( sql: InsertLocationDiscounts,
-                    param: SqlParameterFactory.LocationDiscounts(
+                this.Execute( sqlCommand: InsertLocationDiscounts,
+                    parameters: SqlParameterFactory.LocationDiscounts(
                         processID: this.ProcessID,
                         locationDiscounts: locationDiscounts ) );
                 this.LogTrace( $"New location-discount pairs ({ locationDiscounts.Count }) have been written." );

@@ -16,8 +16,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
         {
             try
             {
-                this.Execute( sql: InsertLocationPayments,
-                    param: SqlParameterFactory.LocationPaymentInsert(
+                this.Execute( sqlCommand: InsertLocationPayments,
+                    parameters: SqlParameterFactory.LocationPaymentInsert(
                         processID: this.ProcessID,
                         locationPayments: locationPayments ) );
                 this.LogTrace( $"New location-payment pairs ({ locationPayments.Count }) have been written." );

@@ -21,8 +21,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
             try
             {
                 mergeResults = this.Read<Payment>(
-                    sql: InsertPayments,
-                    param: SqlParameterFactory.PaymentInsert(
+                    sqlCommand: InsertPayments,
+                    parameters: SqlParameterFactory.PaymentInsert(
                         processID: this.ProcessID,
                         payments: payments ) );
                 this.LogTrace( $"New payments ({ payments.Count }) have been written." );

@@ -21,8 +21,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
             try
             {
                 mergeResults = this.Read<ProductsMergeModel>(
-                    sql: InsertProducts,
-                    param: SqlParameterFactory.ProductInsert(
+                    sqlCommand: InsertProducts,
+                    parameters: SqlParameterFactory.ProductInsert(
                         processID: this.ProcessID,
                         products: products ) );
                 this.LogTrace( $"New products ({ products.Count }) have been written." );
@@ -70,8 +70,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
             try
             {
                 mergeResults = this.Read<ProductCategoryMergeModel>(
-                    sql: InsertProductCategories,
-                    param: SqlParameterFactory.ProductCategoryInsert(
+                    sqlCommand: InsertProductCategories,
+                    parameters: SqlParameterFactory.ProductCategoryInsert(
                         processID: this.ProcessID,
                         productCategories: productCategories ) );
                 this.LogTrace( $"New products' categories ({ productCategories.Count } have been written." );

@@ -16,7 +16,7 @@ using System.Linq;
 
 namespace PrisaZa.BriteFen.Database.Repository2
 {
-    public partial class SalesDbContext : Repository.DbContext
+    public partial class SalesDbContext : DbContext
     {
         private string _cacheConnectionString;
         private bool _isCachingEnabled;
@@ -222,7 +222,7 @@ ORDER BY
     [TaxID] ASC;";
 
             // The single key is wrapped in an id-table parameter built for the current ProcessID.
-            return ReadSingle<Tax>(q, SqlParameterFactory.ObjectsByIds(base.ProcessID, key));
+            return ReadSingle<Tax>(q, SqlParameterFactory.ObjectsByIds(base.ProcessID, new[] { key }));
         }
 
         public Payment GetPaymentById(Objects.Repository repository, long key, DBOption option)
@@ -245,7 +245,7 @@ ORDER BY
 
             // First() throws InvalidOperationException when no payment has this ID. The product
             // and discount lookups use FirstOrDefault and return null instead.
-            return ReadPayments(q, SqlParameterFactory.ObjectsByIds(base.ProcessID, key), repository.PaymentCategories).Values.First();
+            return ReadPayments(q, SqlParameterFactory.ObjectsByIds(base.ProcessID, new[] { key }), repository.PaymentCategories).Values.First();
         }
 
         public Product GetProductById(Objects.Repository repository, long key, DBOption option)
@@ -276,7 +276,7 @@ WHERE
 
             // Resolving the product needs the subcategories, register models and brands already
             // held in the repository.
-            return ReadProducts(q, SqlParameterFactory.ObjectsByIds(base.ProcessID, key), repository.ProductSubcategories, repository.RegisterModels, repository.Brands).Values.FirstOrDefault();
+            return ReadProducts(q, SqlParameterFactory.ObjectsByIds(base.ProcessID, new[] { key }), repository.ProductSubcategories, repository.RegisterModels, repository.Brands).Values.FirstOrDefault();
         }
 
         public Discount GetDiscountByIds(Objects.Repository repository, long key, DBOption option)
@@ -303,7 +303,7 @@ ORDER BY
     [DiscountID] ASC;"
                 );
 
-            return ReadDiscounts(q, SqlParameterFactory.ObjectsByIds(base.ProcessID, key), repository.DiscountCategories, repository.RegisterModels, repository.Brands).Values.FirstOrDefault();
+            return ReadDiscounts(q, SqlParameterFactory.ObjectsByIds(base.ProcessID, new[] { key }), repository.DiscountCategories, repository.RegisterModels, repository.Brands).Values.FirstOrDefault();
         }
 
         public bool WriteCashOperations(ICollection<CashOperation> cashOperations)

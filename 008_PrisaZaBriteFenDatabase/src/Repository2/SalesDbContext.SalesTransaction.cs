@@ -143,7 +143,7 @@ WHERE
 ";
                 // Dapper maps ProductID as the first object and starts the ProductItem at the ID
                 // column. The product is then looked up in the repository cache by that key.
-                var productItems = Read<long, ProductItem, ProductItem>( t_sql, t_p, splitOn: "ID", map: ( productId, productItem ) => {
+                var productItems = Read<long, ProductItem, ProductItem>( t_sql, t_p, splitOn: "ID", mapping: ( productId, productItem ) => {
                     var product = repository.Products[ productId ];
                     productItem.Product = product;
                     return productItem;
@@ -165,7 +165,7 @@ WHERE
 ";
                 // ParentID is turned from NULL into 0 in SQL so that it can map to a long. It
                 // splits the row into discount key, parent key and item.
-                var discountItems = Read<long, long, DiscountItem, DiscountItem>( t_sql, t_p, splitOn: "ParentID, ID", map: ( discountId, parentId, discountItem ) => {
+                var discountItems = Read<long, long, DiscountItem, DiscountItem>( t_sql, t_p, splitOn: "ParentID, ID", mapping: ( discountId, parentId, discountItem ) => {
                     var discount = repository.Discounts[ discountId ];
                     discountItem.Discount = discount;
                     // The parent is only a stub that carries the TransactionProductID, not the
@@ -189,7 +189,7 @@ FROM
 WHERE
     [TransactionID] = @TransactionID;
 ";
-                var paymentItems = Read<long, PaymentItem, PaymentItem>( t_sql, t_p, splitOn: "ID", map: ( paymentId, paymentItem ) => {
+                var paymentItems = Read<long, PaymentItem, PaymentItem>( t_sql, t_p, splitOn: "ID", mapping: ( paymentId, paymentItem ) => {
                     var payment = repository.Payments[ paymentId ];
                     paymentItem.Payment = payment;
                     return paymentItem;
@@ -206,7 +206,7 @@ FROM
 WHERE
     [TransactionID] = @TransactionID;
 ";
-                var taxItems = Read<long, TaxItem, TaxItem>( t_sql, t_p, splitOn: "ID", map: ( taxId, taxItem ) => {
+                var taxItems = Read<long, TaxItem, TaxItem>( t_sql, t_p, splitOn: "ID", mapping: ( taxId, taxItem ) => {
                     var tax = repository.Taxes[ taxId ];
                     taxItem.Tax = tax;
                     return taxItem;

@@ -21,8 +21,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
             try
             {
                 mergeResults = this.Read<Tax>(
-                    sql: InsertTaxes,
-                    param: SqlParameterFactory.TaxInsert(
+                    sqlCommand: InsertTaxes,
+                    parameters: SqlParameterFactory.TaxInsert(
                         processID: this.ProcessID,
                         taxes: taxes ) );
                 this.LogTrace( $"New taxes ({ taxes.Count }) have been written." );

@@ -21,10 +21,10 @@ namespace PrisaZa.BriteFen.Database.Repository2
             {
                 // No duplicate check is made here, so passing the same actions twice inserts them
                 // twice.
-                this.Execute( sql: InsertActions,
-                    param: SqlParameterFactory.ActionInsert(
+                this.Execute( sqlCommand: InsertActions,
+                    parameters: SqlParameterFactory.ActionInsert(
                         processID: this.ProcessID, 
-                        transactionActions: actions ) );
+                        actions: actions ) );
                 this.LogTrace( $"Actions in transactions ({ actions.Count }) have been written." );
             }
             catch ( Exception ex )

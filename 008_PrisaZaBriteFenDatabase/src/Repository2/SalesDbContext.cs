@@ -1,4 +1,3 @@
-using PrisaZa.BriteFen.Objects.Abstraction;
 using PrisaZa.BriteFen.Objects.Actions;
 using PrisaZa.BriteFen.Objects.Taxes;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Linq;
 using PrisaZa.BriteFen.Objects.Transactions;
-using EZ360ControlCenterService.DataModel;
 
 namespace PrisaZa.BriteFen.Objects.Actions
 {

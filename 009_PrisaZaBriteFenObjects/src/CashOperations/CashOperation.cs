@@ -9,8 +9,6 @@ using PrisaZa.BriteFen.Objects.Payments;
 using PrisaZa.BriteFen.Objects.Receipts;
 using PrisaZa.BriteFen.Objects.Transactions;
 using NLog;
-using PrisaZa.EventBasedCommunication.Interfaces;
-using PrisaZa.EventBasedCommunication.Messages;
 
 namespace PrisaZa.BriteFen.Objects.CashOperations {
 	/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PrisaZa.BriteFen.Objects.Communication;
-using PrisaZa.BriteFen.Objects.Employees;
 using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Payments;

@@ -10,7 +10,8 @@ namespace PrisaZa.BriteFen.Objects.Communication
         /// </summary>
         Default = 0,
         Append = 1,
-        Replace = 2
+        Replace = 2,
+        Overflow = 9000
     }
 
     /// <summary>

@@ -23,6 +23,10 @@ namespace PrisaZa.BriteFen.Objects.Messages
         /// <summary>
         /// Equals 0b00111111 (63). Any new flag must be added here too.
         /// </summary>
-        ALL = TRANSACTION | ACTION | CASH_OPERATION | DATA | TIME_CLOCK | REPORT
+        ALL = TRANSACTION | ACTION | CASH_OPERATION | DATA | TIME_CLOCK | REPORT,
+        // SoftPOS message kinds (parsers3 range; low six bits clear so no existing flag is set).
+        HEARTBEAT = 9600,
+        IMAGE = 9664,
+        TRANSACTION_VECTORS = 9728
     }
 }

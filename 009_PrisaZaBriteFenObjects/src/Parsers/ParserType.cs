@@ -76,6 +76,15 @@ namespace PrisaZa.BriteFen.Objects.Parsers
         POSITOUCH = 47,
         APPLEBEES = 48,
         ZENIA = 49,
-        WINREST = 50
+        WINREST = 50,
+        /// <summary>
+        /// Its raw messages are read from the [IN].[SNS_…] tables (MessageReference.InTableName).
+        /// </summary>
+        IXNOLIN = 8800,
+        /// <summary>
+        /// Labour inputs the 008 labour writers (LaborDbContext) still tell apart; no pre-parser.
+        /// </summary>
+        TEXTFILE = 9800,
+        HARBGEMS = 9801
     }
 }

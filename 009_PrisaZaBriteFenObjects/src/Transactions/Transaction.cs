@@ -1,8 +1,6 @@
 using PrisaZa.BriteFen.Objects.Actions;
 using PrisaZa.BriteFen.Objects.Communication;
 using PrisaZa.BriteFen.Objects.Discounts;
-using PrisaZa.BriteFen.Objects.DisplayLines;
-using PrisaZa.BriteFen.Objects.Employees;
 using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Payments;
 using PrisaZa.BriteFen.Objects.Products;

@@ -100,6 +100,17 @@ namespace PrisaZa.BriteFen.Objects.Transactions
         /// <summary>
         /// Противоположность PAIDOUT
         /// </summary>
-        PAIDIN = 22
+        PAIDIN = 22,
+
+        WASTE = 9200,
+
+        /// <summary>
+        /// PAR sale header: its number gets a zero inserted after the first two digits.
+        /// </summary>
+        SALE_HEADER = 9400,
+        /// <summary>
+        /// Verifone report group (sent as a report, not as a transaction).
+        /// </summary>
+        REPORT = 9401
     }
 }

@@ -15,7 +15,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.ActionPreParsers
             var transactionReturnItem = new Transaction
             {
                 NumberRaw = check.CheckID.ToString(),
-                Type = TransactionType.Sale,
+                Type = TransactionType.SALE,
                 Utc = check.Utc,
                 UtcTime = check.UtcTime,
                 LocalTime = check.LocalTime,
@@ -36,7 +36,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.ActionPreParsers
             var transactionReturnItem = new Transaction
             {
                 NumberRaw = check.CheckID.ToString(),
-                Type = TransactionType.NoSale,
+                Type = TransactionType.NOSALE,
                 Utc = check.Utc,
                 UtcTime = check.UtcTime,
                 LocalTime = check.LocalTime,

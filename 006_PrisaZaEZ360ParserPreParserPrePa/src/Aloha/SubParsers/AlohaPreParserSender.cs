@@ -87,7 +87,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                     PrepareTransactionCheck(check, out Transaction transaction, out XElement posoutput, out List<long> idsCollection);
 
                     counter++;
-                    _parserEventModule.OnSendTransaction(ParserType.Aloha, transaction, posoutput, idsCollection.ToArray());
+                    _parserEventModule.OnSendTransaction(ParserType.ALOHA, transaction, posoutput, idsCollection.ToArray());
                     // The time event IDs were added to this check's ID list, so they are cleared
                     // after each send to keep them from being attached to the next check as well.
                     _alohaRepository.CurrentTimeEventIds.Clear();
@@ -158,7 +158,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                     {
                         Transaction transactionNoSales = _transactionPreParser.PreParseTransactionWithNoSale(noSaleTransaction);
                         XElement messageBody = XElement.Parse(transactionNoSales.RawData);
-                        _parserEventModule.OnSendTransaction(ParserType.Aloha, transactionNoSales, messageBody, transactionNoSales.RawDataID);
+                        _parserEventModule.OnSendTransaction(ParserType.ALOHA, transactionNoSales, messageBody, transactionNoSales.RawDataID);
                         noSaleTransaction.IsProcessed = true;
                         counter++;
                     }
@@ -200,7 +200,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                     {
                         TimeClock timeClockObject = _timeClockPreParser.PreParseTimeClock(timeClock);
                         XElement messageBody = XElement.Parse(timeClockObject.RawData);
-                        _parserEventModule.OnSendTimeClock(ParserType.Aloha, timeClockObject, messageBody, timeClockObject.RawDataID);
+                        _parserEventModule.OnSendTimeClock(ParserType.ALOHA, timeClockObject, messageBody, timeClockObject.RawDataID);
                         timeClock.IsProcessed = true;
                         counter++;
                     }
@@ -242,7 +242,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                     {
                         CashOperation cashOperation = _cashDropPreParser.PreParseCashDrop(cashDrop);
                         XElement messageBody = _alohaXmlParser.GenerateCashOperationXml(cashOperation);
-                        _parserEventModule.OnSendCashOperation(ParserType.Aloha, cashOperation, messageBody, cashOperation.RawDataID);
+                        _parserEventModule.OnSendCashOperation(ParserType.ALOHA, cashOperation, messageBody, cashOperation.RawDataID);
                         cashDrop.IsProcessed = true;
                         counter++;
                     }
@@ -275,7 +275,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                 foreach (Message employeeEventMessage in _alohaRepository.EmployeeEventMessages)
                 {
                     XElement posoutput = XElement.Parse(employeeEventMessage.Body);
-                    _parserEventModule.OnSendData(_location, ParserType.Aloha, employeeEventMessage, posoutput, employeeEventMessage.ID);
+                    _parserEventModule.OnSendData(_location, ParserType.ALOHA, employeeEventMessage, posoutput, employeeEventMessage.ID);
                     counter++;
                 }
 
@@ -316,7 +316,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                     // The GND body is extended in place with dictionary and action data, and with
                     // table transfer details when present, before it is sent.
                     XElement gndPosoutput = _alohaXmlParser.GenerateGndEventXml(posoutput, _alohaRepository, _gndPreParser, alohaTransaction);
-                    _parserEventModule.OnSendTransaction(ParserType.Aloha, alohaTransaction, gndPosoutput, alohaTransaction.RawDataID);
+                    _parserEventModule.OnSendTransaction(ParserType.ALOHA, alohaTransaction, gndPosoutput, alohaTransaction.RawDataID);
                     counter++;
                 }
 

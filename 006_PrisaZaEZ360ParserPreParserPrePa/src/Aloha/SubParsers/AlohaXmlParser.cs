@@ -30,7 +30,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             }
             catch (Exception)
             {
-                message.Status = MessageStatus.GenericError;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 _logger.Error($"Invalid xml (MessageID={message.ID}).");
                 return null;
             }

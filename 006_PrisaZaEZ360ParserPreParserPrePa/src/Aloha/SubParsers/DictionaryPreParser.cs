@@ -6,7 +6,6 @@ using System.Net.Http.Headers;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
 using PrisaZa.BriteFen.Objects.Messages;
-using PrisaZa.BriteFen.Objects.Messages.JsonDtos;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
 {
@@ -64,7 +63,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             catch (Exception e)
             {
                 // Any failure marks the message as invalid XML instead of throwing to the caller.
-                message.Status = MessageStatus.InvalidXML;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 _logger.Error($"Error while saving Promotions xml. Exception details: {e.Message}");
             }
         }
@@ -98,7 +97,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             }
             catch (Exception e)
             {
-                message.Status = MessageStatus.InvalidXML;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 _logger.Error($"Error while saving Promotions xml. Exception details: {e.Message}");
             }
         }
@@ -134,7 +133,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             }
             catch (Exception e)
             {
-                message.Status = MessageStatus.InvalidXML;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 _logger.Error($"Error while saving Promotions xml. Exception details {e.Message}");
             }
         }

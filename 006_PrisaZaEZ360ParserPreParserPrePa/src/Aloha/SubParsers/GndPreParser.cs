@@ -51,7 +51,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             var transaction = new Transaction
             {
                 NumberRaw = number,
-                Type = TransactionType.Sale,
+                Type = TransactionType.SALE,
                 Utc = gndMessage?.Utc ?? 0,
                 UtcTime = gndMessage?.UtcTime ?? DateTime.UtcNow,
                 LocalTime = gndMessage?.LocalTime.AddMinutes(gndMessage.Utc) ?? DateTime.Now,

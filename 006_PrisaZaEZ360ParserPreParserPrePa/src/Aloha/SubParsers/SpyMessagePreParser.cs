@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Xml.Linq;
-using PrisaZa.EZ360Parser.PreParser.Models;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Repositories;
 using PrisaZa.BriteFen.Objects;
@@ -58,7 +57,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             // age, so either missing rejects the message before any repository is touched.
             if (string.IsNullOrEmpty(spyMessage.TransactionType) || spyMessage.LastActionDate == default(DateTime))
             {
-                message.Status = MessageStatus.XmlInvalidFormat;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 _logger.Error($"Invalid xml (MessageID={message.ID}).");
                 return;
             }
@@ -109,7 +108,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                     // Log-in, log-out and break events are only queued here as raw messages; no
                     // action model is built for them.
                     _alohaRepository.EmployeeEventMessages.Add(message);
-                    message.Status = MessageStatus.SortedSuccessfully;
+                    message.Status = MessageStatus.PARSED;
                     break;
 
                 case "CLOCK_IN":
@@ -120,7 +119,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                     ParseNoSale(spyMessage, message);
                     break;
                 default:
-                    message.Status = MessageStatus.UnsupportedTransactionType;
+                    message.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_MESSAGE_TYPE;
                     break;
             }
         }
@@ -171,7 +170,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                 }
                 catch (Exception ex)
                 {
-                    message.Status = MessageStatus.XmlInvalidFormat;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                     _logger.Error($"Invalid xml while parsing check (MessageID={message.ID}). Exception details {ex.Message}");
                 }
             }
@@ -204,7 +203,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                 }
                 catch (Exception ex)
                 {
-                    message.Status = MessageStatus.XmlInvalidFormat;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
 
                     _logger.Error($"Invalid xml while updating existing check (MessageID={message.ID}). Exception details {ex.Message}");
                 }
@@ -212,7 +211,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             else
             {
                 // Any other event without a CheckID cannot be attached to a check.
-                message.Status = MessageStatus.XmlInvalidFormat;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
             }
         }
 
@@ -221,7 +220,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             // A paid-out event without a CheckID is rejected as invalid.
             if (spyMessage.CheckID == 0)
             {
-                message.Status = MessageStatus.XmlInvalidFormat;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 return;
             }
 
@@ -231,7 +230,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             }
             catch (Exception ex)
             {
-                message.Status = MessageStatus.XmlInvalidFormat;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 _logger.Error($"Invalid xml while adding new cash drop (MessageID={message.ID}). Exception details {ex.Message}.");
             }
         }
@@ -255,7 +254,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             }
             catch (Exception ex)
             {
-                message.Status = MessageStatus.XmlInvalidFormat;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 _logger.Error($"Invalid xml while adding new time clock (MessageID={message.ID}). Exception details {ex.Message}.");
             }
         }
@@ -264,7 +263,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
         {
             if (spyMessage.CheckID == 0)
             {
-                message.Status = MessageStatus.XmlInvalidFormat;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 return;
             }
 
@@ -274,7 +273,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             }
             catch (Exception ex)
             {
-                message.Status = MessageStatus.XmlInvalidFormat;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 _logger.Error($"Invalid xml while adding new no sale (MessageID={message.ID}). Exception details {ex.Message}.");
             }
         }

@@ -38,10 +38,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Alteria.Creators
 
             // The POS value "order" maps to selfserviceorder. Every other value, or no attribute,
             // gives Undefined.
-            return typeString == "order" ? MessageType.selfserviceorder :
-                typeString == "timeclock" ? MessageType.timeclock :
-                typeString == "cashoperation" ? MessageType.cashoperation :
-                MessageType.Undefined;
+            return typeString == "order" ? MessageType.TRANSACTION :
+                typeString == "timeclock" ? MessageType.TIME_CLOCK :
+                typeString == "cashoperation" ? MessageType.CASH_OPERATION :
+                MessageType.UNKNOWN;
         }
     }
 }

@@ -92,7 +92,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri.Recognition
                 case "car-sales": case "cashier-on": case "cashier-open": case "till-balance": case "cashier-off":
                 case "cashier-close": case "security-override": case "duplicate-receipt": case "error-message":
                     {
-                        message.Status = MessageStatus.NOT_USEFUL;
+                        message.Status = MessageStatus.PREPARSER_ERROR_NOT_OUTPUT_DATA;
                         break;
                     }
                 default:
@@ -109,7 +109,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri.Recognition
                             // Otherwise the event is still forwarded as data before the message is
                             // marked as a body error.
                             ParseDataEvent(realEvent, message);
-                            message.Status = MessageStatus.ERROR_BODY;
+                            message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                         }
                         break;
                     }
@@ -138,7 +138,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri.Recognition
                 register.TrainingOn = value;
                 _logger.Warning(String.Format("Training mode for register {0} set to {1}.", register.RegisterId, value));
             }
-            message.Status = MessageStatus.NOT_USEFUL;
+            message.Status = MessageStatus.PREPARSER_ERROR_NOT_OUTPUT_DATA;
         }
 
         /// <summary>
@@ -261,7 +261,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri.Recognition
             {
                 transaction.Status = RealTransaction.RealTransactionStatus.TO_SEND;
             }
-            message.Status = MessageStatus.NOT_USEFUL;
+            message.Status = MessageStatus.PREPARSER_ERROR_NOT_OUTPUT_DATA;
         }
     }
 }

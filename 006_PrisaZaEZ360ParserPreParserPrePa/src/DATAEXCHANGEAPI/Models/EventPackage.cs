@@ -97,23 +97,23 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI.Models
         {
             // The type is cached after the first non-None result; an unrecognised first element
             // leaves None and is looked up again on each call.
-            if (type != MessageType.None) return type;
+            if (type != MessageType.UNKNOWN) return type;
 
             var element = (XElement) Package.Body.FirstNode;
 
             switch (element.Name.ToString().ToUpperInvariant())
             {
                 case "TRANSACTION":
-                    type = MessageType.Transaction;
+                    type = MessageType.TRANSACTION;
                     break;
                 case "CASHOPERATION":
-                    type = MessageType.CashOperation;
+                    type = MessageType.CASH_OPERATION;
                     break;
                 case "REPORT":
-                    type = MessageType.Report;
+                    type = MessageType.REPORT;
                     break;
                 case "ATTENDANCE":
-                    type = MessageType.TimeClock;
+                    type = MessageType.TIME_CLOCK;
                     break;
             }
 

@@ -49,7 +49,21 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Enums
         Transfer = 30,
         Giftcardactivate = 31,
         GiftCardIncrement = 32,
-        GiftCardBalance = 33
+        GiftCardBalance = 33,
+
+        // Names the pre-parser's storage uses. Where its own words name one of the events above
+        // (seat count, payment, balance due, change due, login), the name has that event's code.
+        StartDay = StartingFocus,
+        CheckSeatChanged = NewSeat,
+        SeatRequest = AccessCheck,
+        PaymentCheckProcess = Payment,
+        CheckBalance = BalanceDue,
+        PickupInformation = ChangeDue,
+        TimeIn = EmployeeLogin,
+        TimeOut = EmployeeLogout,
+        ClosedCheck = 34,
+        TimeClock = 35,
+        CheckCleared = 36
     }
 
    internal enum EventTypesNotTransaction
@@ -80,6 +94,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Enums
         Transfer = 30,
         Giftcardactivate = 31,
         GiftCardIncrement = 32,
-        GiftCardBalance = 33
+        GiftCardBalance = 33,
+
+        TimeClock = 35
     }
 }

@@ -33,7 +33,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Models
         public XElement GetXelement()
         {
             var posOutput = new XElement("POSOutput",
-                new XAttribute("vendor", Enum.GetName(typeof(ParserType), ParserType.FocusFileParser)),
+                new XAttribute("vendor", Enum.GetName(typeof(ParserType), ParserType.FOCUS)),
                 new XAttribute("type", Enum.GetName(typeof(MessageType), MessageType)),
                 new XAttribute("CheckNumber", Key));
             var rawMessages = new XElement("RawData");

@@ -1,5 +1,5 @@
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Enums;
-using PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Extensions;
+using PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Utilities.Extensions;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Factories;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Models;
 using PrisaZa.BriteFen.Objects.Messages;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Enums;
-using PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Extensions;
+using PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Utilities.Extensions;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Factories;
 using PrisaZa.BriteFen.Objects.Logging;
 using PrisaZa.BriteFen.Objects.Messages;
@@ -40,7 +40,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
             {
                 foreach (var kvp in MessageCollection.Where(x => x.Value.ShouldBeRemoved()).ToList())
                 {
-                    kvp.Value.UpdateStatuses(MessageStatus.GenericParsingError);
+                    kvp.Value.UpdateStatuses(MessageStatus.PREPARSER_ERROR_NOT_OUTPUT_DATA);
                     MessageCollection.Remove(kvp);
                 }
             }
@@ -60,7 +60,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
                 catch (Exception e)
                 {
                     _logger.Error("Message collecting error", e);
-                    message.Status = MessageStatus.CharacterPosError;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                 }
             }
         }
@@ -84,7 +84,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
             }
             else
             {
-                message.Status = MessageStatus.MessagePartsError;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
             }
         }
 
@@ -224,7 +224,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
                         }
                     }
                 }
-                message.Status = MessageStatus.MessageTranslated;
+                message.Status = MessageStatus.PARSED;
                 // Reached with a null collection for an ungrouped event, so the dereference throws
                 // and the message is marked CharacterPosError by the caller.
                 if (messageCollection.StartCheckDateTime != DateTime.MinValue)
@@ -234,7 +234,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
             }
             else
             {
-                message.Status = MessageStatus.MessagePartsError;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
             }
         }
 

@@ -25,7 +25,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD.DataGenerators
         /// </summary>
         public MDData GenerateMDModel(XElement element, Message message)
         {
-            return new MDData { MessageType = MessageType.Transactional, Message = message, XElement = element, Location = location, Number = xmlProcessor.GetNumber(element) };
+            return new MDData { MessageType = MessageType.TRANSACTION, Message = message, XElement = element, Location = location, Number = xmlProcessor.GetNumber(element) };
         }
 
         /// <summary>
@@ -36,16 +36,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD.DataGenerators
             IPreParserObject preParserObject = null;
             switch (mDData.MessageType)
             {
-                case MessageType.Transactional:
+                case MessageType.TRANSACTION:
                     preParserObject = GenerateDataObject(mDData);
-                    break;
-                case MessageType.Log:
-                    break;
-                case MessageType.Alert:
-                    break;
-                case MessageType.Performance:
-                    break;
-                case MessageType.Other:
                     break;
                 default:
                     break;

@@ -11,10 +11,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD.Helpers
 	{
 		static readonly IDictionary<string, MessageType> _messageTypes = new Dictionary<string, MessageType>()
 		{
-			{"-BEGIN-", MessageType.TransactionEvent},
-			{"-END-", MessageType.Binary},
-			{"PUNCH IN", MessageType.TimeClockEvent},
-			{"PUNCH OUT", MessageType.TimeClockEvent}
+			{"-BEGIN-", MessageType.TRANSACTION},
+			{"-END-", MessageType.DATA},
+			{"PUNCH IN", MessageType.TIME_CLOCK},
+			{"PUNCH OUT", MessageType.TIME_CLOCK}
 		};
 
 		public static MessageType GetMessageType(string value)

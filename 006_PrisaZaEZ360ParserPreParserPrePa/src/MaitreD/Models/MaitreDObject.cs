@@ -23,7 +23,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD.Models
 		{
 			var xelement =
 				new XElement("POSOutput",
-											new XAttribute("vendor", ParserType.MaitreD.ToString()),
+											new XAttribute("vendor", ParserType.MAITRED.ToString()),
 											new XAttribute("type", MessageType.ToString()));
 
 			// The register is the fourth dot-separated part of the first message's Source; fewer

@@ -46,7 +46,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD.Processor
         {
             if (message.Status == 0)
             {
-                message.Status = PrisaZa.BriteFen.Objects.Messages.MessageStatus.ParserUpdatedStatus;
+                message.Status = PrisaZa.BriteFen.Objects.Messages.MessageStatus.PARSED;
             }
         }
 
@@ -63,7 +63,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD.Processor
             }
             else
             {
-                message.Status = PrisaZa.BriteFen.Objects.Messages.MessageStatus.NotXMLObject;
+                message.Status = PrisaZa.BriteFen.Objects.Messages.MessageStatus.PREPARSER_ERROR_INVALID_XML;
                 logger.Error("Error while parsing xml.");
             }
         }
@@ -110,7 +110,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD.Processor
             }
             catch (Exception e)
             {
-                message.Status = PrisaZa.BriteFen.Objects.Messages.MessageStatus.NullObjectWhileExtractingData;
+                message.Status = PrisaZa.BriteFen.Objects.Messages.MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                 logger.Error("Error while extracting data.", e);
             }
 

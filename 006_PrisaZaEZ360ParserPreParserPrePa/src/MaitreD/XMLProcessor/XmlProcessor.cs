@@ -38,7 +38,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD.XMLProcessor
             catch (System.Exception)
             {
                 xElement = null;
-                message.Status = PrisaZa.BriteFen.Objects.Messages.MessageStatus.NotXMLObject;
+                message.Status = PrisaZa.BriteFen.Objects.Messages.MessageStatus.PREPARSER_ERROR_INVALID_XML;
             }
 
             return xElement;

@@ -2,6 +2,7 @@ using PrisaZa.EZ360Parser.PreParser.PreParsers.Micros.Models;
 using PrisaZa.BriteFen.Objects.CashOperations;
 using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Messages;
+using CashDrop = PrisaZa.EZ360Parser.PreParser.PreParsers.Micros.Models.CashDrop;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros.PreParsers
 {

@@ -32,12 +32,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros.PreParsers
             {
                 case "S":
                     {
-                        transaction.Type = TransactionType.Sale;
+                        transaction.Type = TransactionType.SALE;
                         break;
                     }
                 default:
                     {
-                        transaction.Type = TransactionType.Unknown;
+                        transaction.Type = TransactionType.UNDEFINED;
                         break;
                     }
             }
@@ -69,22 +69,22 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros.PreParsers
             {
                 case "N":
                     {
-                        transaction.Type = TransactionType.NoSale;
+                        transaction.Type = TransactionType.NOSALE;
                         break;
                     }
                 case "T":
                     {
-                        transaction.Type = TransactionType.NoSale;
+                        transaction.Type = TransactionType.NOSALE;
                         break;
                     }
                 case "C":
                     {
-                        transaction.Type = TransactionType.NoSale;
+                        transaction.Type = TransactionType.NOSALE;
                         break;
                     }
                 default:
                     {
-                        transaction.Type = TransactionType.Unknown;
+                        transaction.Type = TransactionType.UNDEFINED;
                         break;
                     }
             }

@@ -116,28 +116,28 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700.Creators
 				{
 					case string def when Regex
 						.IsMatch(def.Trim().ToUpperInvariant(), @"^[ ]*[0-9]*[ ]*(IN|OUT|BREAK)[ ]+([0-z'\:./\- ]+)"):
-						return MessageType.TimeClockEvent;
+						return MessageType.TIME_CLOCK;
 
 					case string def when def.Contains("Till Assign"):
-						return MessageType.TillManagementEvent;
+						return MessageType.CASH_OPERATION;
 
 					case string def when def.Contains("Zakoncz Szuflade"):
-						return MessageType.TillManagementEvent;
+						return MessageType.CASH_OPERATION;
 
 					case string def when def.Contains("QuickStart Till"):
-						return MessageType.TillManagementEvent;
+						return MessageType.CASH_OPERATION;
 
 					case string def when def.Contains("Otwarcie Szu"):
-						return MessageType.TillManagementEvent;
+						return MessageType.CASH_OPERATION;
 
 					case string def when def.Contains("Close Till"):
-						return MessageType.TillManagementEvent;
+						return MessageType.CASH_OPERATION;
 
 					case string def when def.Contains("Block Check Transfer"):
-						return MessageType.SystemEvent;
+						return MessageType.UNKNOWN;
 				}
 			}
-			return MessageType.TransactionEvent;
+			return MessageType.TRANSACTION;
 		}
 
 		private static bool GetIsCloseEvent(IEnumerable<Line> lines)
@@ -157,10 +157,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700.Creators
 		{
 			switch (type)
 			{
-				case MessageType.TransactionEvent:
+				case MessageType.TRANSACTION:
 					// Transactions using RCH instead of CHK are treated as Polish.
 					return (lines.Any(line => line.Content.Trim().ToUpperInvariant().StartsWith("RCH ")) == false) ? "EN" : "PL";
-				case MessageType.TimeClockEvent:
+				case MessageType.TIME_CLOCK:
 					// Time clock lines with a year-first date are treated as Polish.
 					return (lines.Any(line => Regex.IsMatch(line.Content.Trim().ToUpperInvariant(), @"([12]\d{3}[-\\\.\/](0[1-9]|1[0-2])[-\\\.\/](0[1-9]|[12]\d|3[01]))")) == false) ? "EN" : "PL";
 				default:

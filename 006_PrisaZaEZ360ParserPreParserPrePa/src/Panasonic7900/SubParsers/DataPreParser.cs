@@ -3,7 +3,6 @@ using System.Xml.Linq;
 
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900.Utils;
 using PrisaZa.BriteFen.Objects.Messages;
-using PrisaZa.BriteFen.Objects.OperationalData;
 using PrisaZa.BriteFen.Objects.Transactions;
 using PrisaZa.BriteFen.Objects.Locations;
 using _Data = PrisaZa.BriteFen.Objects.Data.Data;

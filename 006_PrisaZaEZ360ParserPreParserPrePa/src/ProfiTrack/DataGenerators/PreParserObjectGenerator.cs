@@ -31,13 +31,13 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
             // Any other message type yields null, and the caller then sends nothing for that row.
             switch (rawTransaction.Type)
             {
-                case MessageType.TaxAuthorityTransaction:
+                case MessageType.TRANSACTION:
                     return PrepareTransaction(rawTransaction);
-                case MessageType.CashOperation:
+                case MessageType.CASH_OPERATION:
                     return PrepareCashOperation(rawTransaction);
-                case MessageType.TimeClockTransaction:
+                case MessageType.TIME_CLOCK:
                     return PrepareTimeClock(rawTransaction);
-                case MessageType.Report:
+                case MessageType.REPORT:
                     return PrepareReport(rawTransaction);
                 default:
                     return null;

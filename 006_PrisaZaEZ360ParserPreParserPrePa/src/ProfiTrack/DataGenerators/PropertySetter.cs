@@ -24,7 +24,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
             var registerId = rawTransaction.RegisterID;
             // Registers are looked up by code within the parser's location.
             var register = SearchEngine.SearchRegister
-            (ParserType.ProfiTrack, preParser.Repository.Registers.Values, registerId, SearchBy.Code, preParser.Location);
+            (ParserType.PROFITRACK, preParser.Repository.Registers.Values, registerId, SearchBy.NUMBER, preParser.Location);
 
             // When no register is known, a new one with the raw ID as its number is attached to
             // controller 1 of the location; it is not added to the repository.

@@ -7,7 +7,6 @@ using PrisaZa.BriteFen.Objects.Transactions.ProfiTrackTransactions;
 
 using PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.Enums;
 using PrisaZa.BriteFen.Objects.Messages;
-using PrisaZa.BriteFen.Objects.DataAccess.Managers;
 using PrisaZa.BriteFen.Objects.Transactions.ProfiTrackTransactions.Records;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
@@ -49,66 +48,66 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
                     case RecordType.TRANSACTION_START: //Transaction Start
                         record = new RecordTransactionStart(row);
                         break;
-                    case RecordType.TRANSACTION_TAG: //Transaction Tag
+                    case RecordType.TAG: //Transaction Tag
                         record = new RecordTag(row);
                         break;
-                    case RecordType.RECORD_RA: //Transaction RA
+                    case RecordType.RA: //Transaction RA
                         record = new RecordRA(row);
                         break;
-                    case RecordType.RECORD_PAIDOUT: //Transaction PayOut
+                    case RecordType.PAIDOUT: //Transaction PayOut
                         record = new RecordPaidOut(row);
                         break;
-                    case RecordType.RECORD_PAYMENT: //Transaction Payment
+                    case RecordType.PAYMENT: //Transaction Payment
                         record = new RecordPayment(row);
                         break;
-                    case RecordType.RECORD_ACCOUNT: //Transaction Account
+                    case RecordType.ACCOUNT: //Transaction Account
                         record = new RecordAccount(row);
                         break;
-                    case RecordType.RECORD_ITEM: //Transaction Item
+                    case RecordType.ITEM: //Transaction Item
                         record = new RecordItem(row);
                         break;
-                    case RecordType.RECORD_FUEL_ITEM: //Transaction Fuel Item
+                    case RecordType.FUEL: //Transaction Fuel Item
                         record = new RecordFuelItem(row);
                         break;
-                    case RecordType.RECORD_DISPENSARY_ITEM: //Transaction Dispensary Item
+                    case RecordType.DISPENSARY: //Transaction Dispensary Item
                         record = new RecordDispensaryItem(row);
                         break;
-                    case RecordType.RECORD_DISCOUNT: //Transaction Overall Discount Amount
+                    case RecordType.DISCOUNT: //Transaction Overall Discount Amount
                         record = new RecordDiscount(row);
                         break;
-                    case RecordType.RECORD_FUEL_DELIVERY:
+                    case RecordType.FUELDELIVERY:
                         record = new RecordFuelDelivery(row);
                         break;
-                    case RecordType.RECORD_FUEL_DIP:
+                    case RecordType.FUELDIP:
                         record = new RecordFuelDip(row);
                         break;
                     // Meter rows are built as RecordFuelDip, the same class as dip rows, so any
                     // code that needs to tell them apart cannot go by the object's class.
-                    case RecordType.RECORD_FUEL_METERS:
+                    case RecordType.FUELHOSE:
                         record = new RecordFuelDip(row);
                         break;
-                    case RecordType.RECORD_TOTALHOLD: //Hold
+                    case RecordType.HOLD: //Hold
                         record = new RecordHold(row);
                         break;
-                    case RecordType.RECORD_FLOAT_ENTRY:
+                    case RecordType.FLOATENTRY:
                         record = new RecordFloatEntry(row);
                         break;
-                    case RecordType.RECORD_EPAY_ITEM:
+                    case RecordType.EPAY:
                         record = new RecordEpayItem(row);
                         break;
-                    case RecordType.RECORD_LOYALTY_CARD:
+                    case RecordType.LOYALTYCARD:
                         record = new RecordLoyaltyCard(row);
                         break;
-                    case RecordType.RECORD_POS_VOUCHER:
+                    case RecordType.POSVOUCHER:
                         record = new RecordPosVoucher(row);
                         break;
-                    case RecordType.RECORD_POS_DISCOUNT:
+                    case RecordType.POSDISCOUNT:
                         record = new RecordPosDiscount(row);
                         break;
-                    case RecordType.RECORD_POS_PLU_CONDIMENT:
+                    case RecordType.POSCONDIMENT:
                         record = new RecordPosPluCondiment(row);
                         break;
-                    case RecordType.RECORD_POS_DEAL:
+                    case RecordType.POSDEAL:
                         record = new RecordPosDeal(row);
                         break;
                     case RecordType.TRANSACTION_END: //Transaction End
@@ -118,11 +117,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
                             record = new RecordBOTransactionStart(row);
                             break;
                         }
-                    case RecordType.BO_RECORD_ACCOUNT: {
+                    case RecordType.BO_ACCOUNT: {
                             record = new RecordBOAccount(row);
                             break;
                         }
-                    case RecordType.BO_RECORD_ITEM: {
+                    case RecordType.BO_ITEM: {
                             record = new RecordBOItem(row);
                             break;
                         }

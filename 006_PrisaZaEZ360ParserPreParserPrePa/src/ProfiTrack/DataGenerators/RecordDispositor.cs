@@ -84,7 +84,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
                         {
                             // Forecourt and dispensary transactions skip the cash-operation check.
                             // All other transactions run it once their end record has been added.
-                            if (currentTransaction.Type != MessageType.FORECOURT_REQUEST && currentTransaction.Type != MessageType.DISPENSARY_REQUEST)
+                            if (currentTransaction.Type != MessageType.REPORT && currentTransaction.Type != MessageType.DATA)
                             {
                                 currentTransaction.CheckIfCashOperation();
                             }
@@ -109,7 +109,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
             DateTime recordDate = header.TransactionDate;
             int userID = header.ClerkNumber;
 
-            MessageType type = MessageType.UNDEFINED;
+            MessageType type = MessageType.UNKNOWN;
             ProfiTrackReportType reportType = ProfiTrackReportType.UNDEFINED;
 
             CreateRawTransaction(header.EJHeaderTypeLookup, transactionID, ref type, ref reportType);
@@ -133,36 +133,36 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
         {
             if ((lookup == 3 && transactionID == 0) || lookup == 10 || lookup == 11)
             {
-                type = MessageType.DISPENSARY_REQUEST;
+                type = MessageType.DATA;
             }
             else if (lookup == 4)
             {
-                type = MessageType.FORECOURT_REQUEST;
+                type = MessageType.REPORT;
                 reportType = ProfiTrackReportType.FUEL_DELIVERY;
             }
             else if (lookup == 5)
             {
-                type = MessageType.FORECOURT_REQUEST;
+                type = MessageType.REPORT;
                 reportType = ProfiTrackReportType.FUEL_DIP;
             }
             else if (lookup == 6)
             {
-                type = MessageType.FORECOURT_REQUEST;
+                type = MessageType.REPORT;
                 reportType = ProfiTrackReportType.FUEL_METERS;
             }
             else if (lookup == 7)
             {
-                type = MessageType.FORECOURT_REQUEST;
+                type = MessageType.REPORT;
                 reportType = ProfiTrackReportType.FUEL_DRIVEOFF;
             }
             else if (lookup == 8)
             {
-                type = MessageType.FORECOURT_REQUEST;
+                type = MessageType.REPORT;
                 reportType = ProfiTrackReportType.FUEL_TEST;
             }
             else
             {
-                type = MessageType.DEBUG;
+                type = MessageType.TRANSACTION;
             }
         }
 
@@ -177,7 +177,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
             int recordID = currentRegister.RegisterNumber;
             DateTime recordDate = header.TransactionDate;
             int userID = header.ClerkNumber;
-            currentTransaction = new RawTransaction(MessageType.DEBUG, recordID, userID, transactionID, recordDate, currentExport, message);
+            currentTransaction = new RawTransaction(MessageType.TRANSACTION, recordID, userID, transactionID, recordDate, currentExport, message);
             currentTransaction.AddEntry(recordObject);
         }
 
@@ -190,7 +190,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
         {
             int transactionID = ((RecordReportStart)recordObject).FuelFiguresHeaderID;
             DateTime recordDate = currentExport.CreationDate;
-            currentTransaction = new RawTransaction(MessageType.FORECOURT_REQUEST, 0, 0, transactionID, recordDate, currentExport, message);
+            currentTransaction = new RawTransaction(MessageType.REPORT, 0, 0, transactionID, recordDate, currentExport, message);
             currentTransaction.AddEntry(recordObject);
         }
     }

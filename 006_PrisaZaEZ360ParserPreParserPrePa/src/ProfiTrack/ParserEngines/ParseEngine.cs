@@ -65,7 +65,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.ParserEngines
             }
             else if (message.Body.ToLowerInvariant().Contains("status_info"))
             {
-                message.Status = MessageStatus.Parsed;
+                message.Status = MessageStatus.PARSED;
             }
             else
             {

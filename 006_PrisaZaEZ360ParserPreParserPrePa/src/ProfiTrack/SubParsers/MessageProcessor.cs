@@ -5,7 +5,7 @@ using PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.ParserEngines;
 using PrisaZa.EZ360Parser.PreParser.Modules;
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.CashOperations;
-using PrisaZa.BriteFen.Objects.Diagnostics.Benchmarking.Abstraction;
+using PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.Models;
 using PrisaZa.BriteFen.Objects.Logging;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
 using PrisaZa.BriteFen.Objects.Messages;
@@ -85,7 +85,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.SubParsers
 
                     // A message still marked Received after sending has its ID added, so the next
                     // event's ID list includes it.
-                    if (message.Status == MessageStatus.Received)
+                    if (message.Status == MessageStatus.PROCESSING)
                     {
                         ids.Add(message.ID);
                     }
@@ -106,8 +106,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.SubParsers
         public void UpdateMessageStatus()
         {
             Messages
-            .Where(m => m.Status == MessageStatus.Received)
-            .ForEach(m => m.Status = MessageStatus.Parsed);
+            .Where(m => m.Status == MessageStatus.PROCESSING)
+            .ForEach(m => m.Status = MessageStatus.PARSED);
         }
 
         private void SendMessages(ResultContainer resultContainer, Message message)
@@ -142,7 +142,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.SubParsers
         {
             // The object's ID is added before the event fires, so the ID array it receives
             // includes its own ID.
-            ids.Add(preParserObject.ID);
+            ids.Add(preParserObject.RawDataID);
 
             // Types not listed here raise no event, but their ID is still recorded.
             switch (preParserObject)

@@ -96,7 +96,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Overlay
 				else
 					radiantEventPacket.InsertRadiantOverlay(radiantOverlay, (int)_configuration.TextOverlayMaxLinesCount);
 
-				_parserEventModule.OnPushDataToTextOverlay(radiantEventPacket.GetCompactOverlay(), radiantOverlay.RegisterId, radiantOverlay.LocalDateTime, TextOverlayMode.Packet, true);
+				_parserEventModule.OnPushDataToTextOverlay(radiantEventPacket.GetCompactOverlay(), radiantOverlay.RegisterId, radiantOverlay.LocalDateTime, TextOverlayMode.Default, true);
 				return;
 			}
 
@@ -105,7 +105,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Overlay
 			RadiantOverlayPacket radiantOverlayPacket = _overlayCollector.AddOverlay(radiantOverlay);
 			if (radiantOverlayPacket != null)
 			{
-				_parserEventModule.OnPushDataToTextOverlay(radiantOverlayPacket.GetCompactOverlay(), radiantOverlay.RegisterId, radiantOverlay.LocalDateTime, TextOverlayMode.Packet, true);
+				_parserEventModule.OnPushDataToTextOverlay(radiantOverlayPacket.GetCompactOverlay(), radiantOverlay.RegisterId, radiantOverlay.LocalDateTime, TextOverlayMode.Default, true);
 			}
 		}
 	}

@@ -74,11 +74,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing
 
                     _messageOverlay.ProcessTextOverlay(radiantEvent, radiantEventPacket);
 
-                    message.Status = MessageStatus.Parsed;
+                    message.Status = MessageStatus.PARSED;
                 }
                 catch (Exception ex)
                 {
-                    message.Status = MessageStatus.PreParserFailed;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                     _logger.Error("Message event contains incorrect data.", ex);
                 }
             }

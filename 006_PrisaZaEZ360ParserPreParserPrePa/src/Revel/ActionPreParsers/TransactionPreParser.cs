@@ -16,7 +16,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel.ActionPreParsers
             var transactionInstance = new Transaction
             {
                 NumberRaw = check.CheckID.ToString(),
-                Type = TransactionType.Sale,
+                Type = TransactionType.SALE,
                 Utc = check.Utc,
                 UtcTime = check.UtcTime,
                 LocalTime = check.LocalTime,

@@ -30,7 +30,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Models
             // "hh" is a 12-hour format with no AM/PM marker, so morning and evening times can give
             // the same number. First() throws when the object has no events.
             var xml = new XElement("POSOutput",
-                new XAttribute("vendor", nameof(ParserType.ReventionPreParser_2_2_3_0042)),
+                new XAttribute("vendor", nameof(ParserType.REVENTION)),
                 new XAttribute("type", System.Enum.GetName(typeof(MessageType), MessageType)),
                 new XAttribute("number", ReventionEvents.First().UtcTime.ToString("yyMMddhhmmss")));
 

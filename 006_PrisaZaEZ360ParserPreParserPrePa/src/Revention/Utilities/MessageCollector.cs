@@ -48,7 +48,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Utilities
                         AddReventionObjects();
                         // The status is set to Miscellaneous first, so the ParserSuccess set later
                         // does not override it.
-                        UpdateMessageStatus(message, MessageStatus.ParserMiscellaneous);
+                        UpdateMessageStatus(message, MessageStatus.PREPARSER_ERROR_NOT_OUTPUT_DATA);
                     }
                     else if (message.Body.Contains("Logon"))
                     {
@@ -59,11 +59,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Utilities
                     {
                         AddReventionEvent(message, source);
                     }
-                    UpdateMessageStatus(message, MessageStatus.ParserSuccess);
+                    UpdateMessageStatus(message, MessageStatus.PARSED);
                 }
                 else
                 {
-                    UpdateMessageStatus(message, MessageStatus.ParserBodyIsEmpty);
+                    UpdateMessageStatus(message, MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA);
                 }
             }
         }
@@ -128,7 +128,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Utilities
         /// </summary>
         private void UpdateMessageStatus(Message message, MessageStatus messageStatus)
         {
-            if (message.Status == MessageStatus.None)
+            if (message.Status == MessageStatus.PROCESSING)
             {
                 message.Status = messageStatus;
             }

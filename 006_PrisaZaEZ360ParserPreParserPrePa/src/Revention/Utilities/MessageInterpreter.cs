@@ -17,11 +17,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Utilities
             {
                 if (reventionObject.ReventionEvents.Any(x => x.Body.Contains("Clock")))
                 {
-                    reventionObject.MessageType = MessageType.TimeClock;
+                    reventionObject.MessageType = MessageType.TIME_CLOCK;
                 }
                 else
                 {
-                    reventionObject.MessageType = MessageType.Transaction;
+                    reventionObject.MessageType = MessageType.TRANSACTION;
                 }
             }
         }

@@ -152,7 +152,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers
             if (!group.Add(transaction))
             {
                 // duplicate transaction
-                message.BaseMessage.Status = MessageStatus.Duplicated;
+                message.BaseMessage.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
             }
         }
 

@@ -15,7 +15,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Speedline.ActionPreParsers
             transaction.NumberRaw = check.CheckID.ToString();
 
             // decide what transaction type this is
-            transaction.Type = TransactionType.Merchandise;
+            transaction.Type = TransactionType.SALE;
 
             // general transaction objects
             transaction.Utc = check.Utc;

@@ -1,11 +1,9 @@
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.Utils;
 using PrisaZa.BriteFen.Database;
 using PrisaZa.BriteFen.Objects;
-using PrisaZa.BriteFen.Objects.Businesses.Store;
 using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
-using PrisaZa.BriteFen.Objects.SearchEngine;
 using PrisaZa.BriteFen.Objects.Transactions;
 using System;
 using System.Collections.Generic;
@@ -88,10 +86,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
             {
                 switch (unfinishedTransaction.Transaction.Type)
                 {
-                    case TransactionType.UNKNOWN:
+                    case TransactionType.UNDEFINED:
                     case TransactionType.PAIDIN:
                     case TransactionType.NOSALE:
-                    case TransactionType.REVERSAL:
+                    case TransactionType.VOID:
                         ParseTransactionPart(TransactionPart.ITEMS, unfinishedTransaction.Transaction, null, message);
                         ParseTransactionPart(TransactionPart.PAYMENTS, unfinishedTransaction.Transaction, null, message);
                         OnSendTransaction(id, unfinishedTransaction.Transaction, unfinishedTransaction.MessageIds.ToArray<long>());
@@ -171,7 +169,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
         /// </summary>
         protected TransactionType GetTransactionType(XElement transactionHeader, Message message)
         {
-            TransactionType transactionType = TransactionType.UNKNOWN;
+            TransactionType transactionType = TransactionType.UNDEFINED;
             string type = xmlHelper.GetElementFromXml(transactionHeader, "trtype");
             if (type.Equals("s"))
             {
@@ -254,7 +252,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
                 XElement transactionHeader = (XElement)transactionHeaderTable.FirstNode;
                 transaction.Type = GetTransactionType(transactionHeader, message);
                 transaction.NumberRaw = transactionHeader.Element("transN").Value;
-                transaction.Register = SearchEngine.SearchRegister(ParserType.PCM25, repository.Registers.Values, GetRegisterNumber(transactionHeader), SearchBy.REGISTER_NUMBER, this.location);
+                transaction.Register = SearchEngine.SearchRegister(ParserType.SUBSHOP2000, repository.Registers.Values, GetRegisterNumber(transactionHeader), SearchBy.NUMBER, this.location);
                 SetTransactionSectionAttributes(transaction, transactionHeaderTable);
                 transaction.RawData = transmissionAggregator.AttachTo(transaction.RawData, transactionHeaderTable);
             }
@@ -272,7 +270,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
                 unfinished = unfinishedTransactions[id];
                 if (unfinished == null)
                 {
-                    message.Status = MessageStatus.DUPLICATE_MESSAGE;
+                    message.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
                     preparserNotifier.OnWarning(String.Format("{0} Duplicate found: (MessageID={1}).", parserType, message.ID));
                 }
             }
@@ -304,7 +302,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
                         // it can change RawData again.
                         if (unfinished.IsSent)
                         {
-                            message.Status = MessageStatus.DUPLICATE_MESSAGE;
+                            message.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
                             preparserNotifier.OnWarning(String.Format("{0} Duplicate found (MessageID={1}).", parserType, message.ID));
                             return;
                         }
@@ -327,14 +325,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
                 }
                 else
                 {
-                    message.Status = MessageStatus.UNPARSABLE_MESSAGE;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                     preparserNotifier.OnWarning(String.Format("{0} Couldn't create unique key for transaction (MessageID={1}).",
                         parserType, message.ID));
                 }
             }
             else
             {
-                message.Status = MessageStatus.UNPARSABLE_MESSAGE;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                 preparserNotifier.OnWarning(String.Format("{0} Xml doesn't have any nodes (MessageID={1}).", parserType, message.ID));
             }
         }
@@ -461,7 +459,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
             }
             catch (Exception)
             {
-                message.Status = MessageStatus.INVALID_DATE_FORMAT;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                 preparserNotifier.OnWarning(String.Format("{0} Xml has invalid date format (MessageID={1}).", parserType, message.ID));
                 key = -1;
                 return key;

@@ -3,7 +3,6 @@ using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
-using PrisaZa.BriteFen.Objects.SearchEngine;
 using PrisaZa.BriteFen.Objects.Transactions;
 using System;
 using System.Collections.Generic;
@@ -68,9 +67,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
                             switch (transaction.Type)
                             {
                                 case TransactionType.SALE:
-                                case TransactionType.UNKNOWN:
+                                case TransactionType.UNDEFINED:
                                 case TransactionType.NOSALE:
-                                case TransactionType.REVERSAL:
+                                case TransactionType.VOID:
                                     ParseTransactionPart(TransactionPart.ITEMS, transaction, null, message);
                                     ParseTransactionPart(TransactionPart.PAYMENTS, transaction, null, message);
                                     OnSendTransaction(id, transaction, unfinishedTransaction.MessageIds.ToArray<long>());
@@ -279,7 +278,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
                 TimeSpan offset = DateTime.Now - transactionTime;
                 transaction.Type = GetTransactionType(transactionHeader, message);
                 transaction.NumberRaw = transactionHeader.Element("transN").Value;
-                transaction.Register = SearchEngine.SearchRegister(ParserType.PCM25, repository.Registers.Values, GetRegisterNumber(transactionHeader), SearchBy.REGISTER_NUMBER, this.location);
+                transaction.Register = SearchEngine.SearchRegister(ParserType.SUBSHOP2000, repository.Registers.Values, GetRegisterNumber(transactionHeader), SearchBy.NUMBER, this.location);
                 transaction.TransactionDate = CreateTransactionDate(transactionHeader, message);
                 SetTransactionSectionAttributes(transaction, transactionHeaderTable);
                 transaction.RawData = transmissionAggregator.AttachTo(transaction.RawData, transactionHeaderTable);

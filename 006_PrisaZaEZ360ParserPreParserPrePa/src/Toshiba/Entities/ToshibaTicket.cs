@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects;
-using PrisaZa.BriteFen.Objects.Utilities;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba.Entities
 {

@@ -50,7 +50,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.WinRest.Creators
             catch (Exception exception)
             {
                 _logger.Error("Error while preparing WinRest transaction object", exception);
-                message.Status = MessageStatus.TransformationError;
+                message.Status = MessageStatus.PREPARSER_ERROR_INVALID_JSON;
                 return null;
             }
         }
@@ -69,21 +69,21 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.WinRest.Creators
                 case "RefundTransaction":
                 case "CancelSaleTransaction":
                 case "CancelRefundTransaction":
-                    return MessageType.Transaction;
+                    return MessageType.TRANSACTION;
                 case "CashDrawerOpen":
                     // An unjustified drawer opening is treated as a transaction; a justified one
                     // is only additional data.
                     return IsDrawerOpenJustified(jWinRestObject)
-                        ? MessageType.Addtnl
-                        : MessageType.Transaction;
+                        ? MessageType.DATA
+                        : MessageType.TRANSACTION;
                 case "ProductAdd":
                 case "ProductRemove" :
                 case "DiscountOffer":
-                    return MessageType.TransactionElement;
+                    return MessageType.ACTION;
                 default:
                     // A missing or unknown event name is treated as additional data, which the
                     // pre-parser leaves unprocessed.
-                    return MessageType.Addtnl;
+                    return MessageType.DATA;
             }
         }
 

@@ -1,4 +1,3 @@
-using PrisaZa.BriteFen.Objects.Sales;
 using System;
 
 namespace PrisaZa.BriteFen.Database.Repository2.MergeModels

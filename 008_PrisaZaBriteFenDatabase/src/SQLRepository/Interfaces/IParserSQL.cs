@@ -1,4 +1,3 @@
-using PrisaZa.BriteFen.Database.SQLRepository.Exceptions;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
 using System.Collections.Generic;
@@ -9,7 +8,7 @@ namespace PrisaZa.BriteFen.Database.SQLRepository.Interfaces
     /// <summary>
     /// Returns the SQL one till system uses for each message kind and query type.
     /// </summary>
-    internal interface IParserSQL
+    internal interface IParserSQL : ISqlRepository
     {
         #region ATTRIBUTES
         ParserType ParserType { get; set; }

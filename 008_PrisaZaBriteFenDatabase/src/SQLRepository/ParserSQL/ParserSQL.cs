@@ -104,6 +104,14 @@ namespace PrisaZa.BriteFen.Database.SQLRepository.ParserSQL {
 		}
 
 		/// <summary>
+		/// ISqlRepository's name for GetVerify.
+		/// </summary>
+		public IList<string> GetQueries(QueryType queryType)
+		{
+			return GetVerify(queryType);
+		}
+
+		/// <summary>
 		/// Each kind gets its own copy through ToList, so clearing the shared list between kinds
 		/// leaves the stored lists intact. Calling this a second time throws, because
 		/// SortedList.Add rejects keys that are already present.
@@ -115,37 +123,37 @@ namespace PrisaZa.BriteFen.Database.SQLRepository.ParserSQL {
 				new Query() { QueryType = QueryType.UPDATE, Value = this.ActionUpdate },
 				new Query() { QueryType = QueryType.VERIFY, Value = this.ActionVerify }
 			};
-			MessageQueries.Add(Objects.Messages.MessageType.Action, queries.ToList());
+			MessageQueries.Add(Objects.Messages.MessageType.ACTION, queries.ToList());
 			queries.Clear();
 			queries.Add(new Query() { QueryType = QueryType.SELECT, Value = this.CashOperationSelect });
 			queries.Add(new Query() { QueryType = QueryType.UPDATE, Value = this.CashOperationUpdate });
 			queries.Add(new Query() { QueryType = QueryType.VERIFY, Value = this.CashOperationVerify });
-			MessageQueries.Add(Objects.Messages.MessageType.CashOperation, queries.ToList());
+			MessageQueries.Add(Objects.Messages.MessageType.CASH_OPERATION, queries.ToList());
 			queries.Clear();
 			queries.Add(new Query() { QueryType = QueryType.SELECT, Value = this.DataSelect });
 			queries.Add(new Query() { QueryType = QueryType.UPDATE, Value = this.DataUpdate });
 			queries.Add(new Query() { QueryType = QueryType.VERIFY, Value = this.DataVerify });
-			MessageQueries.Add(Objects.Messages.MessageType.Data, queries.ToList());
+			MessageQueries.Add(Objects.Messages.MessageType.DATA, queries.ToList());
 			queries.Clear();
 			queries.Add(new Query() { QueryType = QueryType.SELECT, Value = this.ReportSelect });
 			queries.Add(new Query() { QueryType = QueryType.UPDATE, Value = this.ReportUpdate });
 			queries.Add(new Query() { QueryType = QueryType.VERIFY, Value = this.ReportVerify });
-			MessageQueries.Add(Objects.Messages.MessageType.Report, queries.ToList());
+			MessageQueries.Add(Objects.Messages.MessageType.REPORT, queries.ToList());
 			queries.Clear();
 			queries.Add(new Query() { QueryType = QueryType.SELECT, Value = this.TimeClockSelect });
 			queries.Add(new Query() { QueryType = QueryType.UPDATE, Value = this.TimeClockUpdate });
 			queries.Add(new Query() { QueryType = QueryType.VERIFY, Value = this.TimeClockVerify });
-			MessageQueries.Add(Objects.Messages.MessageType.TimeClock, queries.ToList());
+			MessageQueries.Add(Objects.Messages.MessageType.TIME_CLOCK, queries.ToList());
 			queries.Clear();
 			queries.Add(new Query() { QueryType = QueryType.SELECT, Value = this.TransactionSelect });
 			queries.Add(new Query() { QueryType = QueryType.UPDATE, Value = this.TransactionUpdate });
 			queries.Add(new Query() { QueryType = QueryType.VERIFY, Value = this.TransactionVerify });
-			MessageQueries.Add(Objects.Messages.MessageType.Transaction, queries.ToList());
+			MessageQueries.Add(Objects.Messages.MessageType.TRANSACTION, queries.ToList());
 			queries.Clear();
 			queries.Add(new Query() { QueryType = QueryType.SELECT, Value = this.UnknownSelect });
 			queries.Add(new Query() { QueryType = QueryType.UPDATE, Value = this.UnknownUpdate });
 			queries.Add(new Query() { QueryType = QueryType.VERIFY, Value = this.UnknownVerify });
-			MessageQueries.Add(Objects.Messages.MessageType.Unknown, queries.ToList());
+			MessageQueries.Add(Objects.Messages.MessageType.UNKNOWN, queries.ToList());
 			queries.Clear();
 		}
 

@@ -47,6 +47,19 @@ namespace PrisaZa.BriteFen.Database.SQLRepository.ParserSQL {
 			return value;
 		}
 
+		/// <summary>
+		/// The statement set of one register system. An unknown register system gets an empty set,
+		/// so every lookup in it returns empty.
+		/// </summary>
+		public IParserSQL GetParserSQL(ParserType parserType)
+		{
+			if (this.ParserQueries.ContainsKey(parserType)) {
+				return this.ParserQueries[parserType];
+			}
+
+			return new ParserSQL(parserType);
+		}
+
 		#endregion
 		#region Methods
 
@@ -66,44 +79,44 @@ namespace PrisaZa.BriteFen.Database.SQLRepository.ParserSQL {
 		/// </summary>
 		private void SetParserRepositories()
 		{
-			ParserRepositories.Add(new AlohaSQL(ParserType.Aloha));
-			ParserRepositories.Add(new ComtrexSQL(ParserType.Comtrex));
-			ParserRepositories.Add(new GilbarcoSQL(ParserType.Gilbarco));
-			ParserRepositories.Add(new MicrosSQL(ParserType.Micros));
-			ParserRepositories.Add(new MNAlohaSQL(ParserType.MNAloha));
-			ParserRepositories.Add(new MNCustomSerialSoloSQL(ParserType.MNCustomSerialSolo));
-			ParserRepositories.Add(new MNGilbarcoSQL(ParserType.MNGilbarco));
-			ParserRepositories.Add(new MNMarchSQL(ParserType.MNMarch));
-			ParserRepositories.Add(new MNRadiantSQL(ParserType.MNRadiant));
-			ParserRepositories.Add(new MNSicomSQL(ParserType.MNSicom));
-			ParserRepositories.Add(new MNSpeedlineSQL(ParserType.MNSpeedline));
-			ParserRepositories.Add(new MNVerifoneSQL(ParserType.MNVerifone));
-			ParserRepositories.Add(new Panasonic7900SQL(ParserType.Panasonic7900));
-			ParserRepositories.Add(new ParSQL(ParserType.Par));
-			ParserRepositories.Add(new POSServiceSQL(ParserType.POSService));
-			ParserRepositories.Add(new ProfiTrackSQL(ParserType.ProfiTrack));
-			ParserRepositories.Add(new SoftPOSSQL(ParserType.SoftPOS));
-			ParserRepositories.Add(new RadiantSQL(ParserType.Radiant));
-			ParserRepositories.Add(new CapriSQL(ParserType.Capri));
-			ParserRepositories.Add(new SicomSQL(ParserType.Sicom));
-			ParserRepositories.Add(new SNSSQL(ParserType.SNS));
-			ParserRepositories.Add(new Subshop2000SQL(ParserType.Subshop2000));
-			ParserRepositories.Add(new SubwayposSQL(ParserType.Subwaypos));
-			ParserRepositories.Add(new NCRSilverSQL(ParserType.NCRSilver));
-			ParserRepositories.Add(new MNCentralSQL(ParserType.MNCentral));
-			ParserRepositories.Add(new MNPinnacleSQL(ParserType.MNPinnacle));
-			ParserRepositories.Add(new MaitreDSQL(ParserType.MaitreD));
+			ParserRepositories.Add(new AlohaSQL(ParserType.ALOHA));
+			ParserRepositories.Add(new ComtrexSQL(ParserType.COMTREX));
+			ParserRepositories.Add(new GilbarcoSQL(ParserType.GILBARCO));
+			ParserRepositories.Add(new MicrosSQL(ParserType.MICROS));
+			ParserRepositories.Add(new MNAlohaSQL(ParserType.MNALOHA));
+			ParserRepositories.Add(new MNCustomSerialSoloSQL(ParserType.MNCUSTOMSERIALSOLO));
+			ParserRepositories.Add(new MNGilbarcoSQL(ParserType.MNGILBARCO));
+			ParserRepositories.Add(new MNMarchSQL(ParserType.MNMARCH));
+			ParserRepositories.Add(new MNRadiantSQL(ParserType.MNRADIANT));
+			ParserRepositories.Add(new MNSicomSQL(ParserType.MNSICOM));
+			ParserRepositories.Add(new MNSpeedlineSQL(ParserType.MNSPEEDLINE));
+			ParserRepositories.Add(new MNVerifoneSQL(ParserType.MNVERIFONE));
+			ParserRepositories.Add(new Panasonic7900SQL(ParserType.PANASONIC7900));
+			ParserRepositories.Add(new ParSQL(ParserType.PAR));
+			ParserRepositories.Add(new POSServiceSQL(ParserType.POSSERVICE));
+			ParserRepositories.Add(new ProfiTrackSQL(ParserType.PROFITRACK));
+			ParserRepositories.Add(new SoftPOSSQL(ParserType.SOFTPOS));
+			ParserRepositories.Add(new RadiantSQL(ParserType.RADIANT));
+			ParserRepositories.Add(new CapriSQL(ParserType.CAPRI));
+			ParserRepositories.Add(new SicomSQL(ParserType.SICOM));
+			ParserRepositories.Add(new SNSSQL(ParserType.IXNOLIN));
+			ParserRepositories.Add(new Subshop2000SQL(ParserType.SUBSHOP2000));
+			ParserRepositories.Add(new SubwayposSQL(ParserType.SUBWAYPOS));
+			ParserRepositories.Add(new NCRSilverSQL(ParserType.NCRSILVER));
+			ParserRepositories.Add(new MNCentralSQL(ParserType.MNCENTRAL));
+			ParserRepositories.Add(new MNPinnacleSQL(ParserType.MNPINNACLE));
+			ParserRepositories.Add(new MaitreDSQL(ParserType.MAITRED));
 			ParserRepositories.Add(new DATAEXCHANGEAPISQL(ParserType.DATAEXCHANGEAPI));
-			ParserRepositories.Add(new BrinkSQL(ParserType.Brink));
-			ParserRepositories.Add(new Micros3700SQL(ParserType.Micros3700));
-			ParserRepositories.Add(new ToastSQL(ParserType.Toast));
-			ParserRepositories.Add(new MicrosSimphonySQL(ParserType.MicrosSimphony));
-			ParserRepositories.Add(new XpientSQL(ParserType.Xpient));
-			ParserRepositories.Add(new RevelSQL(ParserType.Revel));
-			ParserRepositories.Add(new VerifoneSQL(ParserType.Verifone));
-			ParserRepositories.Add(new RadiantDTTDTTSQL(ParserType.RadiantDttDtt));
-			ParserRepositories.Add(new ToshibaSQL(ParserType.Toshiba));
-			ParserRepositories.Add(new SpeedlineSQL(ParserType.Speedline));
+			ParserRepositories.Add(new BrinkSQL(ParserType.BRINK));
+			ParserRepositories.Add(new Micros3700SQL(ParserType.MICROS3700));
+			ParserRepositories.Add(new ToastSQL(ParserType.TOAST));
+			ParserRepositories.Add(new MicrosSimphonySQL(ParserType.MICROSSIMPHONY));
+			ParserRepositories.Add(new XpientSQL(ParserType.XPIENT));
+			ParserRepositories.Add(new RevelSQL(ParserType.REVEL));
+			ParserRepositories.Add(new VerifoneSQL(ParserType.VERIFONE));
+			ParserRepositories.Add(new RadiantDTTDTTSQL(ParserType.RADIANTDTT));
+			ParserRepositories.Add(new ToshibaSQL(ParserType.TOSHIBA));
+			ParserRepositories.Add(new SpeedlineSQL(ParserType.SPEEDLINE));
 		}
 
 		#endregion

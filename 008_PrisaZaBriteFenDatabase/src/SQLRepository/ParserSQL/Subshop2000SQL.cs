@@ -1,6 +1,5 @@
 using PrisaZa.BriteFen.Database.SQLRepository.Interfaces;
 using PrisaZa.BriteFen.Objects.Parsers;
-using PrisaZa.BriteFen.Database.SQLRepository.Exceptions;
 using PrisaZa.BriteFen.Database.SQLRepository.Enums;
 
 namespace PrisaZa.BriteFen.Database.SQLRepository.ParserSQL

@@ -18,17 +18,17 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries
         /// <summary>
         /// url to take from location
         /// </summary>
-        private const string PromotionsXmlUrl = "\\Aloha\\Promotions.xml";
+        private const string PromotionsXmlUrl = "/Aloha/Promotions.xml";
 
         /// <summary>
         /// url to take from location
         /// </summary>
-        private const string ItemCategoryXmlUrl = "\\Aloha\\ItemCategory.xml";
+        private const string ItemCategoryXmlUrl = "/Aloha/ItemCategory.xml";
 
         /// <summary>
         /// url to take from location
         /// </summary>
-        private const string TaxDictionaryMessageUrl = "\\Aloha\\TaxDictionaryMessage.xml";
+        private const string TaxDictionaryMessageUrl = "/Aloha/TaxDictionaryMessage.xml";
 
         private readonly string _path;
         private readonly ILogging _logger;
@@ -59,9 +59,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries
             PromotionBundles = new List<PromotionBundle>();
             TaxInformationList = new List<TaxInformation>();
             DictionaryParts = new List<XElement>();
-            // If MainModule is null, _path becomes null and the file paths fall back to a
-            // root-relative path of the form "\Aloha\...".
-            _path = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule?.FileName);
+            // The program's folder: under Mono the process module is the runtime, not the program.
+            _path = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
             _logger = logger;
         }
         public void LoadDictionaries()
@@ -95,7 +94,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries
                 PromotionsBackupTime = message.UtcTime;
                 try
                 {
-                    if (Directory.Exists($"{_path}\\Aloha"))
+                    if (Directory.Exists($"{_path}/Aloha"))
                     {
                         PromotionsXml.Save($"{_path}{PromotionsXmlUrl}");
                     }
@@ -103,7 +102,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries
                     {
                         // Saving needs the Aloha directory to exist, so it is created first when
                         // missing.
-                        Directory.CreateDirectory($"{_path}\\Aloha");
+                        Directory.CreateDirectory($"{_path}/Aloha");
                         PromotionsXml.Save($"{_path}{PromotionsXmlUrl}");
                     }
                 }
@@ -111,7 +110,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries
                 {
                     // A failed save is reported through the message status rather than by
                     // throwing.
-                    message.Status = MessageStatus.SaveDictionaryError;
+                    message.Status = MessageStatus.PREPARSER_ERROR_DISC_ACCESS;
                     _logger.Error($"Error while saving ItemCategory xml. Exception details {ex.Message}");
                 }
 
@@ -125,19 +124,19 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries
                 ItemCategoryBackupTime = message.UtcTime;
                 try
                 {
-                    if (Directory.Exists($"{_path}\\Aloha"))
+                    if (Directory.Exists($"{_path}/Aloha"))
                     {
                         ItemCategoryXml.Save($"{_path}{ItemCategoryXmlUrl}");
                     }
                     else
                     {
-                        Directory.CreateDirectory($"{_path}\\Aloha");
+                        Directory.CreateDirectory($"{_path}/Aloha");
                         ItemCategoryXml.Save($"{_path}{ItemCategoryXmlUrl}");
                     }
                 }
                 catch (Exception ex)
                 {
-                    message.Status = MessageStatus.SaveDictionaryError;
+                    message.Status = MessageStatus.PREPARSER_ERROR_DISC_ACCESS;
                     _logger.Error($"Error while saving ItemCategory xml. Exception details {ex.Message}");
                 }
             }
@@ -150,19 +149,19 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries
                 TaxBackupTime = message.UtcTime;
                 try
                 {
-                    if (Directory.Exists($"{_path}\\Aloha"))
+                    if (Directory.Exists($"{_path}/Aloha"))
                     {
                         TaxDictionaryMessageXml.Save($"{_path}{TaxDictionaryMessageUrl}");
                     }
                     else
                     {
-                        Directory.CreateDirectory($"{_path}\\Aloha");
+                        Directory.CreateDirectory($"{_path}/Aloha");
                         TaxDictionaryMessageXml.Save($"{_path}{TaxDictionaryMessageUrl}");
                     }
                 }
                 catch (Exception ex)
                 {
-                    message.Status = MessageStatus.SaveDictionaryError;
+                    message.Status = MessageStatus.PREPARSER_ERROR_DISC_ACCESS;
                     _logger.Error($"Error while saving TaxDictionary xml. Exception details {ex.Message}");
                 }
             }

@@ -6,7 +6,6 @@ using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Logging;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
 using PrisaZa.BriteFen.Objects.Messages;
-using PrisaZa.BriteFen.Objects.Messages.Abstraction;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Repositories
 {

@@ -44,7 +44,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing.Models
         /// </summary>
         public MessageType MessageType => MessageTypeFactory.GetMessageType(RadiantEvents);
 
-        public ParserType ParserType => ParserType.RadiantDTT;
+        public ParserType ParserType => ParserType.RADIANTDTT;
 
         /// <summary>
         /// DateTime.MinValue when the packet has no events.
@@ -158,7 +158,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing.Models
         {
             // Add Information
             var transactionXElement = new XElement("POSOutput",
-                                        new XAttribute("vendor", ParserType.RadiantDTT.ToString()),
+                                        new XAttribute("vendor", ParserType.RADIANTDTT.ToString()),
                                         new XAttribute("type", MessageType.ToString()),
                                         new XAttribute("number", Number)
                                        );

@@ -61,25 +61,25 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing.Senders
             // A message type other than these four is dropped without logging.
             switch (radiantEventPacket.MessageType)
             {
-                case MessageType.Transaction:
+                case MessageType.TRANSACTION:
                 {
                     var transaction = _parserObjectCreator.CreateObject<Transaction>(radiantEventPacket);
                     _parserEventModule.OnSendTransaction(radiantEventPacket.ParserType, transaction, radiantEventPacket.GetXElement(), radiantEventPacket.GetMessageIDs());
                     break;
                 }
-                case MessageType.TimeClock:
+                case MessageType.TIME_CLOCK:
                 {
                     var timeClock = _parserObjectCreator.CreateObject<TimeClock>(radiantEventPacket);
                     _parserEventModule.OnSendTimeClock(radiantEventPacket.ParserType, timeClock, radiantEventPacket.GetXElement(), radiantEventPacket.GetMessageIDs());
                     break;
                 }
-                case MessageType.Data:
+                case MessageType.DATA:
                 {
                     var data = _parserObjectCreator.CreateObject<Data>(radiantEventPacket);
                     _parserEventModule.OnSendData(radiantEventPacket.ParserType, data, radiantEventPacket.GetXElement(), radiantEventPacket.GetMessageIDs());
                     break;
                 }
-                case MessageType.CashOperation:
+                case MessageType.CASH_OPERATION:
                 {
                     var cashOperation = _parserObjectCreator.CreateObject<CashOperation>(radiantEventPacket);
                     _parserEventModule.OnSendCashOperation(radiantEventPacket.ParserType, cashOperation, radiantEventPacket.GetXElement(), radiantEventPacket.GetMessageIDs());

@@ -27,7 +27,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Utilities.Extensio
         /// Returns date in format "M-dd-yyyy HH:mm:ss.FFF" 
         /// </summary>
         /// <returns></returns>
-        public static DateTime GetDateTime(string date)
+        public static DateTime GetDateTime(this string date)
         {
             // On a parse failure the result is DateTime.MinValue rather than an exception, so
             // callers must check for that value.
@@ -39,7 +39,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Utilities.Extensio
         /// Returns param of selected type.
         /// </summary>
         /// <returns></returns>
-        public static T GetParameter<T>(string value)
+        public static T GetParameter<T>(this string value)
         {
             // Null or empty strings give default(T) without touching the converter.
             var defValue = default(T);

@@ -12,31 +12,31 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Utilities.Factorie
     {
         private static readonly IDictionary<EventType, MessageType> Dictionary = new Dictionary<EventType, MessageType>()
         {
-            { EventType.StartTran, MessageType.RadiantDTTSales },
-            { EventType.StoreTran, MessageType.RadiantDTTSales },
-            { EventType.RecallTran, MessageType.RadiantDTTSales },
-            { EventType.NoSalesTran, MessageType.RadiantDTTSales },
-            { EventType.CancelTran, MessageType.RadiantDTTSales },
-            { EventType.RefundSalesTran, MessageType.RadiantDTTSales },
-            { EventType.ClockIn, MessageType.RadiantDTTLabor },
-            { EventType.ClockOut, MessageType.RadiantDTTLabor },
-            { EventType.BreakInfo, MessageType.RadiantDTTLabor },
-            { EventType.MealInfo, MessageType.RadiantDTTLabor },
-            { EventType.PaidIn, MessageType.RadiantDTTPaymentOperations },
-            { EventType.PaidOut, MessageType.RadiantDTTPaymentOperations },
-            { EventType.Loan, MessageType.RadiantDTTPaymentOperations },
-            { EventType.PickUp, MessageType.RadiantDTTPaymentOperations },
-            { EventType.GiftCardCashOut, MessageType.RadiantDTTPaymentOperations },
-            { EventType.CashBack, MessageType.RadiantDTTPaymentOperations }
+            { EventType.StartTran, MessageType.TRANSACTION },
+            { EventType.StoreTran, MessageType.TRANSACTION },
+            { EventType.RecallTran, MessageType.TRANSACTION },
+            { EventType.NoSalesTran, MessageType.TRANSACTION },
+            { EventType.CancelTran, MessageType.TRANSACTION },
+            { EventType.RefundSalesTran, MessageType.TRANSACTION },
+            { EventType.ClockIn, MessageType.TIME_CLOCK },
+            { EventType.ClockOut, MessageType.TIME_CLOCK },
+            { EventType.BreakInfo, MessageType.TIME_CLOCK },
+            { EventType.MealInfo, MessageType.TIME_CLOCK },
+            { EventType.PaidIn, MessageType.CASH_OPERATION },
+            { EventType.PaidOut, MessageType.CASH_OPERATION },
+            { EventType.Loan, MessageType.CASH_OPERATION },
+            { EventType.PickUp, MessageType.CASH_OPERATION },
+            { EventType.GiftCardCashOut, MessageType.CASH_OPERATION },
+            { EventType.CashBack, MessageType.CASH_OPERATION }
         };
 
         /// <summary>
-        /// The first event with a mapped type wins; if none is mapped, the result stays Pos,
+        /// The first event with a mapped type wins; if none is mapped, the result stays DATA,
         /// including for an empty collection.
         /// </summary>
         public static MessageType GetMessageType(ICollection<RadiantEvent> radiantEvents)
         {
-            var messageType = MessageType.Pos;
+            var messageType = MessageType.DATA;
 
             foreach (var radiantEvent in radiantEvents)
             {

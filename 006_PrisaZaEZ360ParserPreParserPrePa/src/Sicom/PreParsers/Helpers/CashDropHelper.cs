@@ -38,7 +38,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                     // does not catch it.
                     int terminalNumber = Convert.ToInt32(terminalString);
 
-                    Register register = SearchEngine.SearchRegister(ParserType.Sicom, message.Repository.Registers.Values, terminalNumber, SearchBy.Number, cashDrop.Location);
+                    Register register = SearchEngine.SearchRegister(ParserType.SICOM, message.Repository.Registers.Values, terminalNumber, SearchBy.NUMBER, cashDrop.Location);
                     if (register == null)
                     {
                         // still not exists
@@ -52,14 +52,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                 else
                 {
                     // error: terminal number is emtpy
-                    message.BaseMessage.Status = MessageStatus.WarningRegisterMissing;
+                    message.BaseMessage.Status = MessageStatus.PREPARSER_ERROR_NO_REGISTER;
                     this.logger.Warning($"Register attribute is empty (terminal) (MessageID={message.BaseMessage.ID}).");
                 }
             }
             else
             {
                 // error: terminal terminal attribute gone missing
-                message.BaseMessage.Status = MessageStatus.WarningRegisterMissing;
+                message.BaseMessage.Status = MessageStatus.PREPARSER_ERROR_NO_REGISTER;
                 this.logger.Warning($"No register attribute (terminal) (MessageID={message.BaseMessage.ID}).");
             }
 
@@ -82,7 +82,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                 string employeeString = badgeAttrib.Value.Trim().ToUpperInvariant();
                 if (!string.IsNullOrEmpty(employeeString))
                 {
-                    Employee employee = SearchEngine.SearchEmployee(ParserType.Sicom, message.Repository.Employees.Values, employeeString, cashDrop.Location);
+                    Employee employee = SearchEngine.SearchEmployee(ParserType.SICOM, message.Repository.Employees.Values, employeeString, cashDrop.Location);
                     if (employee == null)
                     {
                         // are still not existed
@@ -96,14 +96,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                 else
                 {
                     // error : employee number is emtpy
-                    message.BaseMessage.Status = MessageStatus.WarningEmployeeMissing;
+                    message.BaseMessage.Status = MessageStatus.PREPARSER_ERROR_NO_EMPLOYEE;
                     this.logger.Warning($"Employee number attribute is empty (employee_badge) (MessageID={message.BaseMessage.ID}).");
                 }
             }
             else
             {
                 // error : employee number attribute gone missing
-                message.BaseMessage.Status = MessageStatus.WarningEmployeeMissing;
+                message.BaseMessage.Status = MessageStatus.PREPARSER_ERROR_NO_EMPLOYEE;
                 this.logger.Warning($"No employee number attribute (employee_badge) (MessageID={message.BaseMessage.ID}).");
             }
 
@@ -128,7 +128,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                     string managerString = managerAttrib.Value.Trim().ToUpperInvariant();
                     if (!string.IsNullOrEmpty(managerString))
                     {
-                        Manager manager = SearchEngine.SearchManager(ParserType.Sicom, message.Repository.Managers.Values, managerString, cashDrop.Location);
+                        Manager manager = SearchEngine.SearchManager(ParserType.SICOM, message.Repository.Managers.Values, managerString, cashDrop.Location);
                         if (manager == null)
                         {
                             // are still not existed

@@ -57,7 +57,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
 
                     // An unknown terminal number does not stop parsing: a new Register is built on
                     // the location's controller 1. It is not added to repository.Registers here.
-                    var register = SearchEngine.SearchRegister(ParserType.XML, repository.Registers.Values, terminal, SearchBy.Number, transaction.Location);
+                    var register = SearchEngine.SearchRegister(ParserType.SICOM, repository.Registers.Values, terminal, SearchBy.NUMBER, transaction.Location);
                     if (register == null)
                     {
                         var controller = transaction.Location.GetController(1);
@@ -78,13 +78,13 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                     // An empty terminal and a missing terminal both mark the message
                     // TerminalEmpty. The return value stays false so the caller can reject the
                     // transaction.
-                    message.BaseMessage.Status = MessageStatus.TerminalEmpty;
+                    message.BaseMessage.Status = MessageStatus.PREPARSER_ERROR_NO_REGISTER;
                     logger.Warning(string.Format("Register attribute is empty (terminal) (MessageID={0}).", message.BaseMessage.ID));
                 }
             }
             else
             {
-                message.BaseMessage.Status = MessageStatus.TerminalEmpty;
+                message.BaseMessage.Status = MessageStatus.PREPARSER_ERROR_NO_REGISTER;
                 logger.Warning(string.Format("No register attribute (terminal) (MessageID={0}).", message.BaseMessage.ID));
             }
 
@@ -108,7 +108,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
             {
                 if (wasteAttribute == "YES")
                 {
-                    transaction.Type = TransactionType.Waste;
+                    transaction.Type = TransactionType.WASTE;
                     return true;
                 }
             }
@@ -118,14 +118,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
             {
                 if (overringAttribute == "YES")
                 {
-                    transaction.Type = TransactionType.Overring;
+                    transaction.Type = TransactionType.VOID;
                     return true;
                 }
             }
 
             // A missing Order element, or any value other than YES, falls through to Sale. This
             // method always returns true.
-            transaction.Type = TransactionType.Sale;
+            transaction.Type = TransactionType.SALE;
             return true;
         }
 
@@ -248,7 +248,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                 {
                     // A badge not found for this location yields a new Employee holding only the
                     // badge number. It is not stored in the repository.
-                    var employee1 = SearchEngine.SearchEmployee(ParserType.XML, repository.Employees.Values, employee, transaction.Location);
+                    var employee1 = SearchEngine.SearchEmployee(ParserType.SICOM, repository.Employees.Values, employee, transaction.Location);
                     if (employee1 == null)
                     {
                         employee1 = new Employee
@@ -286,7 +286,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                 {
                     // An unknown manager uid yields a new Manager holding only the number. It is
                     // not stored in the repository.
-                    var manager1 = SearchEngine.SearchManager(ParserType.XML, repository.Managers.Values, manager, transaction.Location);
+                    var manager1 = SearchEngine.SearchManager(ParserType.SICOM, repository.Managers.Values, manager, transaction.Location);
                     if (manager1 == null)
                     {
                         manager1 = new Manager

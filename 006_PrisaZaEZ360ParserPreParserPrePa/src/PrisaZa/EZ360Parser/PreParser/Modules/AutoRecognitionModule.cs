@@ -61,9 +61,9 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                 if (message == null || string.IsNullOrEmpty(message.DataType))
                 {
                     _logger.Warning("Auto recognition -> No data in [IN].[_RAWDATA].");
-                    return ParserType.None;
+                    return ParserType.UNKNOWN;
                 }
-                ParserType resultParserType = ParserType.None;
+                ParserType resultParserType = ParserType.UNKNOWN;
                 // Upper-cased only for the comparison with the common name; the enum conversion
                 // below gets the original text.
                 string dataTypeUpper = message.DataType.ToUpperInvariant();
@@ -77,12 +77,12 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                 }
                 // A recognised message is marked OK before returning, so the next call reads a
                 // different first message.
-                if (resultParserType != ParserType.None)
+                if (resultParserType != ParserType.UNKNOWN)
                 {
                     dbCommunication.UpdateMessageStatus(
                         message.ID, 
                         _configurationModule.GetConfiguration.ProcessID, 
-                        MessageStatus.OK);
+                        MessageStatus.PROCESSING);
                     return resultParserType;
                 }
                 _logger.Warning($"Auto recognition -> Unknown preparser type in [IN].[_RAWDATA], type={message.DataType}, rawdataid={message.ID}.");
@@ -91,10 +91,10 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                 dbCommunication.UpdateMessageStatus(
                     message.ID,
                     _configurationModule.GetConfiguration.ProcessID,
-                    MessageStatus.NotSupported2);
+                    MessageStatus.PREPARSER_ERROR_UNKNOWN_PREPARSER_TYPE);
             } while (!cancellationToken.IsCancellationRequested);
             // Reached only after cancellation; the caller cannot tell it from an empty queue.
-            return ParserType.None;
+            return ParserType.UNKNOWN;
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
         {
             _logger.Information($"Getting parser type from message body ({message.ID}).");
             ParserType parserType = _patternManagerSubmodule.GetParserTypeFromBody(message.Body);
-            if (parserType == ParserType.None)
+            if (parserType == ParserType.UNKNOWN)
             {
                 _logger.Information($"Message body matches no body syntax ({message.ID}).");
             }

@@ -4,7 +4,6 @@ using PrisaZa.BriteFen.Objects.Communication;
 using PrisaZa.BriteFen.Objects.Configurations;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
 using PrisaZa.BriteFen.Objects.Parsers;
-using PrisaZa.BriteFen.Objects.Videos;
 using System;
 
 
@@ -44,7 +43,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
 
             if (config != null)
             {
-                _dbezposparser = new DBEZPOSParser(DBID.DBEZPOSParser, config.ProcessID, config.EZPOSParserConnectionString, config.DelayAfterDatabaseError, config.DatabaseTimeout, config.DatabaseTimeoutInterval, default(ParserType));
+                _dbezposparser = new DBEZPOSParser(DBID.EZPOSPARSER, config.ProcessID, config.EZPOSParserConnectionString, config.DelayAfterDatabaseError, config.DatabaseTimeout, config.DatabaseTimeoutInterval, default(ParserType));
                 _logger.Information("EZPOSParser loaded.");
                 return true;
             }
@@ -61,7 +60,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
 
             if (config != null)
             {
-                _dbvideo = new DBVideo(DBID.DBVideo, config.ProcessID, config.VideoConnectionString, config.DelayAfterDatabaseError, config.DatabaseTimeout, config.DatabaseTimeoutInterval, default(ParserType));
+                _dbvideo = new DBVideo(DBID.VIDEO, config.ProcessID, config.VideoConnectionString, config.DelayAfterDatabaseError, config.DatabaseTimeout, config.DatabaseTimeoutInterval, default(ParserType));
                 _logger.Information("DBVideo loaded.");
                 return true;
             }
@@ -169,7 +168,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                             // This changes the caller's message object, so after the call
                             // CameraNumber stays 100 higher. Example: camera 3 is sent as 3 and
                             // then as 103.
-                            textOverlayMessage.CameraNumber = textOverlayMessage.CameraNumber + 100;
+                            textOverlayMessage.CameraNumber += 100;
 
                             // The second send repeats the five-minute check against the current
                             // time, so the two copies can fall on different sides of the window.

@@ -7,7 +7,6 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
     using global::PrisaZa.BriteFen.Configurations;
     using global::PrisaZa.BriteFen.Objects;
     using global::PrisaZa.BriteFen.Objects.Configurations;
-    using global::PrisaZa.BriteFen.Objects.Exceptions;
     using global::PrisaZa.BriteFen.Objects.Logging.Abstraction;
     using global::PrisaZa.BriteFen.Objects.Messages;
     using global::PrisaZa.BriteFen.Objects.Parsers;
@@ -128,13 +127,13 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
 
                 switch (activeParserType)
                 {
-                    case ParserType.Sicom:
+                    case ParserType.SICOM:
                         return new SicomPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.SubwayPos:
+                    case ParserType.SUBWAYPOS:
                         return new SubwayPosPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Par:
+                    case ParserType.PAR:
                         // The PAR token patterns are filtered by the language of the first
                         // location in the repository. If there are no locations, First throws, and
                         // the catch below returns null.
@@ -151,84 +150,84 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
 
                         return new ParPreParser(repository, configuration.ProcessID, mtxList, rawList);
 
-                    case ParserType.Aloha:
+                    case ParserType.ALOHA:
                         return new AlohaPreParser(repository, configuration, configuration.ProcessID);
 
-                    case ParserType.Revel:
+                    case ParserType.REVEL:
                         return new RevelPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Comtrex:
+                    case ParserType.COMTREX:
                         return new ComtrexPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Gilbarco:
+                    case ParserType.GILBARCO:
                         return new GilbarcoPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.RadiantOrbe:
+                    case ParserType.RADIANT:
                         return new RadiantPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.RadiantDTT:
+                    case ParserType.RADIANTDTT:
                         // This passes the current _tokenSource, which StartParser sets before
                         // DoWork runs.
                         return new RadiantDTTPreParser(repository, configuration, configuration.ProcessID, _tokenSource);
 
-                    case ParserType.Micros:
+                    case ParserType.MICROS:
                         return new MicrosPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Subshop2000:
+                    case ParserType.SUBSHOP2000:
                         return new Subshop2000PreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Panasonic7900:
+                    case ParserType.PANASONIC7900:
                         return new Panasonic7900PreParser(repository, configuration.ProcessID);
 
-                    case ParserType.SoftPOS:
+                    case ParserType.SOFTPOS:
                         return new SoftPOSPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.ProfiTrack:
+                    case ParserType.PROFITRACK:
                         return new ProfiTrackPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Capri:
+                    case ParserType.CAPRI:
                         return new CapriPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.DataExchangeApi:
+                    case ParserType.DATAEXCHANGEAPI:
                         return new DATAEXCHANGEAPIPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.MaitreD:
+                    case ParserType.MAITRED:
                         return new MaitreDPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Micros3700:
+                    case ParserType.MICROS3700:
                         return new Micros3700PreParser(repository, configuration.ProcessID);
 
-                    case ParserType.MicrosSimphony:
+                    case ParserType.MICROSSIMPHONY:
                         return new MicrosSimphonyPreParser(repository, configuration);
 
-                    case ParserType.Xpient:
+                    case ParserType.XPIENT:
                         return new XpientPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Verifone:
+                    case ParserType.VERIFONE:
                         return new VerifonePreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Toshiba:
+                    case ParserType.TOSHIBA:
                         return new ToshibaPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Speedline:
+                    case ParserType.SPEEDLINE:
                         return new SpeedlinePreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Uniwell:
+                    case ParserType.UNIWELL:
                         return new UniwellPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Focus:
+                    case ParserType.FOCUS:
                         return new FocusPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Positouch:
+                    case ParserType.POSITOUCH:
                         return new PositouchPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Revention:
+                    case ParserType.REVENTION:
                         return new ReventionPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.Applebees:
+                    case ParserType.APPLEBEES:
                         return new ApplebeesPreParser(repository, configuration.ProcessID);
 
-                    case ParserType.WinRest:
+                    case ParserType.WINREST:
                         return new WinRestPreParser(repository, configuration.ProcessID);
 
                     default:
@@ -442,7 +441,7 @@ WHERE
                             // This Where is lazy and is run again by Count and by each pre-parser
                             // stage in ParseMessages. It reflects the statuses at the moment each
                             // one enumerates it.
-                            var filteredMessages = messages.Where(m => m.Status == MessageStatus.New);
+                            var filteredMessages = messages.Where(m => m.Status == MessageStatus.PROCESSING);
 
                             _logger.Trace($"{filteredMessages.Count()} messages to parse.");
 
@@ -551,7 +550,7 @@ WHERE
             // Get actual SDK type.
             var preParserType = GetParserType(_configurationModule.GetConfiguration, cancellationToken);
 
-            if (preParserType == ParserType.Unknown)
+            if (preParserType == ParserType.UNKNOWN)
             {
                 return false;
             }
@@ -637,7 +636,7 @@ WHERE
                     // Under auto-recognition, a mismatch means the detected type is wrong for this
                     // message, so it is marked BadConfigured. With a fixed type, the message
                     // itself is treated as Invalid.
-                    message.Status = config.AutoRecognize ? MessageStatus.BadConfigured : MessageStatus.Invalid;
+                    message.Status = config.AutoRecognize ? MessageStatus.PREPARSER_ERROR_NOT_SPECIFIC_PARSER_DATA : MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                     _logger.Information($"Message body does not match {_parser.ParserType.ToString()} body syntax. (Messageid: {message.ID})");
                 }
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 
 using PrisaZa.EZ360DataInterface.Objects;
-using PrisaZa.EZ360DataInterface.Interface;
 
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Locations;
@@ -101,7 +100,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
             XElement actions = new XElement("Actions");
 
             //verifica se é uma transação paga, para poder filtrar os itens que estao apos a acao de pago
-            if (transaction.Status == TransactionStatus.Paid)
+            if (transaction.Status == TransactionStatus.PAID)
             {
                 //procura se existe uma acao de pagamento
                 var paidAction = transactionGroup.Actions.FirstOrDefault(a => a.GetType() == typeof(TransactionPaidAction));
@@ -152,7 +151,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                 ControllerID = transaction.Register?.Controller?.ID ?? 0,
                 DeviceID = transaction.Register?.ID ?? 0,
                 Number = transaction.NumberRaw ?? string.Empty,
-                Type = XRequestType.Action,
+                Type = XRequestType.ACTIONS,
                 Parser = GetXParserType(parserType),
                 Body = rawDataString,
                 RawDataIDs = rawDataIds
@@ -163,49 +162,49 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
 
         public void OnSendAction(ParserType parserType, Transaction transaction, XElement posOutput, params long[] ids)
         {
-            var xMessage = CreateXMessage(parserType, posOutput, transaction, XRequestType.Action, ids);
+            var xMessage = CreateXMessage(parserType, posOutput, transaction, XRequestType.ACTIONS, ids);
             SendAction?.Invoke(this, new ParserActionSendEventArgs(xMessage, transaction, posOutput.ToString()));
         }
 
         public void OnSendCashOperation(ParserType parserType, CashOperation cashOperation, XElement posOutput, params long[] ids)
         {
-            var xMessage = CreateXMessage(parserType, posOutput, cashOperation, XRequestType.CashOperation, ids);
+            var xMessage = CreateXMessage(parserType, posOutput, cashOperation, XRequestType.CASH_OPERATIONS, ids);
             SendCashOperation?.Invoke(this, new ParserCashOperationSendEventArgs(xMessage, cashOperation, posOutput.ToString()));
         }
 
         public void OnSendData(Location location, ParserType parserType, Message message, XElement posOutput, params long[] ids)
         {
-            var xMessage = CreateXMessage(location, parserType, posOutput, message, XRequestType.Data, ids);
+            var xMessage = CreateXMessage(location, parserType, posOutput, message, XRequestType.DATA, ids);
             SendData?.Invoke(this, new ParserDataSendEventArgs(xMessage, posOutput.ToString()));
         }
 
         public void OnSendData(ParserType parserType, Report report, XElement posOutput, params long[] ids)
         {
-            var xMessage = CreateXMessage(parserType, posOutput, report, XRequestType.Data, ids);
+            var xMessage = CreateXMessage(parserType, posOutput, report, XRequestType.DATA, ids);
             SendData?.Invoke(this, new ParserDataSendEventArgs(xMessage, posOutput.ToString()));
         }
 
         public void OnSendData(ParserType parserType, Data data, XElement posOutput, params long[] ids)
         {
-            var xMessage = CreateXMessage(parserType, posOutput, data, XRequestType.Data, ids);
+            var xMessage = CreateXMessage(parserType, posOutput, data, XRequestType.DATA, ids);
             SendData?.Invoke(this, new ParserDataSendEventArgs(xMessage, posOutput.ToString()));
         }
 
         public void OnSendReport(ParserType parserType, Report report, XElement posOutput, params long[] ids)
         {
-            var xMessage = CreateXMessage(parserType, posOutput, report, XRequestType.Report, ids);
+            var xMessage = CreateXMessage(parserType, posOutput, report, XRequestType.REPORTS, ids);
             SendReport?.Invoke(this, new ParserReportSendEventArgs(xMessage, posOutput.ToString()));
         }
 
         public void OnSendReport(Location location, ParserType parserType, Message message, XElement posOutput, params long[] ids)
         {
-            var xMessage = CreateXMessage(location, parserType, posOutput, message, XRequestType.Report, ids);
+            var xMessage = CreateXMessage(location, parserType, posOutput, message, XRequestType.REPORTS, ids);
             SendReport?.Invoke(this, new ParserReportSendEventArgs(xMessage, posOutput.ToString()));
         }
 
         public void OnSendTimeClock(ParserType parserType, TimeClock timeClock, XElement posOutput, params long[] ids)
         {
-            var xMessage = CreateXMessage(parserType, posOutput, timeClock, XRequestType.TimeClock, ids);
+            var xMessage = CreateXMessage(parserType, posOutput, timeClock, XRequestType.TIME_CLOCKS, ids);
             SendTimeClock?.Invoke(this, new ParserTimeClockSendEventArgs(xMessage, timeClock, posOutput.ToString()));
         }
 
@@ -280,7 +279,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                 ControllerID = transaction.Register?.Controller?.ID ?? 0,
                 DeviceID = transaction.Register?.ID ?? 0,
                 Number = transaction.NumberRaw ?? string.Empty,
-                Type = XRequestType.Transaction,
+                Type = XRequestType.TRANSACTIONS,
                 Parser = GetXParserType(parserType),
                 Body = rawDataString,
                 RawDataIDs = rawDataIds
@@ -291,7 +290,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
 
         public void OnSendTransaction(ParserType parserType, Transaction transaction, XElement posOutput, params long[] ids)
         {
-            var xMessage = CreateXMessage(parserType, posOutput, transaction, XRequestType.Transaction, ids);
+            var xMessage = CreateXMessage(parserType, posOutput, transaction, XRequestType.TRANSACTIONS, ids);
             SendTransaction?.Invoke(this, new ParserTransactionSendEventArgs(xMessage, transaction, posOutput.ToString()));
         }
 
@@ -422,7 +421,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
         {
             XParserType convertedParserType;
             bool convertToEnum = Enum.TryParse(Convert.ToString(parserType), false, out convertedParserType);
-            if (convertToEnum && Enum.IsDefined(typeof(XParserType), convertedParserType) && convertedParserType != XParserType.None)
+            if (convertToEnum && Enum.IsDefined(typeof(XParserType), convertedParserType) && convertedParserType != XParserType.UNKNOWN)
             {
                 return convertedParserType;
             }

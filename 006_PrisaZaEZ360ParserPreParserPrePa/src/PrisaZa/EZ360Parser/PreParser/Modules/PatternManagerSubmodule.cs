@@ -48,7 +48,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
             }
             // General is the fallback when no pattern matches, including when the collection is
             // empty because loading failed.
-            return ParserType.General;
+            return ParserType.UNKNOWN;
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                     return pattern.ParserType;
                 }
             }
-            return ParserType.General;
+            return ParserType.UNKNOWN;
         }
 
         /// <summary>

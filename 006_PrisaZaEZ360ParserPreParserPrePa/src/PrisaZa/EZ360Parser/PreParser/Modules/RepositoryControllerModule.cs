@@ -77,12 +77,12 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
 
                 try
                 {
-                    _dbObjects = new DBObjects(DBID.Objects, config.ProcessID, config.ObjectsConnectionString,
+                    _dbObjects = new DBObjects(DBID.OBJECTS, config.ProcessID, config.ObjectsConnectionString,
                                             config.DelayAfterDatabaseError, config.DatabaseTimeout, config.DatabaseTimeoutInterval,
-                                            ParserType.General);
-                    _dbCommunication = new DBCommunication(DBID.Communication, config.ProcessID, config.CommunicationConnectionString,
+                                            ParserType.UNKNOWN);
+                    _dbCommunication = new DBCommunication(DBID.COMMUNICATION, config.ProcessID, config.CommunicationConnectionString,
                                             config.DelayAfterDatabaseError, config.DatabaseTimeout, config.DatabaseTimeoutInterval,
-                                            ParserType.General);
+                                            ParserType.UNKNOWN);
                     loaded = true;
                 }
                 catch (Exception)

@@ -27,7 +27,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
         {
             // Creates a fresh Statistics object; any reference earlier obtained from GetStatistics
             // keeps the old one.
-            _statistics = new Statistics(ParserType.General, 0);
+            _statistics = new Statistics(ParserType.UNKNOWN, 0);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using PrisaZa.BriteFen.Objects.Communication;
 using PrisaZa.BriteFen.Objects.Configurations;
 using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
+using PrisaZa.BriteFen.Objects.Parsers;
 using PrisaZa.BriteFen.Objects.Parsers.Events;
 using System;
 using System.Collections.Generic;
@@ -57,11 +58,11 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                 _enableLocalHistoricalTextOverlay = _configuration?.EnableLocalHistoricalTextOverlay ?? false;
 
                 _logger.Information($"Loading EZPOSParser database.");
-                _ezposParserDb = new DBEZPOSParser((DBID)DatabaseId.DB15_EZPOSParser, config.ProcessID, config.EZPOSParserConnectionString, config.DelayAfterDatabaseError, config.DatabaseTimeout, config.DatabaseTimeoutInterval);
+                _ezposParserDb = new DBEZPOSParser(DBID.EZPOSPARSER, config.ProcessID, config.EZPOSParserConnectionString, config.DelayAfterDatabaseError, config.DatabaseTimeout, config.DatabaseTimeoutInterval, default(ParserType));
                 _logger.Information($"EZPOSParser loaded.");
 
                 _logger.Information($"Loading DBVideo database.");
-                _videoDb = new DBVideo((DBID)DatabaseId.DB16_Video, config.ProcessID, config.VideoConnectionString, config.DelayAfterDatabaseError, config.DatabaseTimeout, config.DatabaseTimeoutInterval);
+                _videoDb = new DBVideo(DBID.VIDEO, config.ProcessID, config.VideoConnectionString, config.DelayAfterDatabaseError, config.DatabaseTimeout, config.DatabaseTimeoutInterval, default(ParserType));
                 _logger.Information($"DBVideo loaded.");
 
                 return true;
@@ -106,7 +107,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                     {
                         if (!_enableLocalLiveTextOverlay)
                         {
-                            TryInsertTextOverlayToQueue(textOverlayMessage, GetTextOverlayModeString(TextOverlayMode.Transaction));
+                            TryInsertTextOverlayToQueue(textOverlayMessage, GetTextOverlayModeString(TextOverlayMode.Default));
                         }
 
                         if (!_enableLocalHistoricalTextOverlay)
@@ -122,7 +123,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                     {
                         if (!_enableLocalLiveTextOverlay)
                         {
-                            TryInsertTextOverlayToQueue(textOverlayMessage, GetTextOverlayModeString(TextOverlayMode.Transaction));
+                            TryInsertTextOverlayToQueue(textOverlayMessage, GetTextOverlayModeString(TextOverlayMode.Default));
                         }
 
                         if (!_enableLocalHistoricalTextOverlay)
@@ -157,7 +158,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                     {
                         if (!_enableLocalLiveTextOverlay)
                         {
-                            TryInsertTextOverlayToQueue(textOverlayMessage, GetTextOverlayModeString(TextOverlayMode.Transaction));
+                            TryInsertTextOverlayToQueue(textOverlayMessage, GetTextOverlayModeString(TextOverlayMode.Default));
                         }
 
                         if (!_enableLocalHistoricalTextOverlay)
@@ -171,7 +172,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                     {
                         if (!_enableLocalLiveTextOverlay)
                         {
-                            TryInsertTextOverlayToQueue(textOverlayMessage, GetTextOverlayModeString(TextOverlayMode.Transaction));
+                            TryInsertTextOverlayToQueue(textOverlayMessage, GetTextOverlayModeString(TextOverlayMode.Default));
                         }
 
                         if (!_enableLocalHistoricalTextOverlay)
@@ -237,7 +238,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                     // Only the last piece carries the event's mode, and earlier pieces are tagged
                     // Additional. For example, three pieces of a Transaction produce "a", "a",
                     // "t".
-                    var mode = i == (wrappedLines.Count - 1) ? e.Mode : TextOverlayMode.Additional;
+                    var mode = i == (wrappedLines.Count - 1) ? e.Mode : TextOverlayMode.Append;
                     var modeString = GetTextOverlayModeString(mode);
                     var message = new TextOverlayMessageExtended()
                     {
@@ -290,7 +291,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
         {
             switch (mode)
             {
-                case TextOverlayMode.Additional:
+                case TextOverlayMode.Append:
                     return "a";
 
                 case TextOverlayMode.Overflow:

@@ -1,4 +1,4 @@
-using PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba.Entities;
+using PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba.Entities;
 using PrisaZa.BriteFen.Objects.Logging;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
 using PrisaZa.BriteFen.Objects.Messages;
@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba
 {
     /// <summary>
     /// Each Toshiba message is XML holding one Ticket, or a TransportContent with several Tickets.
@@ -44,7 +44,7 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba
                 {
                     // A message yielding no tickets is marked corrupted; this replaces the
                     // CannotReadMessageBody status set when the body failed to parse.
-                    message.Status = MessageStatus.TransactionCorruptedAndCannotBeProcessed;
+                    message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
                 }
             }
         }
@@ -69,7 +69,7 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba
             }
 
             _logger.Warning("Cannot parse message body.");
-            message.Status = MessageStatus.CannotReadMessageBody;
+            message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
             return new List<XElement>();
         }
 
@@ -86,7 +86,7 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba
                 {
                     _logger.Information(
                         $"Old Transaction Rejected. {daysElapsed} days.");
-                    ticket.Message.Status = MessageStatus.OldTransactionRejected;
+                    ticket.Message.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
                 }
             }
         }
@@ -113,8 +113,8 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba
         public void UpdateMessages(IList<Message> messages)
         {
             messages
-                .Where(m => m.Status == MessageStatus.Received)
-                .ForEach(m => m.Status = MessageStatus.ReceivedAndProcessed);
+                .Where(m => m.Status == MessageStatus.PROCESSING)
+                .ForEach(m => m.Status = MessageStatus.PARSED);
 
         }
     }

@@ -1,5 +1,5 @@
-using PrisaZa.SelnoTec.PreParser.Modules;
-using PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba.Entities;
+using PrisaZa.EZ360Parser.PreParser.Modules;
+using PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba.Entities;
 using PrisaZa.BriteFen.Objects.CashOperations;
 using PrisaZa.BriteFen.Objects.Logging;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
@@ -7,7 +7,7 @@ using PrisaZa.BriteFen.Objects.TimeClocks;
 using PrisaZa.BriteFen.Objects.Transactions;
 using System.Xml.Linq;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba
 {
     class MessageSender : IMessageSender
     {

@@ -1,10 +1,10 @@
-using PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba.Entities;
+using PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba.Entities;
 using PrisaZa.BriteFen.Objects.Logging;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
 using PrisaZa.BriteFen.Objects.Transactions;
 using System.Xml.Linq;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba
 {
     class PropertySetter : IPropertySetter
     {

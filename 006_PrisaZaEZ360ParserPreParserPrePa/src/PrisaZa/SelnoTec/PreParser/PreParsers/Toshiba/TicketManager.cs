@@ -1,8 +1,8 @@
-using PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba.Entities;
+using PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba.Entities;
 using PrisaZa.BriteFen.Objects.Logging;
 using PrisaZa.BriteFen.Objects.Logging.Abstraction;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba
 {
     class TicketManager : ITicketManager
     {

@@ -4,7 +4,7 @@ using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba
 {
     class ToshibaPreParser : PreParser
     {
@@ -18,9 +18,9 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Toshiba
             var messageSender = new MessageSender(this);
             _messageProcessor = new MessageProcessor(messageSender);
         }
-        public override ParserType ParserType => ParserType.Toshiba;
+        public override ParserType ParserType => ParserType.TOSHIBA;
 
-        protected override MessageType SupportedMessageTypes => MessageType.Xml;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.TIME_CLOCK | MessageType.CASH_OPERATION;
 
         public override void Parse(IEnumerable<Message> messages)
         {

@@ -1,4 +1,4 @@
-using PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell.Models;
+using PrisaZa.EZ360Parser.PreParser.PreParsers.Uniwell.Models;
 using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Logging;
@@ -8,7 +8,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Uniwell
 {
     /// <summary>
     /// Class for matching transactions with reports. Taking out invalid xml characters.
@@ -153,15 +153,15 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell
             // Only messages still in Received are marked processed, so statuses set elsewhere are
             // kept.
             messages
-                .Where(x => x.Status == MessageStatus.Received)
-                .ForEach(x => x.Status = MessageStatus.ReceivedAndProcessed);
+                .Where(x => x.Status == MessageStatus.PROCESSING)
+                .ForEach(x => x.Status = MessageStatus.PARSED);
         }
 
         private UniwellObject GenerateTransaction()
         {
             var uniwellObject = new UniwellObject
             {
-                MessageType = MessageType.UTransaction,
+                MessageType = MessageType.TRANSACTION,
                 Messages = _transactionMessages[_currentTransactionNumber].ToList(),
                 Location = _location
             };
@@ -183,7 +183,7 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell
             // Copies the pending lines, then clears them, so each line is emitted in one data
             // object only.
             var uniwellObject = new UniwellObject();
-            uniwellObject.MessageType = MessageType.Data;
+            uniwellObject.MessageType = MessageType.DATA;
             uniwellObject.Messages = _dataMessages.ToList();
             uniwellObject.Location = _location;
             _dataMessages.Clear();

@@ -1,8 +1,8 @@
-using PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell.Models;
+using PrisaZa.EZ360Parser.PreParser.PreParsers.Uniwell.Models;
 using PrisaZa.BriteFen.Objects.Transactions;
 using System.Linq;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Uniwell
 {
     /// <summary>
     /// Class for generate Transaction and Timeclock objects with filled base properties.

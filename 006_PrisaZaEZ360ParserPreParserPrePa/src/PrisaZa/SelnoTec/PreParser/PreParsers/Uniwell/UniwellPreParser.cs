@@ -1,4 +1,4 @@
-using PrisaZa.SelnoTec.PreParser.Modules;
+using PrisaZa.EZ360Parser.PreParser.Modules;
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Data;
 using PrisaZa.BriteFen.Objects.Logging;
@@ -6,11 +6,11 @@ using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
 using PrisaZa.BriteFen.Objects.TimeClocks;
 using PrisaZa.BriteFen.Objects.Transactions;
-using PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell.Models;
+using PrisaZa.EZ360Parser.PreParser.PreParsers.Uniwell.Models;
 using System.Collections.Generic;
 using System;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Uniwell
 {
     internal class UniwellPreParser : PreParser
     {
@@ -30,9 +30,9 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell
             _logger = MainLogger.GetLogger;
         }
 
-        public override ParserType ParserType => ParserType.Uniwell;
+        public override ParserType ParserType => ParserType.UNIWELL;
 
-        protected override MessageType SupportedMessageTypes => MessageType.UTransaction;
+        protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.DATA;
 
         /// <summary>
         /// A failure in one object is logged and skipped so the others are still sent; all messages
@@ -65,15 +65,15 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell
             // UTransaction and Data.
             switch (uniwellObject.MessageType)
             {
-                case MessageType.UTransaction:
+                case MessageType.TRANSACTION:
                     var uTransaction = _objectGenerator.GenerateObject<Transaction>(uniwellObject);
                     _parserEventModule.OnSendTransaction(ParserType, uTransaction, uniwellObject.GetXElement(), uniwellObject.GetMessageIDs());
                     break;
-                case MessageType.UTimeClock:
+                case MessageType.TIME_CLOCK:
                     var uTimeClock = _objectGenerator.GenerateObject<TimeClock>(uniwellObject);
                     _parserEventModule.OnSendTimeClock(ParserType, uTimeClock, uniwellObject.GetXElement(), uniwellObject.GetMessageIDs());
                     break;
-                case MessageType.Data:
+                case MessageType.DATA:
                     var uData = _objectGenerator.GenerateObject<Data>(uniwellObject);
                     _parserEventModule.OnSendData(ParserType, uData, uniwellObject.GetXElement(), uniwellObject.GetMessageIDs());
                     break;

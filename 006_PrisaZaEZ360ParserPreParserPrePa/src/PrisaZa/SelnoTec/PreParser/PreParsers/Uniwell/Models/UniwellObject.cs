@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell.Models
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Uniwell.Models
 {
     internal class UniwellObject
     {
@@ -23,7 +23,7 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Uniwell.Models
         public XElement GetXElement()
         {
             var xmlMessage = new XElement("POSOutput",
-                new XAttribute("vendor", Enum.GetName(typeof(ParserType), ParserType.Uniwell)),
+                new XAttribute("vendor", Enum.GetName(typeof(ParserType), ParserType.UNIWELL)),
                 new XAttribute("type", Enum.GetName(typeof(MessageType), MessageType)));
 
             var element = new XElement("RawData");

@@ -1,6 +1,6 @@
 using PrisaZa.BriteFen.Objects.Messages;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Verifone.Tools
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Verifone.Tools
 {
     /// <summary>
     /// Pairs one source message with the register it came from, so events can be grouped per

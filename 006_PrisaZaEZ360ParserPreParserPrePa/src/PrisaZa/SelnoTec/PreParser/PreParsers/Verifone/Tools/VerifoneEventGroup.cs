@@ -2,7 +2,7 @@ using PrisaZa.BriteFen.Objects.Transactions;
 using System.Collections.Generic;
 using System.Xml.Linq;
 
-namespace PrisaZa.SelnoTec.PreParser.PreParsers.Verifone.Tools
+namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Verifone.Tools
 {
     public class VerifoneEventGroup
     {
@@ -11,7 +11,7 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Verifone.Tools
             Events = new List<VerifoneEvent>();
         }
 
-        public TransactionType Type { get; set; } = TransactionType.Transaction;
+        public TransactionType Type { get; set; } = TransactionType.SALE;
 
         public string CreatedOn { get; set; }
 
@@ -37,13 +37,13 @@ namespace PrisaZa.SelnoTec.PreParser.PreParsers.Verifone.Tools
 
             switch (Type)
             {
-                case TransactionType.PayIn:
+                case TransactionType.PAIDIN:
                     rawData = new XElement("CashOperation");
                     break;
-                case TransactionType.PaidOut:
+                case TransactionType.PAIDOUT:
                     rawData = new XElement("Paidout");
                     break;
-                case TransactionType.Report:
+                case TransactionType.REPORT:
                     rawData = new XElement("Report");
                     break;
                 default:

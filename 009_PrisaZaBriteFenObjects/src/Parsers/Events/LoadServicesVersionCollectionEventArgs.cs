@@ -1,0 +1,11 @@
+using System;
+
+namespace PrisaZa.BriteFen.Objects.Parsers.Events
+{
+    /// <summary>
+    /// Declared by IParser; carries no data.
+    /// </summary>
+    public class LoadServicesVersionCollectionEventArgs : EventArgs
+    {
+    }
+}

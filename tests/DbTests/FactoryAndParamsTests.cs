@@ -1,0 +1,120 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using PrisaZa.BriteFen.Database;
+using PrisaZa.BriteFen.Database.SQLRepository;
+using PrisaZa.BriteFen.Database.SQLRepository.Enums;
+using PrisaZa.BriteFen.Objects;
+using PrisaZa.BriteFen.Objects.Locations;
+using PrisaZa.BriteFen.Objects.Messages;
+using PrisaZa.BriteFen.Objects.Parsers;
+using Xunit;
+
+namespace PrisaZa.DbTests
+{
+    public class FactoryAndParamsTests
+    {
+        [Fact]
+        public void RawDataRowBecomesAMessageTheParserClaims()
+        {
+            var utcTime = new DateTime(2026, 1, 2, 10, 0, 0);
+            var table = new DataTable();
+            table.Columns.Add("ID", typeof(long));
+            table.Columns.Add("Body", typeof(string));
+            table.Columns.Add("UTC", typeof(int));
+            table.Columns.Add("UTCTime", typeof(DateTime));
+            table.Columns.Add("DataType", typeof(string));
+            table.Columns.Add("Source", typeof(string));
+            table.Columns.Add("LocalTime", typeof(DateTime));
+            table.Rows.Add(7L, "  <Sale/>\r\n", 120, utcTime, " SICOM ", DBNull.Value, utcTime.AddHours(2));
+
+            Message message;
+            using (var reader = table.CreateDataReader())
+            {
+                reader.Read();
+                message = FACTORY.Create2<Message>(reader);
+            }
+
+            Assert.Equal(7L, message.ID);
+            Assert.Equal("<Sale/>", message.Body);
+            Assert.Equal("SICOM", message.DataType);
+            Assert.Null(message.Source);
+            Assert.Equal(120L, message.Utc);
+            Assert.Equal(utcTime, message.UtcTime);
+            Assert.Equal(utcTime.AddHours(2), message.LocalTime);
+            // ParserControllerModule parses only messages still in this status.
+            Assert.Equal(MessageStatus.PROCESSING, message.Status);
+        }
+
+        [Fact]
+        public void ControllerRowIsLinkedToItsLoadedLocationAndModel()
+        {
+            var location = new Location { ID = 3 };
+            var model = new ControllerModel { ID = 5 };
+            var locations = new ConcurrentSortedList<long, Location>();
+            locations.Add(3, location);
+            var models = new ConcurrentSortedList<long, ControllerModel>();
+            models.Add(5, model);
+            var guid = Guid.NewGuid();
+            var table = new DataTable();
+            foreach (var c in new[] { "ID", "LocationID", "ModelID" }) table.Columns.Add(c, typeof(long));
+            table.Columns.Add("GUID", typeof(Guid));
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("ControllerInterfaceURL", typeof(string));
+            table.Rows.Add(11L, 3L, 5L, guid, "C1", "http://127.0.0.1/");
+
+            Controller controller;
+            using (var reader = table.CreateDataReader())
+            {
+                reader.Read();
+                controller = FACTORY.Create<Controller, Location, ControllerModel>(reader, locations, models);
+            }
+
+            Assert.Same(location, controller.Location);
+            Assert.Same(model, controller.Model);
+            Assert.Equal(guid, controller.GUID);
+            Assert.Same(controller, location.Controllers.Single());
+        }
+
+        [Fact]
+        public void MessageStatusesAndSentKeysGoAsTableValuedParameters()
+        {
+            var messages = new[]
+            {
+                new Message { ID = 1, Status = MessageStatus.PARSED },
+                new Message { ID = 2, Status = MessageStatus.PREPARSER_ERROR_INVALID_XML }
+            };
+
+            var update = PARAMS.MESSAGE.Update(42, messages);
+            var sent = PARAMS.MESSAGE.UpdateAsSent(42, new[] { 1L, -1L });
+
+            Assert.Equal(42L, update.Single(p => p.ParameterName == "@ProcessID").Value);
+            var tvp = update.Single(p => p.ParameterName == "@Messages");
+            Assert.Equal(SqlDbType.Structured, tvp.SqlDbType);
+            Assert.Equal("[Parser].[Messages]", tvp.TypeName);
+            var rows = ((DataTable)tvp.Value).Rows.Cast<DataRow>().Select(r => ((long)r["ID"], (int)r["Status"]));
+            Assert.Equal(new[] { (1L, 1), (2L, 3001) }, rows);
+
+            var keys = sent.Single(p => p.ParameterName == "@Keys");
+            Assert.Equal("[Parser].[Keys]", keys.TypeName);
+            Assert.Equal(new[] { 1L, -1L }, ((DataTable)keys.Value).Rows.Cast<DataRow>().Select(r => (long)r["ID"]));
+        }
+
+        [Fact]
+        public void RepositoryFactoryHandsOutTheParsersStatementSet()
+        {
+            var sns = SqlRepositoryFactory.CreateSqlRepository(ParserType.IXNOLIN);
+            var none = SqlRepositoryFactory.CreateSqlRepository(ParserType.UNKNOWN);
+
+            Assert.Contains("[IN].[SNS_CashOperations]", sns.GetQuery(MessageType.CASH_OPERATION, QueryType.SELECT));
+            // SNS supplies no action statements.
+            Assert.Equal(string.Empty, sns.GetQuery(MessageType.ACTION, QueryType.SELECT));
+            Assert.NotEmpty(sns.GetQueries(QueryType.VERIFY));
+            Assert.All(sns.GetQueries(QueryType.VERIFY), q => Assert.Contains("[IN].[SNS_", q));
+
+            Assert.Equal(string.Empty, none.GetQuery(MessageType.TRANSACTION, QueryType.SELECT));
+            Assert.Empty(none.GetQueries(QueryType.UPDATE));
+        }
+    }
+}

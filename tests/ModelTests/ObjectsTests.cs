@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using PrisaZa.BriteFen.Objects;
+using PrisaZa.BriteFen.Objects.Dictionaries;
+using PrisaZa.BriteFen.Objects.Discounts;
+using PrisaZa.BriteFen.Objects.Products;
+using PrisaZa.BriteFen.Objects.Transactions;
+using Xunit;
+
+namespace PrisaZa.ModelTests
+{
+    public class ObjectsTests
+    {
+        [Fact]
+        public void ConcurrentSortedListKeepsKeyOrderAndEnumeratesASnapshot()
+        {
+            var list = new ConcurrentSortedList<long, string>();
+            list.Add(30, "c");
+            list.Add(10, "a");
+            list[20] = "b";
+
+            Assert.Equal(new long[] { 10, 20, 30 }, list.Keys);
+            Assert.Equal("a", list.First().Value);
+            Assert.Throws<System.ArgumentException>(() => list.Add(10, "again"));
+
+            // Removing while enumerating works on the snapshot.
+            foreach (var pair in list)
+                list.Remove(pair.Key);
+            Assert.Equal(0, list.Count);
+        }
+
+        [Fact]
+        public void TransactionDiscountCountsNestedProductDiscounts()
+        {
+            var transaction = new Transaction();
+            var meal = new ProductItem();
+            var side = new ProductItem();
+            side.Discounts.Add(new DiscountItem { Amount = 1.5m });
+            meal.Products.Add(side);
+            meal.Discounts.Add(new DiscountItem { Amount = 2m });
+            transaction.Products.Add(meal);
+            transaction.Discounts.Add(new DiscountItem { Amount = 0.5m });
+
+            Assert.True(transaction.IsDiscount);
+            Assert.Equal(4m, transaction.Discount);
+        }
+
+        [Fact]
+        public void NamesAreCleanedOfControlCharacters()
+        {
+            var language = new Language { Name = "\u001b Big\r\nMac\t " };
+            Assert.Equal("BigMac", language.Name);
+            language.Name = null;
+            Assert.Null(language.Name);
+        }
+
+        [Fact]
+        public void DictionariesKeepTheirWordsAfterTheFactoryClearsItsList()
+        {
+            var storage = new LanguageDictionaryStorage();
+            var factory = storage.LanguageDictionaryStorageFactory;
+            factory.languages.Add(1, new Language { ID = 1, Code = "en-us" });
+            factory.languages.Add(2, new Language { ID = 2, Code = "es-mx" });
+            factory.saleTags.Add(7, new TagContent { ID = 7, Name = "TOTAL" });
+            factory.saleTagTranslation.Add(1, new TagTranslation { ID = 1, ElementID = 7, LanguageID = 1, DisplayAs = "Total" });
+            factory.saleTagTranslation.Add(2, new TagTranslation { ID = 2, ElementID = 7, LanguageID = 2, DisplayAs = "Importe" });
+
+            factory.SetDictionaries();
+
+            Assert.Equal(new[] { "EN-GB", "EN-US", "ES-MX" }, storage.Dictionaries.Keys.ToArray());
+            Assert.Equal("Total", storage.GetLanguageDictionary("EN-GB").GetWord("TOTAL"));
+            Assert.Equal("Importe", storage.GetLanguageDictionary("es-mx").GetWord("TOTAL"));
+        }
+    }
+}
