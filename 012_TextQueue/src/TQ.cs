@@ -29,7 +29,7 @@ namespace TextQueue
             }
             catch(MessageQueueException ex)
             {
-                if (ex.MessageQueueErrorCode == MessageQueueErrorCode.IOTimeout)
+                if (IsEmptyQueue(ex))
                 {
                     msg = null;
                     return;
@@ -66,7 +66,7 @@ namespace TextQueue
             }
             catch (MessageQueueException ex)
             {
-                if (ex.MessageQueueErrorCode == MessageQueueErrorCode.IOTimeout)
+                if (IsEmptyQueue(ex))
                 {
                     msg = null;
                     return;
@@ -113,18 +113,18 @@ namespace TextQueue
                 // enable non-admin access (both Peek and Receive)
 				var sidInvoker = new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null);
                 string userInvoker = sidInvoker.Translate(typeof(NTAccount)).Value;
-                queue.SetPermissions(userInvoker, MessageQueueAccessRights.FullControl);
+                SetPermissions(queue, userInvoker);
 
                 var sidEveryone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
                 string userEveryone = sidEveryone.Translate(typeof(NTAccount)).Value;
-                queue.SetPermissions(userEveryone, MessageQueueAccessRights.FullControl);
+                SetPermissions(queue, userEveryone);
             }
             else
             {
                 queue = new MessageQueue(m_QueueName, accessMode);
                 var sidEveryone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
                 string userEveryone = sidEveryone.Translate(typeof(NTAccount)).Value;
-                queue.SetPermissions(userEveryone, MessageQueueAccessRights.FullControl);
+                SetPermissions(queue, userEveryone);
             }
 
             queue.Formatter = new XmlMessageFormatter(new Type[] { typeof(TextMessagePackage) });
@@ -132,6 +132,31 @@ namespace TextQueue
             queue.MessageReadPropertyFilter.TimeToBeReceived = true;
 
             return queue;
+        }
+
+        /// <summary>
+        /// MSMQ reports an empty queue as IOTimeout; Mono's System.Messaging (RabbitMQ provider)
+        /// reports it as Generic "No Message Available".
+        /// </summary>
+        private static bool IsEmptyQueue(MessageQueueException ex)
+        {
+            return ex.MessageQueueErrorCode == MessageQueueErrorCode.IOTimeout
+                || (ex.MessageQueueErrorCode == MessageQueueErrorCode.Generic && Type.GetType("Mono.Runtime") != null);
+        }
+
+        /// <summary>
+        /// Mono's System.Messaging has no queue permissions (NotImplementedException); the broker
+        /// behind it grants access on its own.
+        /// </summary>
+        private static void SetPermissions(MessageQueue queue, string user)
+        {
+            try
+            {
+                queue.SetPermissions(user, MessageQueueAccessRights.FullControl);
+            }
+            catch (NotImplementedException)
+            {
+            }
         }
 
         private static void RemoveOldMessages()
@@ -150,7 +175,7 @@ namespace TextQueue
             }
             catch (MessageQueueException ex)
             {
-                if (ex.MessageQueueErrorCode == MessageQueueErrorCode.IOTimeout)
+                if (IsEmptyQueue(ex))
                 {
                 }
                 else

@@ -63,7 +63,10 @@ namespace PrisaZa.EngineTests
                 ["SenderTimerInterval"] = 100,
                 ["ControlCenterServiceURL"] = "http://127.0.0.1:18081"
             };
-            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configuration.json"), JsonConvert.SerializeObject(configuration, Formatting.Indented));
+            // ConfigManager reads configuration.json beside its own assembly (which a test runner
+            // may have shadow-copied).
+            var programFolder = Path.GetDirectoryName(typeof(PrisaZa.BriteFen.Configurations.ConfigManager).Assembly.Location);
+            File.WriteAllText(Path.Combine(programFolder, "configuration.json"), JsonConvert.SerializeObject(configuration, Formatting.Indented));
         }
 
         /// <summary>Snapshot of [IN].[_RAWDATA]: ID, Status, IsSent.</summary>

@@ -22,7 +22,8 @@ namespace PrisaZa.EZ360Parser.PreParserService.CommandLineHandlers
     {
         private const string ParameterGroupDelimiter = "@@";
         private const string ParameterDelimiter = "::";
-        private const string ConfigFilePath = "configuration.json";
+        // Beside the program, where ConfigManager reads it, whatever the working directory.
+        private static readonly string ConfigFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configuration.json");
 
         internal UpdateConfigurationHandler(string serviceName, string[] args)
         {

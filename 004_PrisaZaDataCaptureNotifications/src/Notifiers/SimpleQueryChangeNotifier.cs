@@ -115,16 +115,16 @@ namespace PrisaZa.DataCaptureNotifications.Notifiers
             try
             {
                 var info = e.Info;
-                // Only insert, update and delete are raised; after raising one, the dependency is
-                // not re-created, so further changes are not reported.
-                if (info == SqlNotificationInfo.Insert || info == SqlNotificationInfo.Update || info == SqlNotificationInfo.Delete)
+                // Only update and delete are raised; after raising one, the dependency is not
+                // re-created, so further changes are not reported.
+                if (info == SqlNotificationInfo.Update || info == SqlNotificationInfo.Delete)
                 {
                     this.Log(LogLevel.Debug, () => $"{string.Format("Change: {0}", e.Info.ToString())}");
                     Change?.Invoke(sender, e.Info);
                 }
                 else
                 {
-                    // Every other notification just re-subscribes silently.
+                    // Every other notification, including inserts, just re-subscribes silently.
                     _ReSetup();
                 }
             }
