@@ -755,70 +755,11 @@ namespace PrisaZa.BriteFen.Database
             return ReadList(factory, sqlCommand, list1, list2, null);
         }
         /// <summary>
-        /// Same retry rules as ReadCollection. The rows are keyed by their ID, so a repeated ID in
-        /// the result throws.
+        /// ReadCollection's rows keyed by their ID.
         /// </summary>
         protected ConcurrentSortedList<long, T> ReadList<T>(Func<IDataRecord, T> factory, string sqlCommand, SqlParameter[] parameters) where T : DBObject
         {
-            var collection = new ConcurrentSortedList<long, T>();
-            var attempt = 0;
-            var timeout = CommandTimeout;
-            var loop = true;
-            while (loop)
-            {
-                // Drop rows read by a failed attempt so that a retry does not add them twice.
-                if (collection.Any()) { collection.Clear(); }
-                using (var connection = new SqlConnection(ConnectionString))
-                using (var command = new SqlCommand { Connection = connection, CommandType = CommandType.Text, CommandText = sqlCommand, CommandTimeout = timeout })
-                {
-                    if (!parameters.IsNullOrEmpty()) { command.Parameters.AddRange(parameters); }
-                    SqlDataReader reader = null;
-                    try
-                    {
-                        connection.Open();
-                        reader = command.ExecuteReader();
-                        while (reader.Read())
-                        {
-                            var item = factory(reader);
-                            if (item != null) { collection.Add(item.ID, item); }
-                        }
-                        loop = false;
-                    }
-                    catch (SqlException e) when (CanContinueOnException(e.Number))
-                    {
-                        if (command.Parameters.Count > 0)
-                        {
-                            command.Parameters.Clear();
-                        }
-                        attempt++;
-                        loop = ContinueAfterTimeout;
-                        if (attempt < MaxNumberOfLoops)
-                        {
-                            OnWarning(attempt, command, e);
-                            timeout += CommandTimeoutInterval;
-                        }
-                        else
-                        {
-                            OnFatal(attempt, command, e);
-                            throw;
-                        }
-                        Thread.Sleep(DelayAfterError);
-                    }
-                    catch (Exception e)
-                    {
-                        attempt++;
-                        OnFatal(attempt, command, e);
-                        logger.Error(string.Format("--->: {0}.", e.GetFullExceptionMessage()), null);
-                        throw;
-                    }
-                    finally
-                    {
-                        if (reader != null)
-                            reader.Close();
-                    }
-                }
-            }
-            return collection;
+            return ReadCollection(factory, sqlCommand, parameters).AsConcurrentSortedList();
         }
         protected ConcurrentSortedList<long, T> ReadList<T, K>(Func<IDataRecord, ConcurrentSortedList<long, K>, T> factory, string sqlCommand, ConcurrentSortedList<long, K> list, SqlParameter[] parameters) where T : DBObject
         {
