@@ -13,6 +13,7 @@ namespace PrisaZa.Stubs.ControlCenterHub
     using System.Linq;
     using System.Net;
     using System.Text;
+    using System.Text.RegularExpressions;
     using System.Threading;
     using System.Threading.Tasks;
     using Newtonsoft.Json;
@@ -146,7 +147,9 @@ namespace PrisaZa.Stubs.ControlCenterHub
         private void Handle(HttpListenerContext context)
         {
             var request = context.Request;
-            var path = request.Url.AbsolutePath.TrimEnd('/').ToLowerInvariant();
+            // Repeated slashes count as one, as in a real web server: a hub address with a
+            // trailing slash gives ".../signalr/hubs" with "//" before it.
+            var path = Regex.Replace(request.Url.AbsolutePath, "/{2,}", "/").TrimEnd('/').ToLowerInvariant();
             try
             {
                 if (path == "/signalr/hubs")
