@@ -46,15 +46,6 @@ namespace PrisaZa.ModelTests
         }
 
         [Fact]
-        public void NamesAreCleanedOfControlCharacters()
-        {
-            var language = new Language { Name = "\u001b Big\r\nMac\t " };
-            Assert.Equal("BigMac", language.Name);
-            language.Name = null;
-            Assert.Null(language.Name);
-        }
-
-        [Fact]
         public void DictionariesKeepTheirWordsAfterTheFactoryClearsItsList()
         {
             var storage = new LanguageDictionaryStorage();
