@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PrisaZa.EZ360ControlCenterService.DataModel.Communication;
 using PrisaZa.EZ360Parser.PreParser;
 using PrisaZa.EZ360Parser.PreParserService.ControlCenterServiceInterface;
 using PrisaZa.Stubs.SqlServer;
+using PrisaZa.Tests.Shared;
 using Xunit;
 
 // configuration.json beside the program and the engine's event singletons rule out parallel runs.
@@ -98,49 +98,23 @@ namespace PrisaZa.OverlayTests
     /// The SQL Server stand-in with one store (register number 3; camera 7 with HQ and LQ video)
     /// and configuration.json beside the program pointing at it.
     /// </summary>
-    internal sealed class Store : IDisposable
+    internal sealed class Store : StandIns, IDisposable
     {
         private readonly SqlServerStandIn _sql = new SqlServerStandIn();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "overlaytests-" + Guid.NewGuid().ToString("N"));
 
         public Store(Dictionary<string, object> settings, params (string Type, string Data)[] rawData)
         {
-            Directory.CreateDirectory(_folder);
-            var seed = new Dictionary<string, object>
-            {
-                ["Brand.Brands"] = new[] { new { BrandID = 1, Name = "Brand" } },
-                ["Controller.Models"] = new[] { new { ModelID = 2, Name = "Controller" } },
-                ["Register.Models"] = new[] { new { ModelID = 1, Name = "Register" } },
-                ["Location.Locations"] = new[] { new { LocationID = 1, LocationGUID = Guid.NewGuid(), BrandID = 1, Name = "Store", DisplayAs = "Store", UTC = 0, Status = "A" } },
-                ["Location.Controllers"] = new[] { new { ControllerID = 1, ControllerGUID = Guid.NewGuid(), LocationID = 1, ModelID = 2, Name = "Controller 1", Status = "A" } },
-                ["Register.Registers"] = new[] { new { RegisterID = 3, RegisterGUID = Guid.NewGuid(), ControllerID = 1, ModelID = 1, Name = "Register 3", Number = 3, CameraID = 1, Status = "A" } },
-                ["Camera.Cameras"] = new[] { new { CameraID = 1, Number = 7, VideoHQ = true, VideoLQ = true, Status = "A" } },
-                ["IN._RAWDATA"] = rawData.Select(r => new { Data = r.Data, UTC = 0, CreatedOn = DateTime.Now, Type = r.Type, Source = "Register 3" }).ToArray(),
-                ["master.sys.databases"] = new[] { new { name = "EZ360Communication", is_broker_enabled = false } }
-            };
-            var seedPath = Path.Combine(_folder, "seed.json");
-            File.WriteAllText(seedPath, JsonConvert.SerializeObject(seed));
-            _sql.Start(0, seedPath);
-
-            string Connection(string catalog) => $"Data Source=127.0.0.1,{_sql.Port};Initial Catalog={catalog};User ID=sa;Password=stub;Encrypt=false";
-            var configuration = new Dictionary<string, object>
-            {
-                ["ProcessID"] = 4343,
-                ["ParserType"] = "SICOM",
-                ["ObjectsConnectionString"] = Connection("EZ360Objects"),
-                ["CommunicationConnectionString"] = Connection("EZ360Communication"),
-                ["EZPOSParserConnectionString"] = Connection("EZPOSParser"),
-                ["VideoConnectionString"] = Connection("EZ360Video"),
-                ["SenderTimerInterval"] = 100
-            };
+            StartSql(_sql, _folder, new { RegisterID = 3, RegisterGUID = Guid.NewGuid(), ControllerID = 1, ModelID = 1, Name = "Register 3", Number = 3, CameraID = 1, Status = "A" },
+                rawData.Select(r => new { Data = r.Data, UTC = 0, CreatedOn = DateTime.Now, Type = r.Type, Source = "Register 3" }).ToArray(),
+                ("Camera.Cameras", new[] { new { CameraID = 1, Number = 7, VideoHQ = true, VideoLQ = true, Status = "A" } }));
+            var configuration = new Dictionary<string, object> { ["ProcessID"] = 4343, ["ParserType"] = "SICOM" };
             foreach (var setting in settings)
             {
                 configuration[setting.Key] = setting.Value;
             }
 
-            // ConfigManager reads configuration.json beside its own assembly.
-            var programFolder = Path.GetDirectoryName(typeof(PrisaZa.BriteFen.Configurations.ConfigManager).Assembly.Location);
-            File.WriteAllText(Path.Combine(programFolder, "configuration.json"), JsonConvert.SerializeObject(configuration, Formatting.Indented));
+            WriteConfiguration(_sql.Port, null, configuration);
         }
 
         public MainProcess Initialized()
@@ -157,22 +131,6 @@ namespace PrisaZa.OverlayTests
             {
                 return _sql.Database[table].Rows.Select(r => (Convert.ToInt32(r["CameraID"]), (string)r["Command"], (string)r["Message"])).ToList();
             }
-        }
-
-        public static bool WaitUntil(Func<bool> condition)
-        {
-            var end = DateTime.UtcNow.AddSeconds(20);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end)
-                {
-                    return false;
-                }
-
-                System.Threading.Thread.Sleep(50);
-            }
-
-            return true;
         }
 
         public void Dispose()

@@ -1,17 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using PrisaZa.BriteFen.Objects;
-using PrisaZa.BriteFen.Objects.Configurations;
 using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers.Events;
 using PrisaZa.EZ360DataInterface.Objects;
 using PrisaZa.EZ360Parser.PreParser;
-using PrisaZa.EZ360Parser.PreParser.Modules;
+using PrisaZa.Tests.Shared;
 using Xunit;
 
 // ParserEventModule is one shared instance, so the tests must not run side by side.
@@ -23,44 +20,13 @@ namespace PrisaZa.Parsers1Tests
     /// One location with controller 1 and register number 3 (ID 100), a loaded configuration on
     /// ParserEventModule, and every send of ParserEventModule recorded in Sent.
     /// </summary>
-    internal sealed class Harness : IDisposable
+    internal sealed class Harness : ParserHarness<ISendEventArgs>
     {
-        public static readonly DateTime Time = new DateTime(2024, 3, 5, 10, 15, 0);
-
-        private readonly ParserEventModule _module = ParserEventModule.GetInstance();
-
         public Harness()
+            : base(new Location { ID = 1, Name = "STORE" }, 10, new Register { ID = 100, Number = 3 }, 7, e => e)
         {
-            var location = new Location { ID = 1, Name = "STORE" };
-            var controller = new Controller { ID = 10, Location = location, Model = new ControllerModel { ID = 1 } };
-            location.Controllers.Add(controller);
-            Register = new Register { ID = 100, Number = 3, Controller = controller };
-
-            Repository = new Repository();
-            Repository.Locations.Add(location.ID, location);
-            Repository.Registers.Add(Register.ID, Register);
-
-            Configuration = new PreParserConfiguration { ProcessID = 7 };
-            var configurationModule = new ConfigurationModule();
-            typeof(ConfigurationModule).GetField("_configuration", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(configurationModule, Configuration);
-            _module.InitializeConfigModule(configurationModule);
-
-            _module.SendTransaction += OnSend;
-            _module.SendAction += OnSend;
-            _module.SendCashOperation += OnSend;
-            _module.SendTimeClock += OnSend;
-            _module.SendReport += OnSend;
-            _module.SendData += OnSend;
+            Events.SendAction += Collect;
         }
-
-        public Repository Repository { get; }
-
-        public Register Register { get; }
-
-        public PreParserConfiguration Configuration { get; }
-
-        public List<ISendEventArgs> Sent { get; } = new List<ISendEventArgs>();
 
         public XMessage Single(XRequestType type)
         {
@@ -98,19 +64,10 @@ namespace PrisaZa.Parsers1Tests
             }
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            _module.SendTransaction -= OnSend;
-            _module.SendAction -= OnSend;
-            _module.SendCashOperation -= OnSend;
-            _module.SendTimeClock -= OnSend;
-            _module.SendReport -= OnSend;
-            _module.SendData -= OnSend;
-        }
-
-        private void OnSend(object sender, ISendEventArgs e)
-        {
-            Sent.Add(e);
+            Events.SendAction -= Collect;
+            base.Dispose();
         }
     }
 }

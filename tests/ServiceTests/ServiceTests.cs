@@ -2,16 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PrisaZa.EZ360Parser.PreParserService;
 using PrisaZa.EZ360Parser.PreParserService.CommandLineHandlers;
 using PrisaZa.EZ360Parser.PreParserService.CommandLineParsers;
 using PrisaZa.Stubs.SqlServer;
 using PrisaZa.Stubs.WebServices;
+using static PrisaZa.Tests.Shared.StandIns;
 using Xunit;
 
 // Both tests that write configuration.json and the engine's singletons rule out parallel runs.
@@ -65,48 +62,20 @@ namespace PrisaZa.ServiceTests
         public void ConsoleRun_ParsesAClaimedMessage_PostsIt_AndMarksItSent()
         {
             var folder = Path.Combine(Path.GetTempPath(), "servicetests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            var seed = new Dictionary<string, object>
-            {
-                ["Brand.Brands"] = new[] { new { BrandID = 1, Name = "Brand" } },
-                ["Controller.Models"] = new[] { new { ModelID = 2, Name = "Controller" } },
-                ["Register.Models"] = new[] { new { ModelID = 1, Name = "Register" } },
-                ["Location.Locations"] = new[] { new { LocationID = 1, LocationGUID = Guid.NewGuid(), BrandID = 1, Name = "Store", DisplayAs = "Store", UTC = 0, Status = "A" } },
-                ["Location.Controllers"] = new[] { new { ControllerID = 1, ControllerGUID = Guid.NewGuid(), LocationID = 1, ModelID = 2, Name = "Controller 1", Status = "A" } },
-                ["Register.Registers"] = new[] { new { RegisterID = 1, RegisterGUID = Guid.NewGuid(), ControllerID = 1, ModelID = 1, Name = "Register 3", Number = 3, Status = "A" } },
-                ["IN._RAWDATA"] = new[] { new { Data = "<Msg terminal=\"3\" employee_badge=\"7\"><Skim amount=\"2550\" manager=\"9\"/></Msg>", UTC = 0, CreatedOn = DateTime.UtcNow, Type = "SICOM", Source = "pos1:1" } },
-                ["master.sys.databases"] = new[] { new { name = "EZ360Communication", is_broker_enabled = false } }
-            };
-            File.WriteAllText(Path.Combine(folder, "seed.json"), JsonConvert.SerializeObject(seed));
-
             var sql = new SqlServerStandIn();
             var webServices = new WebServiceStandIn();
-            sql.Start(0, Path.Combine(folder, "seed.json"));
+            StartSql(sql, folder, new { RegisterID = 1, RegisterGUID = Guid.NewGuid(), ControllerID = 1, ModelID = 1, Name = "Register 3", Number = 3, Status = "A" },
+                new[] { new { Data = "<Msg terminal=\"3\" employee_badge=\"7\"><Skim amount=\"2550\" manager=\"9\"/></Msg>", UTC = 0, CreatedOn = DateTime.UtcNow, Type = "SICOM", Source = "pos1:1" } });
             webServices.Start(FreePort(), Path.Combine(folder, "received.log"));
             try
             {
-                string Connection(string catalog) => $"Data Source=127.0.0.1,{sql.Port};Initial Catalog={catalog};User ID=sa;Password=stub;Encrypt=false";
-                var configuration = new Dictionary<string, object>
+                WriteConfiguration(sql.Port, webServices.BaseAddress, new Dictionary<string, object>
                 {
                     ["ProcessID"] = 1001,
                     ["ParserType"] = "SICOM",
-                    ["ObjectsConnectionString"] = Connection("EZ360Objects"),
-                    ["CommunicationConnectionString"] = Connection("EZ360Communication"),
-                    ["EZPOSParserConnectionString"] = Connection("EZPOSParser"),
-                    ["VideoConnectionString"] = Connection("EZ360Video"),
-                    ["TransactionWebservice"] = webServices.BaseAddress + "/Transactions",
-                    ["ActionWebservice"] = webServices.BaseAddress + "/Actions",
-                    ["CashOperationWebservice"] = webServices.BaseAddress + "/CashOperations",
-                    ["TimeClockWebservice"] = webServices.BaseAddress + "/TimeClocks",
-                    ["DataWebservice"] = webServices.BaseAddress + "/Data",
-                    ["ReportWebservice"] = webServices.BaseAddress + "/Reports",
-                    ["SenderTimerInterval"] = 100,
                     // No hub listens there: the service keeps parsing while it retries.
                     ["ControlCenterServiceURL"] = $"http://127.0.0.1:{FreePort()}"
-                };
-                // ConfigManager reads configuration.json beside its own assembly.
-                var programFolder = Path.GetDirectoryName(typeof(PrisaZa.BriteFen.Configurations.ConfigManager).Assembly.Location);
-                File.WriteAllText(Path.Combine(programFolder, "configuration.json"), JsonConvert.SerializeObject(configuration));
+                });
 
                 var service = new MainService { ServiceName = ServiceName };
                 service.StartService(new[] { "-console" });
@@ -135,29 +104,6 @@ namespace PrisaZa.ServiceTests
                     .Select(r => (r["Status"] == null ? (int?)null : Convert.ToInt32(r["Status"]), r["IsSent"] == null ? (bool?)null : Convert.ToBoolean(r["IsSent"])))
                     .ToList();
             }
-        }
-
-        private static bool WaitUntil(Func<bool> condition)
-        {
-            var end = DateTime.UtcNow.AddSeconds(20);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end)
-                {
-                    return false;
-                }
-                Thread.Sleep(50);
-            }
-            return true;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }
