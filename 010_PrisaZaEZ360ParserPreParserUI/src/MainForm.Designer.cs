@@ -567,7 +567,7 @@ namespace PrisaZa.EZ360Parser.PreParserUI
 			// 
 			// imageList1
 			// 
-			this.imageList1.Images.Add(global::PrisaZa.EZ360Parser.PreParserUI.Properties.Resources.attention_icon_16);
+			this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
 			this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
 			this.imageList1.Images.SetKeyName(0, "attention_icon&16.png");
 			// 

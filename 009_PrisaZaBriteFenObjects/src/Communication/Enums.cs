@@ -11,7 +11,7 @@ namespace PrisaZa.BriteFen.Objects.Communication
         Default = 0,
         Append = 1,
         Replace = 2,
-        Overflow = 9000
+        Overflow = 3
     }
 
     /// <summary>

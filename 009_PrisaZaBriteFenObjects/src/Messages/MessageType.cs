@@ -24,9 +24,9 @@ namespace PrisaZa.BriteFen.Objects.Messages
         /// Equals 0b00111111 (63). Any new flag must be added here too.
         /// </summary>
         ALL = TRANSACTION | ACTION | CASH_OPERATION | DATA | TIME_CLOCK | REPORT,
-        // SoftPOS message kinds (parsers3 range; low six bits clear so no existing flag is set).
-        HEARTBEAT = 9600,
-        IMAGE = 9664,
-        TRANSACTION_VECTORS = 9728
+        // Message kinds that only SoftPOS raw messages carry.
+        HEARTBEAT = 0b01000000,
+        IMAGE = 0b10000000,
+        TRANSACTION_VECTORS = 0b100000000
     }
 }

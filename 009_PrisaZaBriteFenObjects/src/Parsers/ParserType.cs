@@ -80,11 +80,11 @@ namespace PrisaZa.BriteFen.Objects.Parsers
         /// <summary>
         /// Its raw messages are read from the [IN].[SNS_…] tables (MessageReference.InTableName).
         /// </summary>
-        IXNOLIN = 8800,
+        IXNOLIN = 51,
         /// <summary>
         /// Labour inputs the 008 labour writers (LaborDbContext) still tell apart; no pre-parser.
         /// </summary>
-        TEXTFILE = 9800,
-        HARBGEMS = 9801
+        TEXTFILE = 52,
+        HARBGEMS = 53
     }
 }

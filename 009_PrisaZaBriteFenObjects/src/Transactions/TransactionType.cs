@@ -102,15 +102,15 @@ namespace PrisaZa.BriteFen.Objects.Transactions
         /// </summary>
         PAIDIN = 22,
 
-        WASTE = 9200,
+        WASTE = 23,
 
         /// <summary>
         /// PAR sale header: its number gets a zero inserted after the first two digits.
         /// </summary>
-        SALE_HEADER = 9400,
+        SALE_HEADER = 24,
         /// <summary>
         /// Verifone report group (sent as a report, not as a transaction).
         /// </summary>
-        REPORT = 9401
+        REPORT = 25
     }
 }

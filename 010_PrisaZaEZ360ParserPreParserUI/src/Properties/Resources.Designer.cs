@@ -49,16 +49,6 @@ namespace PrisaZa.EZ360Parser.PreParserUI.Properties {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
-        internal static System.Drawing.Bitmap attention_icon_16 {
-            get {
-                object obj = ResourceManager.GetObject("attention_icon&16", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
-        /// </summary>
         internal static System.Drawing.Bitmap cogs_icon_24 {
             get {
                 object obj = ResourceManager.GetObject("cogs_icon&24", resourceCulture);

@@ -5,6 +5,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing
 {
     /// <summary>
     /// Accepts a batch of raw messages for parsing.
+    /// Takes a whole batch so the parser can see messages in their sequence.
     /// </summary>
     internal interface IMessageParser
     {

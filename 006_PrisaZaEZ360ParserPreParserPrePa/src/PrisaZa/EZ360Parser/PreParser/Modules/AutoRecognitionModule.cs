@@ -75,8 +75,8 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                 {
                     resultParserType = message.DataType.ToEnum<ParserType>();
                 }
-                // A recognised message is marked OK before returning, so the next call reads a
-                // different first message.
+                // A recognised message is marked PROCESSING before returning: the row stays in the
+                // queue for the chosen pre-parser to claim and parse.
                 if (resultParserType != ParserType.UNKNOWN)
                 {
                     dbCommunication.UpdateMessageStatus(
