@@ -52,22 +52,23 @@ namespace PrisaZa.Parsers2Tests
         }
 
         [Fact]
-        public void VerifoneLinesOfOneSourceAreOneTransaction()
+        public void VerifoneLinesOfOneRegisterAreOneTransactionOfThatRegister()
         {
             using (var h = new Harness())
             {
                 var lines = new[]
                 {
-                    Harness.Message(1, "1 COFFEE 1.50", "reg1:1"),
-                    Harness.Message(2, "TOTAL 1.50", "reg1:2"),
-                    Harness.Message(3, "1 TEA 1.00", "reg2:1")
+                    Harness.Message(1, "1 COFFEE 1.50", "pos1:3"),
+                    Harness.Message(2, "PAY OUT 12.00", "pos1:4"),
+                    Harness.Message(3, "TOTAL 1.50", "pos1:3")
                 };
                 Harness.Run(h.Create(ParserType.VERIFONE), lines);
 
                 var sent = h.Sent.Where(m => m.Type == XRequestType.TRANSACTIONS).ToList();
                 Assert.Equal(2, sent.Count);
-                Assert.Equal(new long[] { 1, 2 }, sent[0].RawDataIDs);
-                Assert.Contains("Source=\"reg1\"", sent[0].Body);
+                Assert.Equal(new long[] { 1, 3 }, sent[0].RawDataIDs);
+                Assert.Equal(h.Register.ID, sent[0].DeviceID);
+                Assert.Equal(new long[] { 2 }, sent[1].RawDataIDs);
                 Assert.All(lines, m => Assert.Equal(MessageStatus.PARSED, m.Status));
             }
         }

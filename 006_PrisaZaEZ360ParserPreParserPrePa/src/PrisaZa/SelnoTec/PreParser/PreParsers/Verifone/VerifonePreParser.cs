@@ -1,11 +1,9 @@
 using PrisaZa.EZ360Parser.PreParser.Modules;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Verifone.Tools;
 using PrisaZa.BriteFen.Objects;
-using PrisaZa.BriteFen.Objects.CashOperations;
 using PrisaZa.BriteFen.Objects.Logging;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
-using PrisaZa.BriteFen.Objects.Reports;
 using PrisaZa.BriteFen.Objects.Transactions;
 using System;
 using System.Collections.Generic;
@@ -15,9 +13,9 @@ using System.Xml.Linq;
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Verifone
 {
     /// <summary>
-    /// Verifone journal lines, one per message. The lines of one source (the part of Source before
-    /// ':') in a batch form one group, which is closed at the end of the batch and sent by its
-    /// type: a cash operation for pay-ins and paid-outs, a report, or else a transaction.
+    /// Verifone journal lines, one per message. The lines of one register (the whole Source; the
+    /// register number follows ':') in a batch form one group, which is closed at the end of the
+    /// batch and sent as a transaction.
     /// </summary>
     internal class VerifonePreParser : PreParser
     {
@@ -47,7 +45,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Verifone
                     continue;
                 }
 
-                var source = (message.Source ?? string.Empty).Split(':')[0];
+                var source = message.Source ?? string.Empty;
+                int.TryParse(source.Split(':').Last(), out var register);
 
                 if (!groups.TryGetValue(source, out var group))
                 {
@@ -56,12 +55,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Verifone
                         Source = source,
                         CreatedOn = message.LocalTime.ToString("yyyy-MM-dd HH:mm:ss"),
                         Number = message.UtcTime.ToString("yyMMddHHmmssff"),
-                        Register = (int)message.DeviceID
+                        Register = register
                     };
                     groups.Add(source, group);
                 }
 
-                group.Events.Add(new VerifoneEvent { Message = message, Register = (int)message.DeviceID });
+                group.Events.Add(new VerifoneEvent { Message = message, Register = register });
             }
 
             foreach (var group in groups.Values)
@@ -86,28 +85,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Verifone
         {
             var first = group.Events.First().Message;
             var ids = group.Events.Select(e => e.Message.ID).ToArray();
-            var register = SearchEngine.SearchRegister(ParserType, Repository.Registers.Values, group.Register, SearchBy.ID, Location);
+            var register = SearchEngine.SearchRegister(ParserType, Repository.Registers.Values, group.Register, SearchBy.NUMBER, Location);
             var rawData = group.GetRawData();
 
-            switch (group.Type)
-            {
-                case TransactionType.PAIDIN:
-                case TransactionType.PAIDOUT:
-                    var cashOperation = new CashOperation { Type = group.Type };
-                    Fill(cashOperation, group, first, register, rawData);
-                    _parserEventModule.OnSendCashOperation(ParserType, cashOperation, rawData, ids);
-                    break;
-                case TransactionType.REPORT:
-                    var report = new Report();
-                    Fill(report, group, first, register, rawData);
-                    _parserEventModule.OnSendReport(ParserType, report, rawData, ids);
-                    break;
-                default:
-                    var transaction = new Transaction { Type = group.Type };
-                    Fill(transaction, group, first, register, rawData);
-                    _parserEventModule.OnSendTransaction(ParserType, transaction, rawData, ids);
-                    break;
-            }
+            var transaction = new Transaction { Type = group.Type };
+            Fill(transaction, group, first, register, rawData);
+            _parserEventModule.OnSendTransaction(ParserType, transaction, rawData, ids);
         }
 
         private void Fill(IPreParserObject preParserObject, VerifoneEventGroup group, Message first, BriteFen.Objects.Locations.Register register, XElement rawData)
