@@ -48,5 +48,21 @@ namespace PrisaZa.Parsers2Tests
                 Assert.Equal(new long[] { 1, 2, 3, 4, 5, 6 }, h.Single(XRequestType.TRANSACTIONS).RawDataIDs.OrderBy(i => i));
             }
         }
+
+        [Fact]
+        public void ReceiptFramedByPrinterEscapeCodesIsOneSaleWithoutControlCodes()
+        {
+            using (var h = new Harness())
+            {
+                // NUL ESC d NUL ESC a 0 opens the receipt, GS V 0 cuts it.
+                var lines = Lines(1, new[] { "\0\u001bd\0\u001ba0" }.Concat(Receipt.Skip(1).Take(4)).Concat(new[] { "\u001dV0" }).ToArray());
+                Harness.Run(h.Create(ParserType.RADIANT), lines);
+
+                var sent = h.Single(XRequestType.TRANSACTIONS);
+                Assert.Contains("type=\"Sale\"", sent.Body);
+                Assert.DoesNotContain("da0", sent.Body);
+                Assert.Equal(new long[] { 1, 2, 3, 4, 5, 6 }, sent.RawDataIDs.OrderBy(i => i));
+            }
+        }
     }
 }

@@ -99,16 +99,16 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Helpers
         /// Alternation order matters little here because every branch is literal; duplicated
         /// branches are harmless.
         /// </summary>
-        private static readonly string PATTERN = "\0|\n|\x1bG|\x1bd|\x01|\x1ba0|\x0B|\x1d!|\x11|\x1ba0|\x02|\x10|\x02";
-        private static readonly string BEGINNING_OF_TRANSACTIONS = "\0\x1bd\0\x1ba0";
+        private static readonly string PATTERN = "\0|\n|\x1bG|\u001bd|\x01|\u001ba0|\x0B|\x1d!|\x11|\u001ba0|\x02|\x10|\x02";
+        private static readonly string BEGINNING_OF_TRANSACTIONS = "\0\u001bd\0\u001ba0";
         private static readonly string END_OF_TRANSACTIONS = "\x1dV0";
-        private static readonly string SPECIAL_END_OF_TRANSACTIONS = "\x1bd\x01\x1bd\0\x1bd\0\x1ba0";
+        private static readonly string SPECIAL_END_OF_TRANSACTIONS = "\u001bd\x01\u001bd\0\u001bd\0\u001ba0";
         /// <summary>
         /// The trailing empty alternative matches at every position and replaces nothing.
         /// </summary>
-        private static readonly string FIRST_CLEAN = "\0|\n|\x1bG|\x1bd|\x01|\x1ba0|\x0B|\x1d!|\x11|\x1ba0|\x02|\x10|\x02|\x1dV0|\x1bd|\x1ba0|\x01|\x1d|";
+        private static readonly string FIRST_CLEAN = "\0|\n|\x1bG|\u001bd|\x01|\u001ba0|\x0B|\x1d!|\x11|\u001ba0|\x02|\x10|\x02|\x1dV0|\u001bd|\u001ba0|\x01|\x1d|";
         private static readonly string SECOND_CLEAN = @"[^\x09\x0A\x0D\x20-\xD7FF\xE000-\xFFFD\x10000-x10FFFF]";
-        private static readonly string SET_BLANK_SPACE = "\x1bd\x01\x1ba0";
+        private static readonly string SET_BLANK_SPACE = "\u001bd\x01\u001ba0";
         #endregion
 
     }

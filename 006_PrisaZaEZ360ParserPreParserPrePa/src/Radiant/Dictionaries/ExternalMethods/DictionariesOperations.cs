@@ -197,17 +197,17 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Dictionaries.External
         /// </summary>
         private void AddConditions()
         {
-            AddConditionsForBeginnings("\0\x1bd\0\x1ba0");
+            AddConditionsForBeginnings("\0\u001bd\0\u001ba0");
             AddConditionsForBeginnings("WELCOME TO ELROTIA");
 
-            AddConditionsForBeginnings("\x1bd\x01\x1bd\0\x1bd\0\x1ba0");
+            AddConditionsForBeginnings("\u001bd\x01\u001bd\0\u001bd\0\u001ba0");
 
             AddConditionsForEndings("dV0");
             AddConditionsForEndings("\x1dV0");
-            AddConditionsForEndings("\x1bd\x01\x1bd\0\x1bd\0\x1ba0");
+            AddConditionsForEndings("\u001bd\x01\u001bd\0\u001bd\0\u001ba0");
             AddConditionsForEndings("THANK YOU COME BACK AGAIN");
 
-            AddConditionsForUnwantedDataGaps("\x1bd\x01\x1ba0");
+            AddConditionsForUnwantedDataGaps("\u001bd\x01\u001ba0");
 
         }
         #endregion
