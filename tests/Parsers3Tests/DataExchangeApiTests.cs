@@ -44,5 +44,26 @@ namespace PrisaZa.Parsers3Tests
                 Assert.Equal(MessageStatus.PREPARSER_ERROR_INVALID_XML, messages[2].Status);
             }
         }
+
+        [Fact]
+        public void PartsEndingInTransmissionEndAreMergedAndSentOnceAsTheirType()
+        {
+            using (var h = new Harness())
+            {
+                var messages = new List<Message>
+                {
+                    Harness.Message(1, "<M TransID=\"8\"><Header Store=\"1\"/></M>"),
+                    Harness.Message(2, "<M TransID=\"8\"><Transaction><Number>7100</Number></Transaction></M>"),
+                    Harness.Message(3, "<M TransID=\"8\"><Total>5.00</Total>TransmissionEnd</M>"),
+                    Harness.Message(4, "<M TransID=\"9\"><Transaction><Number>7101</Number></Transaction></M>")
+                };
+                new DATAEXCHANGEAPIPreParser(h.Repository, h.Configuration.ProcessID).Parse(messages);
+
+                Assert.Equal(2, h.Sent.Count);
+                Assert.Equal("7101", h.Sent[0].Number);
+                Assert.Equal(XRequestType.TRANSACTIONS, h.Sent[1].Type);
+                Assert.Equal(new long[] { 1, 2, 3 }, h.Sent[1].RawDataIDs);
+            }
+        }
     }
 }

@@ -209,7 +209,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
                         SendReport(posMessage);
                         break;
                     // Any unknown first element starts or extends a package; its type is taken
-                    // from the package's first element when it closes.
+                    // from the package's elements of a known type when it closes.
                     default:
                         // Process
                         ProcessData(posMessage, transID);

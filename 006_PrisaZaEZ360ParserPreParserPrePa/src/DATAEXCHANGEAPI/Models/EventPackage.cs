@@ -72,15 +72,15 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI.Models
         /// </summary>
         private void MergeElements(XElement parentA, XElement parentB)
         {
-            foreach (XElement b in parentB.DescendantNodes())
+            foreach (var b in parentB.Nodes())
             {
                 var found = false;
 
                 foreach (var a in parentA.Descendants())
                 {
-                    if (AreEquivalent(a, b))
+                    if (b is XElement e && AreEquivalent(a, e))
                     {
-                        MergeElements(a, b);
+                        MergeElements(a, e);
                         found = true;
                         break;
                     }
@@ -95,26 +95,28 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI.Models
 
         private MessageType GetPackageType()
         {
-            // The type is cached after the first non-None result; an unrecognised first element
-            // leaves None and is looked up again on each call.
+            // The type is cached after the first non-None result; a package without an element of
+            // a known type leaves None and is looked up again on each call. Its first element is
+            // never one (ParseType sends those at once), so every element is looked at.
             if (type != MessageType.UNKNOWN) return type;
 
-            var element = (XElement) Package.Body.FirstNode;
-
-            switch (element.Name.ToString().ToUpperInvariant())
+            foreach (var element in Package.Body.Elements())
             {
-                case "TRANSACTION":
-                    type = MessageType.TRANSACTION;
-                    break;
-                case "CASHOPERATION":
-                    type = MessageType.CASH_OPERATION;
-                    break;
-                case "REPORT":
-                    type = MessageType.REPORT;
-                    break;
-                case "ATTENDANCE":
-                    type = MessageType.TIME_CLOCK;
-                    break;
+                switch (element.Name.ToString().ToUpperInvariant())
+                {
+                    case "TRANSACTION":
+                        type = MessageType.TRANSACTION;
+                        break;
+                    case "CASHOPERATION":
+                        type = MessageType.CASH_OPERATION;
+                        break;
+                    case "REPORT":
+                        type = MessageType.REPORT;
+                        break;
+                    case "ATTENDANCE":
+                        type = MessageType.TIME_CLOCK;
+                        break;
+                }
             }
 
             return type;
