@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using PrisaZa.BriteFen.Objects.Messages;
@@ -47,6 +48,22 @@ namespace PrisaZa.Parsers3Tests
                 Assert.Equal(h.Register.ID, sent.DeviceID);
                 Assert.Equal(new long[] { 1, 2 }, sent.RawDataIDs);
                 Assert.Equal(MessageStatus.PARSED, second[0].Status);
+            }
+        }
+
+        [Fact]
+        public void WithoutTheAlohaFolderTheItemCategoryStillGivesItemsTheirId()
+        {
+            var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Aloha");
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+
+            using (var h = new Harness())
+            {
+                var parser = new AlohaPreParser(h.Repository, h.Configuration, h.Configuration.ProcessID);
+                parser.Parse(new List<Message> { Harness.Message(1, "<ItemCategoryMessage><Item ItemId=\"4711\" ItemShortName=\"Soup\"/></ItemCategoryMessage>"), Spy(2, "ADD_ITEM", "Description=\"Soup\" Amount=\"3.00\""), Spy(3, "CLOSE_CHECK") });
+
+                Assert.Contains("ItemId=\"4711\"", Assert.Single(h.Sent).Body);
             }
         }
 

@@ -175,12 +175,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries
             try
             {
                 // If the file is missing, an empty root file is written first so the load below
-                // always has a file. Writing fails, and is logged, if the Aloha directory does not
-                // exist.
+                // always has a file; the Aloha directory is created first, as the save paths do.
                 if (!File.Exists($"{_path}{PromotionsXmlUrl}"))
                 {
                     _logger.Warning("Promotions xml not exist, creating new one.");
                     var xml = new XElement("PromotionMessage");
+                    Directory.CreateDirectory($"{_path}/Aloha");
                     File.WriteAllText($"{_path}{PromotionsXmlUrl}", xml.ToString());
                 }
 
@@ -210,6 +210,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries
                 {
                     _logger.Warning("ItemCategory xml not exist, creating new one.");
                     var xml = new XElement("ItemCategoryMessage");
+                    Directory.CreateDirectory($"{_path}/Aloha");
                     File.WriteAllText($"{_path}{ItemCategoryXmlUrl}", xml.ToString());
                 }
 
@@ -238,6 +239,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Dictionaries
                     // The empty tax file uses the root name TenderMessage. Parsing reads only
                     // child elements, so the root name is not checked.
                     var xml = new XElement("TenderMessage");
+                    Directory.CreateDirectory($"{_path}/Aloha");
                     File.WriteAllText($"{_path}{TaxDictionaryMessageUrl}", xml.ToString());
                 }
 
