@@ -403,7 +403,7 @@ namespace PrisaZa.EZ360Parser.PreParserUI
 			var worked = DateTime.Now.Subtract(this._mainProcess.Statistics.Started);
 
 			this.tsslWorked.Text = $@"Worked: {worked.Days:0} days {worked.Hours:00}:{worked.Minutes:00}:{worked.Seconds:00}";
-			this.tsslParsed.Text = $@"Parsed: {this._mainProcess.Statistics.ParsedMessages}";
+			this.tsslParsed.Text = $@"Parsed: {this._mainProcess.Statistics.ParsedRawData}";
 			this.tssSent.Text = $@"Sent: {this._mainProcess.Statistics.SentRequests}";
 			this.tssTransactionQueueToSend.Text = $@"Queue: {this._mainProcess.Statistics.Queue}";
 

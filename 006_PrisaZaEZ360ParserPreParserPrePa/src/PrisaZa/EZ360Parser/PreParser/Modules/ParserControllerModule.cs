@@ -644,12 +644,12 @@ WHERE
 
         private void ParseMessages(IEnumerable<Message> messages)
         {
+            // Counted before parsing: parsed messages leave the filtered sequence.
+            _statisticsModule.LogParsedRawData((long)messages.LongCount());
+
             _parser.BeforeParse(messages);
             _parser.Parse(messages);
             _parser.AfterParse(messages);
-
-            // The count is taken by enumerating the filtered sequence again after AfterParse.
-            _statisticsModule.LogParsedRawData((long)messages.LongCount());
         }
 
         /// <summary>
