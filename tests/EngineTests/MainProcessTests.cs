@@ -1,10 +1,16 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using PrisaZa.BriteFen.Objects;
+using PrisaZa.BriteFen.Objects.Communication;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
+using PrisaZa.BriteFen.Objects.Parsers.Events;
 using PrisaZa.EZ360DataInterface.Objects;
 using PrisaZa.EZ360Parser.PreParser;
 using PrisaZa.EZ360Parser.PreParser.Modules;
+using PrisaZa.Stubs.SqlServer;
 using Xunit;
 
 namespace PrisaZa.EngineTests
@@ -65,6 +71,39 @@ namespace PrisaZa.EngineTests
                 {
                     repositoryControllerModule.CleanUp();
                 }
+            }
+        }
+
+        [Fact]
+        public void CameraAddedToTheDatabaseAfterTheRepositoryLoaded_IsSynchronizedIntoIt_AndItsHqLqVideoGetsTheOverlayRowOnCameraPlus100()
+        {
+            using (var engine = new Engine(false, "SICOM"))
+            {
+                Engine.WriteConfiguration(engine.Sql.Port, null, new Dictionary<string, object>
+                {
+                    ["ProcessID"] = 4242, ["ParserType"] = "SICOM", ["TO_UseOldSystem"] = false, ["EnableLocalHistoricalTextOverlay"] = true, ["DefaultCameraNumber"] = 8
+                });
+                // Initialize reads the repository (RepositoryLoaded), then starts synchronisation:
+                // camera 8 is added to the database in between, so only synchronisation brings it in.
+                Repository repository = null;
+                EventHandler<ParserRepositoryEventArgs> addCamera = (s, e) =>
+                {
+                    repository = e.Repository;
+                    lock (engine.Sql.Database.Lock)
+                        engine.Sql.Database["Camera.Cameras"].Rows.Add(new Row { ["CameraID"] = 2L, ["Number"] = (short)8, ["VideoHQ"] = true, ["VideoLQ"] = true, ["Status"] = "A" });
+                };
+                EventModule.GetInstance().RepositoryLoaded += addCamera;
+                using (var process = new MainProcess())
+                {
+                    Assert.True(process.Initialize());
+                    EventModule.GetInstance().RepositoryLoaded -= addCamera;
+
+                    Assert.True(Engine.WaitUntil(() => repository.Cameras.ContainsKey(2)));
+                    ParserEventModule.GetInstance().OnPushDataToTextOverlay("TOTAL 5.00", "1", new DateTime(2026, 12, 13, 10, 0, 0), TextOverlayMode.Default);
+                }
+
+                lock (engine.Sql.Database.Lock)
+                    Assert.Equal(new[] { (8, "TOTAL 5.00"), (108, "TOTAL 5.00") }, engine.Sql.Database[Database.VideoText].Rows.Select(r => (Convert.ToInt32(r["CameraID"]), (string)r["Message"])));
             }
         }
     }

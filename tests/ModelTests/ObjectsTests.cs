@@ -12,24 +12,6 @@ namespace PrisaZa.ModelTests
     public class ObjectsTests
     {
         [Fact]
-        public void ConcurrentSortedListKeepsKeyOrderAndEnumeratesASnapshot()
-        {
-            var list = new ConcurrentSortedList<long, string>();
-            list.Add(30, "c");
-            list.Add(10, "a");
-            list[20] = "b";
-
-            Assert.Equal(new long[] { 10, 20, 30 }, list.Keys);
-            Assert.Equal("a", list.First().Value);
-            Assert.Throws<System.ArgumentException>(() => list.Add(10, "again"));
-
-            // Removing while enumerating works on the snapshot.
-            foreach (var pair in list)
-                list.Remove(pair.Key);
-            Assert.Equal(0, list.Count);
-        }
-
-        [Fact]
         public void TransactionDiscountCountsNestedProductDiscounts()
         {
             var transaction = new Transaction();

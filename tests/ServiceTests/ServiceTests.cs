@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
+using PrisaZa.BriteFen.Configurations;
 using PrisaZa.EZ360Parser.PreParserService;
 using PrisaZa.EZ360Parser.PreParserService.CommandLineHandlers;
 using PrisaZa.EZ360Parser.PreParserService.CommandLineParsers;
@@ -56,6 +59,30 @@ namespace PrisaZa.ServiceTests
             Assert.Equal(600, (int)json["Rows"]);
             Assert.True((bool)json["CompressWebRequest"]);
             Assert.Equal("Service", (string)json["HubName"]);
+        }
+
+        [Fact]
+        public void Gui_SavesTheValueEditedInTheDialogOnOk_WithVerifysDefaults_IntoConfigurationJson()
+        {
+            var path = Path.Combine(Path.GetDirectoryName(typeof(ConfigManager).Assembly.Location), "configuration.json");
+            File.WriteAllText(path, "{ \"ProcessID\": 77, \"Rows\": 500 }");
+            var gui = new Thread(new CommandLineParser(ServiceName, new[] { "-gui" }).Parse().Execute) { IsBackground = true };
+            gui.SetApartmentState(ApartmentState.STA);
+            gui.Start();
+
+            ConfigDialog dialog = null;
+            Assert.True(WaitUntil(() => (dialog = Application.OpenForms.Count > 0 ? Application.OpenForms[0] as ConfigDialog : null)?.Visible == true));
+            dialog.Invoke(new Action(() =>
+            {
+                dialog.Configuration.Rows = 600;
+                dialog.AcceptButton.PerformClick();
+            }));
+            Assert.True(gui.Join(20000));
+
+            var json = JObject.Parse(File.ReadAllText(path));
+            Assert.Equal(600, (int)json["Rows"]);
+            Assert.Equal(77, (int)json["ProcessID"]);
+            Assert.Equal("Data Source = .\\EZ360; User ID = BriteFen; Password = <password>; Initial Catalog = EZ360Objects;", (string)json["ObjectsConnectionString"]);
         }
 
         [Fact]
