@@ -109,7 +109,7 @@ namespace PrisaZa.BriteFen.Objects.Transactions
         /// </summary>
         SALE_HEADER = 24,
         /// <summary>
-        /// Verifone report group (sent as a report, not as a transaction).
+        /// Verifone report group (VerifoneEventGroup wraps its raw data in a Report element).
         /// </summary>
         REPORT = 25
     }
