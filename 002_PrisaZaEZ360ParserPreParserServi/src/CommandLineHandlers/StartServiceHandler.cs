@@ -20,14 +20,24 @@ namespace PrisaZa.EZ360Parser.PreParserService.CommandLineHandlers
             {
                 using (var sc = new ServiceController(ServiceName))
                 {
-                    // Running or StartPending are left alone so Start is never called twice; every
-                    // other status, including paused or stopping, goes through Start.
+                    // Running, StartPending or ContinuePending are left alone so Start is never called twice;
+                    // paused services are continued, stopping services are started once stopped.
                     switch (sc.Status)
                     {
                         case ServiceControllerStatus.Running:
                         case ServiceControllerStatus.StartPending:
+                        case ServiceControllerStatus.ContinuePending:
                             Log.Info(string.Format("Service status: {0}", sc.Status.ToString()));
                             break;
+                        case ServiceControllerStatus.PausePending:
+                        case ServiceControllerStatus.Paused:
+                            Log.Info(string.Format("Continuing Service {0}", ServiceName));
+                            sc.WaitForStatus(ServiceControllerStatus.Paused);
+                            sc.Continue();
+                            break;
+                        case ServiceControllerStatus.StopPending:
+                            sc.WaitForStatus(ServiceControllerStatus.Stopped);
+                            goto default;
                         default:
                             Log.Info(string.Format("Starting Service {0}", ServiceName));
                             sc.Start();
