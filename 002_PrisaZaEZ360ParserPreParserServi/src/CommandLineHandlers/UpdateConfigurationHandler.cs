@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -143,8 +144,8 @@ namespace PrisaZa.EZ360Parser.PreParserService.CommandLineHandlers
 
         /// <summary>
         /// Type is inferred in order int, float, bool, string, regardless of the property's current
-        /// type. "8080" becomes an integer, "1.5" a float, "true" a boolean; float parsing follows
-        /// the current culture.
+        /// type. "8080" becomes an integer, "1.5" a float, "true" a boolean; float parsing uses
+        /// the invariant culture.
         /// </summary>
         private static void ParseValue(JProperty property, string value)
         {
@@ -152,7 +153,7 @@ namespace PrisaZa.EZ360Parser.PreParserService.CommandLineHandlers
             {
                 property.Value = intResult;
             }
-            else if (float.TryParse(value, out var floatResult))
+            else if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var floatResult))
             {
                 property.Value = floatResult;
             }
