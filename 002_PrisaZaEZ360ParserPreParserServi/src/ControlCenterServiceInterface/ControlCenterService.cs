@@ -229,6 +229,7 @@ namespace PrisaZa.EZ360Parser.PreParserService.ControlCenterServiceInterface
             catch (Exception ex)
             {
                 Reporter(Level.ERROR, $"Connect Error: '{this.settings.ServerUrl}/signalr/hubs' -> {ex.Message} {ex.InnerException} ");
+                (ex as WebException)?.Response?.Close();
                 // On any failure it retries every 5 seconds with no limit until the probe
                 // succeeds; a non-OK response logs a warning and does not retry.
                 Task.Run(() =>
