@@ -117,8 +117,9 @@ namespace PrisaZa.DataCaptureNotifications.Notifiers
                 using (var connection = new SqlConnection(_connectionString))
                     identityActions = connection.Query<IdentityChange>(_identityCommand, new { RecordDate = SynchronizationDate }).ToList();
                 // The date moves forward only after the identities are read, and the next query
-                // starts from the new maximum.
-                _ResetSynchronizationDate();
+                // starts from the newest date among them.
+                if (identityActions.Count > 0)
+                    SynchronizationDate = identityActions.Max(i => i.OperationDate);
 
                 // forward the opeations captured to the processing service dispacher
                 Change?.Invoke(sender, new IdentityChangeArgs(identityActions, SynchronizationDate.Value, TableName));
