@@ -115,10 +115,11 @@ namespace PrisaZa.DataCaptureNotifications.Notifiers
             try
             {
                 var info = e.Info;
-                // Only update and delete are raised; after raising one, the dependency is not
-                // re-created, so further changes are not reported.
+                // Only update and delete are raised; before raising one, the dependency is
+                // re-created, so further changes are reported.
                 if (info == SqlNotificationInfo.Update || info == SqlNotificationInfo.Delete)
                 {
+                    _ReSetup();
                     this.Log(LogLevel.Debug, () => $"{string.Format("Change: {0}", e.Info.ToString())}");
                     Change?.Invoke(sender, e.Info);
                 }
