@@ -111,6 +111,12 @@ namespace PrisaZa.DataCaptureNotifications
 
             try
             {
+                // A rejected subscription would be rejected again, so it is not renewed.
+                if (e.Type == SqlNotificationType.Subscribe)
+                {
+                    throw new InvalidOperationException($"Table: {_tableName ?? "<unknown>"}. Query notification subscription failed: {e.Info}.");
+                }
+
                 // Re-subscribing happens before filtering, so listening continues even for
                 // notifications that are not passed on.
                 _Setup(false);
