@@ -15,22 +15,22 @@ using System.ComponentModel.DataAnnotations;
 			/// </summary>
 			[Required]
 			[JsonProperty("id")]
-			public long? GlobalId;
+			public long? GlobalId { get; set; }
 
 			[Required]
 			[JsonProperty("guid")]
-			public Guid? LocationGuid;
+			public Guid? LocationGuid { get; set; }
 
 			[Required]
 			[JsonProperty("franchise_number")]
-			public string StoreNumber;
+			public string StoreNumber { get; set; }
 
 			/// <summary>
 			/// JSON "status" read as a bool.
 			/// </summary>
 			[Required]
 			[JsonProperty("status")]
-			public bool? IsActive;
+			public bool? IsActive { get; set; }
 
 			[JsonProperty("lockdown")]
 			public bool? IsLockedDown;
