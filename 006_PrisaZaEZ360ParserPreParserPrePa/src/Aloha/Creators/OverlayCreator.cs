@@ -1,5 +1,6 @@
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models;
 using System;
+using System.Globalization;
 using System.Text;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
@@ -49,7 +50,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     // guarded. A missing Amount attribute (or a null Body) passes null and throws
                     // ArgumentNullException. Text that is not a number throws FormatException.
                     // Neither is caught here, so the whole overlay is lost, not just the amount.
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("EmployeeName")?.Value);
                     // Every caption that ends with the terminal uses a "T" prefix directly before
@@ -72,7 +73,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("Description")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -82,7 +83,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append("Adjust Pmt ");
                     sb.Append(spyMessage.Body?.Attribute("ManagerName")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" T");
                     sb.Append(spyMessage.Body?.Attribute("TerminalID")?.Value);
                     break;
@@ -97,7 +98,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append("Tender ");
                     sb.Append(spyMessage.Body?.Attribute("Description")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -109,7 +110,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     // The promo amount is wrapped in parentheses to mark it as a reduction. The
                     // sign is not changed, so an Amount of "5" shows as "($5.00)".
                     sb.Append(" ($");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(") ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -130,7 +131,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     break;
                 case "BALANCE_DUE":
                     sb.Append("Balance Due $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -158,7 +159,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("Description")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -166,7 +167,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     break;
                 case "CHANGE_DUE":
                     sb.Append("Change Due $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -235,7 +236,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append("Delete Promo ");
                     sb.Append(spyMessage.Body?.Attribute("Description")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -251,7 +252,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append("Get Check ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" T");
                     sb.Append(spyMessage.Body?.Attribute("TerminalID")?.Value);
                     break;
@@ -279,7 +280,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("Description")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" T");
                     sb.Append(spyMessage.Body?.Attribute("TerminalID")?.Value);
                     break;
@@ -297,7 +298,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("Description")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" T");
                     sb.Append(spyMessage.Body?.Attribute("TerminalID")?.Value);
                     break;
@@ -309,7 +310,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("Description")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" T");
                     sb.Append(spyMessage.Body?.Attribute("TerminalID")?.Value);
                     break;
@@ -321,7 +322,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("Description")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" T");
                     sb.Append(spyMessage.Body?.Attribute("TerminalID")?.Value);
                     break;
@@ -339,7 +340,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("ManagerName")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" T");
                     sb.Append(spyMessage.Body?.Attribute("TerminalID")?.Value);
                     break;
@@ -351,7 +352,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("Description")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -384,7 +385,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append("Rtn Check ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" T");
                     sb.Append(spyMessage.Body?.Attribute("TerminalID")?.Value);
                     break;
@@ -406,7 +407,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     break;
                 case "SUBTOTAL":
                     sb.Append("Subtotal $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -414,7 +415,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     break;
                 case "TAX":
                     sb.Append("Tax $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -427,7 +428,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     break;
                 case "TOTAL":
                     sb.Append("Total $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
@@ -441,7 +442,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("ManagerName")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" T");
                     sb.Append(spyMessage.Body?.Attribute("TerminalID")?.Value);
                     break;
@@ -453,7 +454,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("ManagerName")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" T");
                     sb.Append(spyMessage.Body?.Attribute("TerminalID")?.Value);
                     break;
@@ -474,7 +475,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Creators
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("Description")?.Value);
                     sb.Append(" $");
-                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value).ToString("0.00"));
+                    sb.Append(decimal.Parse(spyMessage.Body?.Attribute("Amount")?.Value, CultureInfo.InvariantCulture).ToString("0.00"));
                     sb.Append(" ");
                     sb.Append(spyMessage.Body?.Attribute("CheckID")?.Value);
                     sb.Append(" T");
