@@ -66,12 +66,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
 
             if (dateParseSucc)
             {
-                // Only the day of the month is aligned to ReceivedOn, by adding the day
-                // difference. Across a month boundary, e.g. day 1 against day 31, this moves back
-                // 30 days instead of 1.
-                if (parsedETime.Day != cashDropAction.TransactionDate.Day)
+                // The date is aligned to ReceivedOn, by adding the whole-day difference between
+                // the two dates.
+                if (parsedETime.Date != cashDropAction.TransactionDate.Date)
                 {
-                    cashDropAction.TransactionDate = cashDropAction.TransactionDate.AddDays(parsedETime.Day - cashDropAction.TransactionDate.Day);
+                    cashDropAction.TransactionDate = cashDropAction.TransactionDate.AddDays((parsedETime.Date - cashDropAction.TransactionDate.Date).Days);
                 }
             }
 
