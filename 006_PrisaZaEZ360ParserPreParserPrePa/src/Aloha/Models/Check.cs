@@ -435,9 +435,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
 				action.Add(new XAttribute("ItemName", string.Empty));
 				action.Add(new XAttribute("Tax", "0"));
 
-				// Each pass overwrites the previous one, so the action ends up with the values of
-				// the last unique product, not a product matched to this item.
-				foreach (var product in uniqueProductsInPromotions)
+				// Takes the first unique product whose name matches the action Description.
+				// Items without a match keep the empty values.
+				foreach (var product in uniqueProductsInPromotions.Where(p =>
+					p.Name == action.Attribute("Description")?.Value ||
+					p.ShortName == action.Attribute("Description")?.Value ||
+					p.LongName == action.Attribute("Description")?.Value).Take(1))
 				{
 					action.SetAttributeValue("ItemId", product?.PLU ?? "0");
 					action.SetAttributeValue("ItemShortName", product?.ShortName ?? "0");
