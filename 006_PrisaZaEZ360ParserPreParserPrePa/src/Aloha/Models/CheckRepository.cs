@@ -13,8 +13,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
     public class CheckRepository
     {
         /// <summary>
-        /// Used in CheckForUnfinishedTasks as a number of calendar days added to the day of the
-        /// month.
+        /// Used in CheckForUnfinishedTasks as a number of calendar days since the last
+        /// modification.
         /// </summary>
         private readonly int timeToProcessInDays = 2;
         private readonly ILogging logger = MainLogger.GetLogger;
@@ -171,7 +171,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
                     {
                         // check added last day of the month ... if newly added session is the first check then it doesn't detect it anyways until after time_to_proccess has passed... 
                         // allow 2 days to pass + explanation above
-                        if (item.LastModification.Day + timeToProcessInDays <= DateTime.Now.Day)
+                        if ((DateTime.Now.Date - item.LastModification.Date).Days >= timeToProcessInDays)
                         {
                             itemsToRemove.Add(item);
                         }
@@ -181,7 +181,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
                     // closed.
                     if (item.IsProcessed)
                     {
-                        if (item.LastModification.Day + timeToProcessInDays <= DateTime.Now.Day)
+                        if ((DateTime.Now.Date - item.LastModification.Date).Days >= timeToProcessInDays)
                         {
                             itemsToRemove.Add(item);
                         }
