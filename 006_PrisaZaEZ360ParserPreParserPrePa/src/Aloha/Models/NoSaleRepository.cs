@@ -64,8 +64,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
                 parsedETime = parsedETime.AddMinutes(utc);
             }
 
-            // If EventTime is unreadable, the result falls back to 2000-01-01, which is then only
-            // day-aligned below.
+            // If EventTime is unreadable, the result falls back to 2000-01-01, which is then
+            // date-aligned below.
             noSaleAction.TransactionDate = Models.Helpers.ModelHelper.ExtractTime(noSaleAction.CheckID, localTime, eventTime, out workedNoSale);
             if (!workedNoSale)
             {
@@ -74,11 +74,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
 
             if (dateParseSucc)
             {
-                // Only the day of the month is aligned to ReceivedOn; the month and year are kept
-                // as they were.
-                if (parsedETime.Day != noSaleAction.TransactionDate.Day)
+                // The date is aligned to ReceivedOn; the time of day is kept
+                // as it was.
+                if (parsedETime.Date != noSaleAction.TransactionDate.Date)
                 {
-                    noSaleAction.TransactionDate = noSaleAction.TransactionDate.AddDays(parsedETime.Day - noSaleAction.TransactionDate.Day);
+                    noSaleAction.TransactionDate = parsedETime.Date.Add(noSaleAction.TransactionDate.TimeOfDay);
                 }
             }
 
