@@ -75,11 +75,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Repositories
 			}
 
 			// If ReceivedOn parsed and falls on another day of the month, the date is moved by the
-			// difference between the day numbers. Across a month end, for example the 1st versus
-			// the 31st, this shifts by -30 days, not -1.
+			// difference between the calendar dates. Across a month end, for example the 1st versus
+			// the 31st, this shifts by one day.
 			if ((dateReceivedParsedSuccessfully) && (dateTimeReceivedOn.Day != cashDrop.TransactionDate.Day))
 			{
-				cashDrop.TransactionDate = cashDrop.TransactionDate.AddDays(dateTimeReceivedOn.Day - cashDrop.TransactionDate.Day);
+				cashDrop.TransactionDate = cashDrop.TransactionDate.AddDays((dateTimeReceivedOn.Date - cashDrop.TransactionDate.Date).Days);
 			}
 
 			cashDrop.UtcTime = message.UtcTime;
