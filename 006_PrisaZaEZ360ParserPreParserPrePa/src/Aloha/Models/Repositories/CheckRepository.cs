@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Helpers;
 using PrisaZa.BriteFen.Objects.Locations;
@@ -294,10 +295,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Repositories
             {
                 foreach (var transfer in TableTransferCollection)
                 {
-                    // The subtraction is done on yyyyMMdd integers, not dates, so across a month
-                    // or year boundary the gap is far larger than the day count. Example: 20240301
-                    // - 20240229 = 72.
-                    if (Convert.ToInt32(DateTime.Now.ToString("yyyyMMdd")) - transfer.BusinessDayKey > GndWaitingTimeInDays)
+                    // The yyyyMMdd key is read as a date, so the gap is counted in calendar days
+                    // across month and year boundaries. A key that is not a valid date is removed.
+                    if (!DateTime.TryParseExact(transfer.BusinessDayKey.ToString(CultureInfo.InvariantCulture), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var businessDay) ||
+                        (DateTime.Now.Date - businessDay.Date).Days > GndWaitingTimeInDays)
                     {
                         listOfTransfersToRemove.Add(transfer);
                     }
