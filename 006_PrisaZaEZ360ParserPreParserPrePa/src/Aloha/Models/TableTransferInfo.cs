@@ -19,7 +19,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
             // The key is the shifted date as a yyyyMMdd integer, formatted with the invariant
             // culture so it parses the same way everywhere.
             BusinessDayKey = Convert.ToInt32(localTime.ToString("yyyyMMdd", CultureInfo.InvariantCulture));
-            UtcTime = ReceivedOn.AddMinutes(UTC);
+            UtcTime = ReceivedOn;
         }
 
         public int BusinessDayKey { get; private set; }
