@@ -79,7 +79,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
             catch (Exception)
             {
                 _logger.Warning("Cannot generate cash operation xml");
-                return new XElement(string.Empty);
+                return new XElement("posoutput");
             }
         }
 
@@ -92,10 +92,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
         {
             try
             {
-                foreach (XElement b in parentB.DescendantNodes())
+                foreach (XElement b in parentB.Elements().ToList())
                 {
                     bool found = false;
-                    foreach (XElement a in parentA.Descendants())
+                    foreach (XElement a in parentA.Elements())
                     {
                         if (AreEquivalent(a, b))
                         {
