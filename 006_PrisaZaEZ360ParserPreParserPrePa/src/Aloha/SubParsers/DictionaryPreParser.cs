@@ -35,7 +35,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                 {
                     // Snapshot taken before replacing or merging so the previous promotions can be
                     // written as the backup.
-                    var backupXml = new XElement(_alohaDictionaries.PromotionsXml);
+                    var backupXml = _alohaDictionaries.PromotionsXml == null
+                        ? null
+                        : new XElement(_alohaDictionaries.PromotionsXml);
 
                     // A change of day-of-month since the last backup starts a fresh list; within
                     // the same day parts are merged in. Only the day number is compared, so the
