@@ -77,8 +77,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri.Entities
         public bool Matches(RealEvent realEvent)
         {
             // When both GUIDs are present only they decide; equal numbers no longer count. An
-            // empty GUID is not null, so two empty GUIDs match each other.
-            if (realEvent.TransactionGUID != null && Guid != null)
+            // empty GUID counts as absent, so the number/register/date check is used instead.
+            if (!string.IsNullOrEmpty(realEvent.TransactionGUID) && !string.IsNullOrEmpty(Guid))
             {
                 if (realEvent.TransactionGUID.Equals(Guid))
                 {
