@@ -64,7 +64,17 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
                 // text inside an outer element, and the inner text is loaded as the real document.
                 if (xmlDeclaration == null)
                 {
-                    ReloadXmlDocument(document, message);
+                    try
+                    {
+                        ReloadXmlDocument(document, message);
+                    }
+                    catch (System.Exception e)
+                    {
+                        _logger.Error(string.Format("Cannot parse xml: {0}", e.Message), _baseParser.ParserType,
+                            _baseParser.ProcessID);
+                        message.Status = MessageStatus.PREPARSER_ERROR_INVALID_XML;
+                        return;
+                    }
                     xmlDeclaration = document.GetXmlDeclaration();
                 }
 
@@ -116,7 +126,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
 
         /// <summary>
         /// Loads into the document that was passed in, replacing its content; if the inner text is
-        /// not XML this throws, and the exception is not caught in ParseMessage.
+        /// not XML this throws, and ParseMessage marks the message as invalid XML.
         /// </summary>
         private void ReloadXmlDocument(System.Xml.XmlDocument document, Message message)
         {
