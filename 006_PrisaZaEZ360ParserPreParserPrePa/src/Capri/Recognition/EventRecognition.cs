@@ -202,9 +202,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri.Recognition
 
             _logger.Trace(String.Format("Event of type: {0} was not matched to any transaction, new transaction is created. TransID: {1}, {2}", realEvent.EventType, realEvent.TransactionID, realEvent.RegisterID), _baseParser.ParserType, _baseParser.ProcessID);
             RealTransaction newTransaction = new RealTransaction(realEvent);
-            // The new transaction is added before the final reverse, so once the order is restored
-            // it sits at the end like any other append.
-            collection.Add(newTransaction);
+            // The new transaction is inserted at the front of the reversed list, so once the order
+            // is restored it sits at the end like any other append.
+            collection.Insert(0, newTransaction);
             // The caller adds the event; this only creates and stores the holder.
             newTransaction.Status = RealTransaction.RealTransactionStatus.STORED;
 
