@@ -63,8 +63,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri.Recognition
 
         private void EmergencyTransactionSending(RealEvent realEvent, RealTransaction transaction)
         {
-            // A missing "type" attribute makes this throw a NullReferenceException.
-            if ((realEvent.Body.Attributes["type"]).InnerText == "tendered")
+            // A missing "type" attribute means the sale is not sent at once.
+            if ((realEvent.Body.Attributes?["type"])?.InnerText == "tendered")
             {
                 _messageSender.SendTransaction(transaction);
                 transaction.Status = RealTransaction.RealTransactionStatus.SENT;
