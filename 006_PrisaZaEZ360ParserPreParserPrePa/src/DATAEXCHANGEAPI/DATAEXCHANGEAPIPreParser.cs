@@ -80,7 +80,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
                     // Marks all but one copy of each checksum as duplicate; the first matches are
                     // marked and the last one stays Unparsed. With three copies, two are marked
                     // and one is parsed.
-                    localMessages.Where(m => m.Checksum == i.Key).Take(i.Count - 1).ForEach(m =>
+                    localMessages.Where(m => m.Checksum == i.Key && m.Status == MessageStatus.PROCESSING).Take(i.Count - 1).ForEach(m =>
                     {
                         m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
                         logger.Trace($"Duplicate found (MessageID={m.ID}) and resolved.");
@@ -116,7 +116,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.DATAEXCHANGEAPI
                 }
 
                 // Get inner type element
-                var firstNode = (XElement)posMessage.Body.FirstNode;
+                var firstNode = posMessage.Body.FirstNode as XElement;
 
                 // Check if type element exist
                 if (firstNode == null)
