@@ -68,8 +68,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus
         }
 
         /// <summary>
-        /// A collection that meets more than one of the three rules is added more than once;
-        /// RemoveCollection tolerates the second removal because Remove on a missing pair returns
+        /// A collection that meets more than one of the three rules is added only once;
+        /// RemoveCollection would tolerate a second removal because Remove on a missing pair returns
         /// false.
         /// </summary>
         private void GetMessages(List<KeyValuePair<long, MessageCollection>> messageCollections)
@@ -85,7 +85,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus
                     select x).ToList());
                 //Card Payments
                 messageCollections.AddRange((from x in _messageStorage.MessageCollection
-                                             where x.Value.ShouldBeSent() && x.Value.foundStartCheckOrAccess && x.Value.cardPyamnetDetected
+                                             where x.Value.ShouldBeSent() && x.Value.foundStartCheckOrAccess && x.Value.cardPyamnetDetected &&
+                                             !messageCollections.Any(y => y.Key == x.Key)
                                              select x).ToList());
                 //Non transactional messages
                 messageCollections.AddRange((from x in _messageStorage.MessageCollection
