@@ -80,9 +80,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Gilbarco.Entities
             DateTime entryUtc,
             string entryString)
         {
-            // The argument order passes employeeId as the transaction id and transactionId as the
-            // employee id to JournalEntry.
-            Actions.Add(new JournalEntry(messageId, registerId, employeeId, transactionId, entryDate, entryUtc, entryString));
+            // JournalEntry takes the transaction id before the employee id.
+            Actions.Add(new JournalEntry(messageId, registerId, transactionId, employeeId, entryDate, entryUtc, entryString));
         }
 
         public void AddEntry(JournalEntry journalEntry)
