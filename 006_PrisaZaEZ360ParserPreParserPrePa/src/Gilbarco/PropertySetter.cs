@@ -9,13 +9,12 @@ using PrisaZa.BriteFen.Objects.Logging;
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Gilbarco
 {
     /// <summary>
-    /// The static fields are overwritten by every new instance, so all instances use the most
-    /// recently passed parser.
+    /// Each instance keeps the parser it was created with.
     /// </summary>
     internal class PropertySetter : IPropertySetter
     {
-        private static ILogging _logger;
-        private static GilbarcoPreParser _baseParser;
+        private ILogging _logger;
+        private GilbarcoPreParser _baseParser;
 
         public PropertySetter(GilbarcoPreParser baseParser)
         {
