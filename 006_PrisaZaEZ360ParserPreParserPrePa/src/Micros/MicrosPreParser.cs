@@ -75,9 +75,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
             {
                 foreach (var i in duplicates)
                 {
-                    // This selects by checksum alone, whatever the status, so messages already
-                    // outside Entry can be among those marked.
-                    incomingMessages.Where(m => m.Checksum == i.Key).Take(i.Count - 1).ForEach(m =>
+                    // This selects by checksum among messages still in Entry status only.
+                    incomingMessages.Where(m => m.Status == MessageStatus.PROCESSING && m.Checksum == i.Key).Take(i.Count - 1).ForEach(m =>
                     {
                         m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
                         logger.Trace($"Duplicate found (MessageID={m.ID}) and resolved.");
@@ -147,7 +146,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                 }
                 // The kind is the name of the grandchild reached through the first child. If
                 // either level is missing, or the first node is not an element, the name is null.
-                var rootElementName = ((XElement)((XElement)element?.FirstNode)?.FirstNode)?.Name.ToString();
+                var rootElementName = ((element?.FirstNode as XElement)?.FirstNode as XElement)?.Name.ToString();
                 if (rootElementName == null)
                 {
                     m.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
@@ -216,9 +215,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                     continue;
                 }
 
-                // When no register is found, the first known register is picked but never put on
-                // sm, so sm.Register stays unset. With no registers known, the message is skipped
-                // and keeps Entry status, so it is later marked Success.
+                // When no register is found, the first known register is picked and put on sm.
+                // With no registers known, the message is skipped and keeps Entry status, so it
+                // is later marked Success.
                 var register = GetRegister(sm);
                 if (register == null)
                 {
@@ -229,6 +228,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                     }
 
                     register = Repository.Registers.Values.FirstOrDefault();
+                    sm.Register = register;
                 }
                 else
                 {
