@@ -66,14 +66,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros.Models.Helpers
                     }
                     else if (number == chkNumber
                         && payment != pymnt_ttl
-                        && !addInfos.Any(x => x.Number == uws_number
-                        && x.Type == "UWS"
+                        && !addInfos.Any(x => x.Number == (string.IsNullOrEmpty(uws_number) ? number : uws_number)
+                        && x.Type == (string.IsNullOrEmpty(uws_number) ? "CHK" : "UWS")
                         && x.PaymentTotal == payment))
                     {
                         addInfos.Add(new NumberInfo()
                         {
-                            Number = uws_number,
-                            Type = "UWS",
+                            Number = string.IsNullOrEmpty(uws_number) ? number : uws_number,
+                            Type = string.IsNullOrEmpty(uws_number) ? "CHK" : "UWS",
                             PaymentTotal = payment
                         });
                     }
