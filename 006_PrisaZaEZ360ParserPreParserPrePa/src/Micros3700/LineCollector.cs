@@ -55,14 +55,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700
                 var line = _lines.Last.Value;
                 _lines.RemoveLast();
                 // A line that carries several merged "Employee Signature" records is split. The
-                // parts are requeued at the back, so the next loop iteration takes them in reverse
-                // order.
+                // parts are requeued at the back in reverse, so the next loop iterations take them
+                // in their original order.
                 var separatedLines = SeparateMergedLines(line);
                 var enumerable = separatedLines.ToList();
 
                 if (enumerable.Any())
                 {
-                    foreach (var separatedLine in enumerable)
+                    foreach (var separatedLine in Enumerable.Reverse(enumerable))
                     {
                         _lines.AddLast(separatedLine);
                     }
