@@ -168,6 +168,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
             {
                 _logger.Warning("Transaction has no close tag. Sending incomplete transaction.");
                 _messageSender.SendTransaction(register.CurrentTransaction);
+                _transactions.Remove(register.CurrentTransaction);
                 register.CurrentTransaction = transaction;
             }
             else if (register.CurrentTransaction == null)
