@@ -17,10 +17,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
     {
         private static ILogging _logger;
         /// <summary>
-        /// Static, so the parser passed to the most recently constructed instance is the one every
-        /// instance uses.
+        /// The parser passed to this instance's constructor; each instance keeps its own.
         /// </summary>
-        private static MicrosSimphonyPreParser _baseParser;
+        private MicrosSimphonyPreParser _baseParser;
 
         public PropertySetter(MicrosSimphonyPreParser baseParser)
         {
