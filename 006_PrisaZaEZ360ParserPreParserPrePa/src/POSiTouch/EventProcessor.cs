@@ -134,14 +134,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
         }
 
         /// <summary>
-        /// Both device and user arguments get DeviceNumber, so a transaction opened here records
-        /// the device as its user.
+        /// The device argument gets DeviceNumber and the user argument gets UserNumber, so a
+        /// transaction opened here records the entry's user.
         /// </summary>
         public void ProcessTransactionStarted(JournalEntry journalEntry, MessageType messageType,
             Message message)
         {
             var activeTransaction = new ProtoTransaction(journalEntry.CheckNumber, messageType, journalEntry.DeviceNumber,
-                journalEntry.DeviceNumber, journalEntry.Timestamp, message);
+                journalEntry.UserNumber, journalEntry.Timestamp, message);
             activeTransaction.AddEntry(journalEntry);
             _transactionRepository.AddActiveTransaction(activeTransaction);
         }
