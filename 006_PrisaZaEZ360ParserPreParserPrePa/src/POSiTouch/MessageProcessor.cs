@@ -63,8 +63,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
                     {
                         splitMessages[i] = "<Journal>" + "<JournalEntry>" + splitMessages[i] + "</JournalEntry>" + "</Journal>";
                         // Every split part keeps the parent ID and metadata, so the parts cannot
-                        // be told apart by ID and their status changes affect the copies, not the
-                        // original message.
+                        // be told apart by ID and their status changes affect the copies; failures
+                        // are copied back to the original message below.
                         splittedMessages.Add(new Message()
                         {
                             ID = message.ID,
@@ -114,6 +114,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
                         ProcessJournalEntry(journalEntry, splittedMessage);
                     }
 
+                    var failedPart = splittedMessages.FirstOrDefault(s =>
+                        s.Status == MessageStatus.PREPARSER_ERROR_INVALID_XML || s.Status == MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA);
+                    if (failedPart != null)
+                        message.Status = failedPart.Status;
                 }
                 else
                 {
@@ -166,9 +170,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
         {
             var messageType = GetMessageType(journalEntry.FunctionName);
 
-            // "Start Check" is matched with exact case and spacing, and is checked before cash-out
-            // and punch events.
-            if (journalEntry.FunctionName.Contains("Start Check"))
+            // "Start Check" is matched with exact case, ignoring spaces, and is checked before
+            // cash-out and punch events.
+            if (journalEntry.FunctionName.Replace(" ", string.Empty).Contains("StartCheck"))
             {
                 _eventProcessor.ProcessBeginSale(journalEntry, message);
                 return;
