@@ -16,7 +16,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
 	internal class PropertySetter : IPropertySetter
 	{
 		private static ILogging _logger;
-		private static PositouchPreParser _baseParser;
+		private PositouchPreParser _baseParser;
 
 		public PropertySetter(PositouchPreParser baseParser)
 		{
