@@ -103,15 +103,15 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900.SubParsers {
 				{
 					continue;
 				}
-				if(string.Equals(xmlHelper.GetXMLAttributeValue(tempHeader, "Header", "ejtt_sDescription"), "Punch In/Out/Brk"))
+				if(string.Equals(xmlHelper.GetXMLAttributeValue(xmlHelper.GetXMLNextNode(element), "Header", "ejtt_sDescription"), "Punch In/Out/Brk"))
 				{
 					pInOut.Add(element);
 				}
-				else if(string.Equals(xmlHelper.GetXMLAttributeValue(tempHeader, "Header", "ejtt_sDescription"), "No sales"))
+				else if(string.Equals(xmlHelper.GetXMLAttributeValue(xmlHelper.GetXMLNextNode(element), "Header", "ejtt_sDescription"), "No sales"))
 				{
 					noSale.Add(element);
 				}
-				else if(string.Equals(xmlHelper.GetXMLAttributeValue(tempHeader, "Header", "ejtt_sDescription"), "P/O"))
+				else if(string.Equals(xmlHelper.GetXMLAttributeValue(xmlHelper.GetXMLNextNode(element), "Header", "ejtt_sDescription"), "P/O"))
 				{
 					pCashOperation.Add(element);
 				}
