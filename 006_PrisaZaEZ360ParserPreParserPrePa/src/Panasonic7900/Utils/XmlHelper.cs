@@ -36,14 +36,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Panasonic7900.Utils {
 		}
 		/// <summary>
 		/// Treats a message as complete only when the root is "B" and it has a "D" child. A missing
-		/// "D" throws rather than returning false.
+		/// "D" returns false.
 		/// </summary>
 		public bool CheckMessageCompleteness(XElement xElement)
 		{
 			var isComplete = false;
 
 			if(string.Equals(xElement.Name.LocalName, "B")
-				&& string.Equals(GetXMLNode(xElement, "D").Name.LocalName, "D"))
+				&& string.Equals(GetXMLNode(xElement, "D")?.Name.LocalName, "D"))
 			{
 				isComplete = true;
 			}
