@@ -386,6 +386,7 @@ WHERE
             {
                 _tokenSource.Cancel();
                 _mainTask.Wait();
+                _workerStopped.Wait();
             }
             else
             {
@@ -400,11 +401,13 @@ WHERE
         private Task _mainTask;
         private Task _newDataNotifierInitialization;
         private CancellationTokenSource _tokenSource;
+        private readonly ManualResetEventSlim _workerStopped = new ManualResetEventSlim(true);
 
         private async void DoWork(CancellationToken cancellationToken)
         {
             // ParserIsRunning is set inside the worker, not in StartParser. A second StartParser
             // call made before this line runs will still see false.
+            _workerStopped.Reset();
             ParserIsRunning = true;
 
             try
@@ -478,6 +481,7 @@ WHERE
             // This runs after a cancellation or after any other exception, so the flag always
             // returns to false when the loop ends.
             ParserIsRunning = false;
+            _workerStopped.Set();
         }
 
         private global::PrisaZa.DataCaptureNotifications.Notifiers.SimpleQueryChangeNotifier simpleQueryChangeNotifier = null;
@@ -570,6 +574,7 @@ WHERE
 
                     if (parser == null)
                     {
+                        _parserEventModule.ReceiveHistoricalMessages -= ParserReceiveHistoricalMessages;
                         return false;
                     }
                 }
@@ -577,6 +582,7 @@ WHERE
                 {
                     // Reactivate stored SDK parser.
                     _inactiveParsers.Remove(parser);
+                    _parserEventModule.ReceiveHistoricalMessages += ParserReceiveHistoricalMessages;
                     _logger.Trace("Stored preparser reactivated.");
                 }
 
@@ -653,12 +659,18 @@ WHERE
         }
 
         /// <summary>
-        /// This is async void, so DoWork does not wait for the write to finish and never sees its
-        /// failures.
+        /// DoWork waits for the write to finish; failures are logged here and not passed on.
         /// </summary>
-        private async void UpdateMessages(IEnumerable<Message> messages)
+        private void UpdateMessages(IEnumerable<Message> messages)
         {
-            await _repositoryControllerModule.GetDBCommunication.UpdateLocalMessagesAsync(messages);
+            try
+            {
+                _repositoryControllerModule.GetDBCommunication.UpdateLocalMessagesAsync(messages).Wait();
+            }
+            catch (Exception e)
+            {
+                _logger.Error("Can't update messages in database.", e);
+            }
         }
 
         private void VerifyMessages()
