@@ -24,6 +24,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
         private Sender _sender;
         private Task _senderTask;
         private CancellationTokenSource _tokenSource;
+        private TaskCompletionSource<bool> _senderDone;
         private RepositoryControllerModule _repositoryControllerModule;
         private StatisticsModule _statisticsModule;
         private EventModule _eventModule;
@@ -150,6 +151,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                     try
                     {
                         _tokenSource = new CancellationTokenSource();
+                        _senderDone = new TaskCompletionSource<bool>();
                         // DoWork is async void, so the Task returned here completes at the first
                         // await, not when sending ends.
                         _senderTask = Task.Factory.StartNew(() => { DoWork(_tokenSource.Token); });
@@ -192,9 +194,9 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
             if (SenderIsRunning)
             {
                 _tokenSource.Cancel();
-                // Because DoWork is async void, this wait returns once the started delegate
-                // returns, which can be before the loop has stopped.
-                _senderTask.Wait();
+                // Because DoWork is async void, this waits on the completion signalled by DoWork
+                // when the loop has stopped.
+                _senderDone.Task.Wait();
             }
             else
             {
@@ -210,6 +212,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
         {
             // The pending flag is cleared and the running flag set before any sending, which lets
             // SenderAddMessage see the loop as active.
+            var senderDone = _senderDone;
             SenderStartPending = false;
             SenderIsRunning = true;
 
@@ -225,11 +228,11 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                         break;
                     }
 
-                    // On cancellation the loop exits only once the sender is empty; otherwise it
-                    // keeps sending until the queues drain.
+                    // On cancellation the loop exits once the sender is empty or the web service
+                    // has stopped answering; otherwise it keeps sending until the queues drain.
                     if (cancellationToken.IsCancellationRequested)
                     {
-                        if (_sender.IsEmpty)
+                        if (_sender.IsEmpty || _sender.IsWaitingForWebservice)
                         {
                             cancellationToken.ThrowIfCancellationRequested();
                         }
@@ -244,7 +247,13 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
                     if (_sender.AllQueuesLenght < _sender.MaxRowsToSend)
                     {
                         _logger.Information("Sender is waiting for more messages.");
-                        await Task.Delay(_senderTimerInterval, cancellationToken);
+                        try
+                        {
+                            await Task.Delay(_senderTimerInterval, cancellationToken);
+                        }
+                        catch (OperationCanceledException)
+                        {
+                        }
                     }
 
                     _sender.PrepareAndSend();
@@ -262,6 +271,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
 
             // Reached on every exit path, so SenderAddMessage can start a new loop afterwards.
             SenderIsRunning = false;
+            senderDone?.TrySetResult(true);
         }
 
         /// <summary>
