@@ -530,6 +530,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Modules
         {
             // By default the cut is exactly after position characters. For example, "abcdefgh"
             // with 4 gives "abcd" and "efgh".
+            if (position < 1) throw new ArgumentOutOfRangeException(nameof(position));
             var wrappedPosition = position - 1;
 
             // If the character at the cut is already whitespace, the cut stays put. Otherwise it
