@@ -59,9 +59,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Toshiba
             var xelement = ParseMessageBodyIntoXElement(message.Body);
             if (xelement != null)
             {
-                var transportContent = xelement.Element(TransportContentNodeName);
-                // A bare Ticket root is accepted as a single ticket; any other root must have a
-                // TransportContent child.
+                var transportContent = xelement.Name.LocalName.Equals(TransportContentNodeName)
+                    ? xelement
+                    : xelement.Element(TransportContentNodeName);
+                // A bare Ticket root is accepted as a single ticket; any other root must be a
+                // TransportContent or have a TransportContent child.
                 if (transportContent == null && xelement.Name.LocalName.Equals(TicketNodeName))
                     return new List<XElement> { xelement };
                 return transportContent?.Elements(TicketNodeName).ToList()
