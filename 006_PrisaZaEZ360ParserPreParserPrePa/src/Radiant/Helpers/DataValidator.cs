@@ -334,14 +334,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Helpers
 				return DataType.Refund;
 			}
 
-			if (CheckIfHasDate(messages) && 
+			if (CheckIfHasDate(messages) && (
 					(messages.Any(x => x.Body.ToUpperInvariant().Contains("DRIVE-THRU")) && messages.Any(x => x.Body.ToUpperInvariant().Contains("BALANCE DUE"))) ||
 					 messages.Any(x => x.Body.ToUpperInvariant().Contains("DRIVETHRU")) && messages.Any(x => x.Body.ToUpperInvariant().Contains("BALANCE DUE")) || 
 					 messages.Any(x => x.Body.ToUpperInvariant().Contains("DRIVE THRU")) && messages.Any(x => x.Body.ToUpperInvariant().Contains("BALANCE DUE")) ||
 					 messages.Any(x => x.Body.ToUpperInvariant().Contains("ON-THE-GO:")) && messages.Any(x => x.Body.ToUpperInvariant().Contains("BALANCE DUE")) ||
 					 messages.Any(x => x.Body.ToUpperInvariant().Contains("PHONE")) && messages.Any(x => x.Body.ToUpperInvariant().Contains("BALANCE DUE")) ||
 					 messages.Any(x => x.Body.ToUpperInvariant().Contains("ONLINE ORDER")) && !messages.Any(x => x.Body.ToUpperInvariant().Contains("BALANCE DUE")) ||
-					 messages.Any(x => x.Body.ToUpperInvariant().Contains("BALANCE DUE")))
+					 messages.Any(x => x.Body.ToUpperInvariant().Contains("BALANCE DUE"))))
 			{
 				return DataType.Action;
 			}
