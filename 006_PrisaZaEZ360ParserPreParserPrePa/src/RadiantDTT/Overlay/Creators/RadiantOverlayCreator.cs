@@ -110,7 +110,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Overlay.Creators
 					// No label is prepended here, unlike the modify case. The item line itself
 					// carries the text.
 					var newOverlayItem = _overlayLineCreator.CreateItemLine(radiantEvent, _stringBuilder);
-					radiantEventPacket.RadiantOverlayProducts.Add(newOverlayItem);
+					if (newOverlayItem != null)
+						radiantEventPacket.RadiantOverlayProducts.Add(newOverlayItem);
 					break;
 				case EventType.ModifyComboItem:
 				case EventType.ModifyFoodItem:
@@ -118,7 +119,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Overlay.Creators
 				case EventType.ModifyFlavor:
 					_stringBuilder.Append($"Modify Item ");
 					var modifyItem = _overlayLineCreator.CreateItemLine(radiantEvent, _stringBuilder);
-					radiantEventPacket.RadiantOverlayProducts.Add(modifyItem);
+					if (modifyItem != null)
+						radiantEventPacket.RadiantOverlayProducts.Add(modifyItem);
 					break;
 				case EventType.RemoveFoodItem:
 				case EventType.RemovePieceItem:
