@@ -27,12 +27,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Models
 
         public XElement GetXelement()
         {
-            // "hh" is a 12-hour format with no AM/PM marker, so morning and evening times can give
-            // the same number. First() throws when the object has no events.
+            // "HH" is a 24-hour format, so morning and evening times give
+            // different numbers. First() throws when the object has no events.
             var xml = new XElement("POSOutput",
                 new XAttribute("vendor", nameof(ParserType.REVENTION)),
                 new XAttribute("type", System.Enum.GetName(typeof(MessageType), MessageType)),
-                new XAttribute("number", ReventionEvents.First().UtcTime.ToString("yyMMddhhmmss")));
+                new XAttribute("number", ReventionEvents.First().UtcTime.ToString("yyMMddHHmmss")));
 
             var rawData = new XElement("RawData");
             foreach (var reventionEvent in ReventionEvents)
