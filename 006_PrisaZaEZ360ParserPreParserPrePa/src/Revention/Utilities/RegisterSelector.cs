@@ -42,11 +42,19 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Utilities
 
         private static ReventionPos GetReventionPosDetails(Message message)
         {
+            if (message.Body == null)
+            {
+                return null;
+            }
             if (message.Body.Contains("Start POS"))
             {
-                // Matches[0] throws if the body has "Start POS" but no "Station<digits>". A
+                // A body with "Start POS" but no "Station<digits>" gives null. A
                 // missing POS group gives an empty string.
                 var matches = Regex.Matches(message.Body, @"(\S+ POS\W(?<PosNumber>[0-9]+)\W+)?(Station(?<StationNumber>[0-9]+))");
+                if (matches.Count == 0)
+                {
+                    return null;
+                }
 
                 return new ReventionPos
                 {
@@ -58,6 +66,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Utilities
             {
                 // A Logon line records the station only, so Pos stays null.
                 var matches = Regex.Matches(message.Body, @"(Logon\W+)?(Station(?<StationNumber>[0-9]+))");
+                if (matches.Count == 0)
+                {
+                    return null;
+                }
 
                 return new ReventionPos
                 {
