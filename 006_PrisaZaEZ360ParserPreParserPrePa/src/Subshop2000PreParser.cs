@@ -94,6 +94,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
                     }
                     catch (Exception ex)
                     {
+                        if (message.Status == MessageStatus.PROCESSING || message.Status == MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA)
+                            message.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA;
+
                         logger.Error(string.Format("{0} Error while parsing message: {1} (MessageID={2}).", ParserType, ex.Message, message.ID));
                     }
                 }
