@@ -238,9 +238,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
                     continue;
                 }
 
-                // FirstNode is null when the root has no children. Only that case is reported
-                // here.
-                var content = (XElement) body.FirstNode;
+                // The first child element is null when the root has no child elements. Only that
+                // case is reported here.
+                var content = body.Elements().FirstOrDefault();
                 if (content == null)
                 {
                     message.Status = MessageStatus.PREPARSER_ERROR_NOT_SUPPORTED_DATA;
@@ -569,6 +569,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.SubwayPOS
                 ?? xmlBody.Element(NS + "OrderRefundByItem")?.Attribute("OrderNumber")?.Value.Trim()
                 ?? xmlBody.Element(NS + "OrderWasteByItem")?.Attribute("OrderNumber")?.Value.Trim()
                 ?? xmlBody.Element(NS + "OrderBreadCredit")?.Attribute("OrderNumber")?.Value.Trim()
+                ?? xmlBody.Element(NS + "OrderWasteByItemAdjustment")?.Attribute("OrderNumber")?.Value.Trim()
+                ?? xmlBody.Element(NS + "OrderBreadCreditAdjustment")?.Attribute("OrderNumber")?.Value.Trim()
                 ?? xmlBody.Element(NS + "NoSale")?.Attribute("NoSaleNumber")?.Value.Trim();
 
             if (!string.IsNullOrEmpty(number))
