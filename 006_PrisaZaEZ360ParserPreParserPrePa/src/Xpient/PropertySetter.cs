@@ -19,9 +19,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Xpient
         private static ILogging _logger;
 
         /// <summary>
-        /// Static field: each new instance replaces the parser every instance uses.
+        /// The parser whose repository and location this instance uses.
         /// </summary>
-        private static XpientPreParser _baseParser;
+        private XpientPreParser _baseParser;
 
         public PropertySetter(XpientPreParser baseParser)
         {
