@@ -140,7 +140,7 @@ namespace PrisaZa.BriteFen.Database
             // Claims rows with Status 1 or 5 whose body starts with '<SpyMessage' and that were
             // created within @PastHours. DATEDIFF counts hour boundaries crossed, so 10:59 to
             // 11:01 already counts as one hour.
-            return ReadCollection<Message>( FACTORY.Create2<Message> ,"\nUPDATE\n\t[IN].[_RAWDATA]\nSET\n\t[ProcessID] = @ProcessID\nOUTPUT\n    [DELETED].[INRawDataID] AS [ID]\n\t, [DELETED].[Data] AS [Body]\n    , [DELETED].[UTC] AS [UTC]\n    , [DELETED].[CreatedOn] AS [UTCTime]\n    , [DELETED].[Type] AS [DataType]\n    , [DELETED].[Source] AS [Source]\n    , DATEADD( minute, [DELETED].[UTC], [DELETED].[CreatedOn] ) AS [LocalTime]\nWHERE\n     ([Status] = 1 OR [Status] = 5)\n     AND\n     [Data] like '<SpyMessage%'\n     AND\n     DATEDIFF(hour, [CreatedOn], Getdate()) < @PastHours", PARAMS.ReceiveHistoricalMessagesNoGnd( ProcessID, pastHours ) );
+            return ReadCollection<Message>( FACTORY.Create2<Message> ,"\nUPDATE\n\t[IN].[_RAWDATA]\nSET\n\t[ProcessID] = @ProcessID\nOUTPUT\n    [DELETED].[INRawDataID] AS [ID]\n\t, [DELETED].[Data] AS [Body]\n    , [DELETED].[UTC] AS [UTC]\n    , [DELETED].[CreatedOn] AS [UTCTime]\n    , [DELETED].[Type] AS [DataType]\n    , [DELETED].[Source] AS [Source]\n    , DATEADD( minute, [DELETED].[UTC], [DELETED].[CreatedOn] ) AS [LocalTime]\nWHERE\n     ([Status] = 1 OR [Status] = 5)\n     AND\n     [Data] like '<SpyMessage%'\n     AND\n     DATEDIFF(hour, [CreatedOn], GETUTCDATE()) < @PastHours", PARAMS.ReceiveHistoricalMessagesNoGnd( ProcessID, pastHours ) );
         }
 
         public IEnumerable<Message> GetHistoricalMessagesGnd(DateTime lastGndDateTime)
