@@ -40,7 +40,7 @@ namespace PrisaZa.BriteFen.Database
              INNER JOIN [EZ360Controllers].[Controller].[Services] S ON SV.ServiceID = S.ServiceID 
              INNER JOIN [EZ360Controllers].[Controller].[ServiceTypes] ST ON S.ServiceTypeID = ST.ServiceTypeID
              INNER JOIN [EZ360Controllers].[Controller].[ControllerServices] CS ON CS.ServiceVersionID = SV.ServiceVersionID 
-             INNER JOIN [EZ360Objects].[Location].[Controllers] C ON C.LocationID = CS.LocationID
+             INNER JOIN [EZ360Objects].[Location].[Controllers] C ON C.LocationID = CS.LocationID AND C.ControllerID = CS.ControllerID
             WHERE ST.Name = 'POSDATA'
                 AND C.[ModelID] NOT IN (0, 10, 100) -- UNDEFINED, ZENSALIXNVR, SERVER
                 AND SystemID = 1
@@ -59,7 +59,7 @@ namespace PrisaZa.BriteFen.Database
              INNER JOIN [EZ360Controllers].[Controller].[Services] S ON SV.ServiceID = S.ServiceID 
              INNER JOIN [EZ360Controllers].[Controller].[ServiceTypes] ST ON S.ServiceTypeID = ST.ServiceTypeID
              INNER JOIN [EZ360Controllers].[Controller].[ControllerServices] CS ON CS.ServiceVersionID = SV.ServiceVersionID 
-             INNER JOIN [EZ360Objects].[Location].[Controllers] C ON C.LocationID = CS.LocationID
+             INNER JOIN [EZ360Objects].[Location].[Controllers] C ON C.LocationID = CS.LocationID AND C.ControllerID = CS.ControllerID
             WHERE ST.Name = 'POSDATA'
                 AND C.[ModelID] NOT IN (0, 10, 100) -- UNDEFINED, ZENSALIXNVR, SERVER
 			    AND SystemID = 1");
