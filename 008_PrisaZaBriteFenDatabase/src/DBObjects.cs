@@ -291,9 +291,8 @@ ORDER BY
 
                     );
 
-                // Unlike the branch without an identification, this register query does not filter
-                // on register Status, so inactive registers at matching locations are loaded as
-                // well.
+                // Like the branch without an identification, this register query skips registers
+                // whose Status is 'N'.
                 registers = ReadList<Register, Controller, RegisterModel>(
                             FACTORY.Create<Register, Controller, RegisterModel>,
                             @"SELECT
@@ -310,6 +309,8 @@ FROM
 	[Register].[Registers] R WITH(nolock) 
 LEFT OUTER JOIN Camera.Cameras C WITH(nolock) ON R.CameraID = C.CameraID
 WHERE
+    R.[Status] <> 'N'
+    AND
     R.[ModelID] IN
 	(
 		SELECT
