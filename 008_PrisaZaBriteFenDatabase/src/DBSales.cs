@@ -815,8 +815,8 @@ WHERE
                     // Deletes run once per business day. Every DELETE joins on both BusinessDayKey
                     // and TransactionID.
                     foreach ( var bdk in transactions.GroupBy( t => t.BusinessDayKey ).Select( x => x.Key ) ) {
-                        // Every DELETE in this loop is keyed by all transactions of the day, not
-                        // only the ones that are not new. Rows are removed only where a row
+                        // The product, discount, tax and payment DELETEs are keyed by all
+                        // transactions of the day, not only the ones that are not new. Rows are removed only where a row
                         // already exists for that day and ID.
                         var dayTransactions = transactions.Where( t => t.BusinessDayKey == bdk );
                         var deleted = this.Execute( @"DELETE FROM
@@ -831,13 +831,14 @@ FROM
 					[P].[TransactionID] = [X].[ID];"
                             , PARAMS.TRANSACTION.Ids( this.ProcessID, dayTransactions ), out int productsCount
                             );
-                        // A failed delete is only logged and processing continues, so the
-                        // re-insert that follows can leave duplicate child rows.
+                        // A failed delete is logged and the method returns false, so the
+                        // re-insert that follows does not leave duplicate child rows.
                         if ( deleted ) {
                             logger.Trace( $"{this.type}: Transactions' products {productsCount} have been deleted.", this.ParserType, this.ProcessID );
                         }
                         else {
                             logger.Error( $"{this.type}: Can't delete transactions' products.", this.ParserType, this.ProcessID );
+                            return false;
                         }
                         deleted = this.Execute( @"DELETE FROM
 	[Transaction].[TransactionDiscounts]
@@ -856,6 +857,7 @@ FROM
                         }
                         else {
                             logger.Error( $"{this.type}: Can't delete transactions' discounts.", this.ParserType, this.ProcessID );
+                            return false;
                         }
                         deleted = this.Execute( @"DELETE FROM
 	[Transaction].[TransactionTaxes]
@@ -874,6 +876,7 @@ FROM
                         }
                         else {
                             logger.Error( $"{this.type}: Can't delete transactions' taxes.", this.ParserType, this.ProcessID );
+                            return false;
                         }
                         deleted = this.Execute( @"DELETE FROM
 	[Transaction].[TransactionPayments]
@@ -892,11 +895,12 @@ FROM
                         }
                         else {
                             logger.Error( $"{this.type}: Can't delete transactions' payments.", this.ParserType, this.ProcessID );
+                            return false;
                         }
                         // A transaction is skipped only when its sole action is a
                         // TransactionServedAction. If every transaction of the day is skipped, no
                         // action rows are deleted for that day. When the delete does run, it is
-                        // still keyed by every transaction of the day.
+                        // keyed only by the transactions that were not skipped.
                         var served = new List<Transaction>();
                         foreach ( var transaction in dayTransactions ) {
                             if ( !( transaction.Actions.Count == 1 && transaction.Actions.First() is TransactionServedAction ) ) {
@@ -914,7 +918,7 @@ FROM
 					[A].[BusinessDayKey] = [X].[BusinessDayKey]
 					AND
 					[A].[TransactionID] = [X].[ID];"
-                                , PARAMS.TRANSACTION.Ids( this.ProcessID, dayTransactions ), out int actionsCount
+                                , PARAMS.TRANSACTION.Ids( this.ProcessID, served ), out int actionsCount
                                 );
                             if ( deleted ) {
                                 logger.Trace( $"{this.type}: Transactions' actions {actionsCount} have been deleted.", this.ParserType, this.ProcessID );
