@@ -57,7 +57,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
                     {
                         if (register.Controller.Location != null)
                         {
-                            if (repository.Registers.ContainsKey(register.ID))
+                            if (repository.Locations.ContainsKey(register.Controller.Location.ID))
                             {
                                 repository.Registers.Add(register.ID, register);
 
@@ -74,7 +74,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             else
             {
                 Objects.Locations.Register register = repository.Registers[ID];
-                action?.Invoke(string.Format("REGISTER: {0}({1}) has already been loaded into repository.", register.Name, register.ID));
+                action?.Invoke(string.Format("REGISTER: {0}({1}) has already been loaded into repository.", register?.Name, ID));
             }
         }
 
