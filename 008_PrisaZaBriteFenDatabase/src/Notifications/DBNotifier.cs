@@ -39,6 +39,10 @@ namespace PrisaZa.BriteFen.Database.Notifications
         }
         protected virtual void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                Stop();
+            }
         }
 
         public void Dispose()
