@@ -104,7 +104,7 @@ WHERE
         WHERE
             --[Status] = 'Y'
             --AND
-            [ModelID] =
+            [ModelID] IN
             (
                 SELECT
                     [ModelID]
