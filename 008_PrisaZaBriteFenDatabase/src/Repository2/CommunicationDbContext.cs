@@ -24,8 +24,9 @@ namespace PrisaZa.BriteFen.Database.Repository2
         {
             // A single UPDATE with OUTPUT claims the rows and returns their pre-update values in
             // one statement, so two processes never both receive a row through this call. Only
-            // rows with Status null, 0 or 3012 are picked, lowest INRawDataID first, up to @Rows;
-            // claimed rows get this ProcessID and Status 0.
+            // rows with Status null, 0 or 3012 are picked, except rows at Status 0 that another
+            // process has claimed, lowest INRawDataID first, up to @Rows; claimed rows get this
+            // ProcessID and Status 0.
             var messages = Read<Message>(
                 "UPDATE\n" +
                 "    [IN].[_RAWDATA]\n" +
@@ -48,6 +49,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 "            [IN].[_RAWDATA] WITH(nolock)\n" +
                 "        WHERE\n" +
                 "            ISNULL( [Status], 0 ) IN (0, 3012)\n" +
+                "            AND ( [Status] IS NULL OR [Status] <> 0 OR ISNULL( [ProcessID], @ProcessID ) = @ProcessID )\n" +
                 "        ORDER BY\n" +
                 "            [INRawDataID] ASC\n" +
                 "    );",
