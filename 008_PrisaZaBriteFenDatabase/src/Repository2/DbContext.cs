@@ -426,7 +426,9 @@ namespace PrisaZa.BriteFen.Database.Repository2
 
             // String is not primitive, so it is matched by name and handled as a single-column
             // value.
-            var isPrimitiveOrString = typeOfT.IsPrimitive || typeOfT.Name == "String";
+            var isPrimitiveOrString = typeOfT.IsPrimitive || typeOfT.Name == "String" ||
+                                      typeOfT == typeof(decimal) || typeOfT == typeof(DateTime) ||
+                                      typeOfT == typeof(Guid);
             var isNullable = underlyingType != null;
 
             // Scalars and nullables become one unnamed column, so the table type should have
