@@ -518,7 +518,7 @@ INNER JOIN (
               --AND M.ClockIn < T.[Time]
               --AND DATEDIFF( hour, M.ClockIn, T.[Time] ) < 24
     AND T.[Description] = M.[Description]
-    GROUP BY T.[Time]
+    GROUP BY T.[Time], T.EmployeeID
 ) T 
 ON EA.EmployeeAttendanceID = T.EmployeeAttendanceID";
                         break;
@@ -550,7 +550,7 @@ INNER JOIN (
     AND M.ClockIn < T.[Time]
     AND DATEDIFF( hour, M.ClockIn, T.[Time] ) < 24
     AND T.[Description] = M.[Description]
-    GROUP BY T.[Time]
+    GROUP BY T.[Time], T.EmployeeID, T.[Description]
 ) T 
 ON EA.EmployeeAttendanceID = T.EmployeeAttendanceID";
                         break;
@@ -579,7 +579,7 @@ INNER JOIN (
     AND M.ClockOut IS NULL
     AND M.ClockIn < T.[Time]
     AND DATEDIFF( hour, M.ClockIn, T.[Time] ) < 24
-    GROUP BY T.[Time]
+    GROUP BY T.[Time], T.EmployeeID
 ) T 
 ON EA.EmployeeAttendanceID = T.EmployeeAttendanceID";
                         break;
@@ -813,7 +813,7 @@ WHEN MATCHED THEN
         ,[ModifiedBy] = @ProcessID
     OUTPUT
         [DELETED].[EmployeeAttendanceID] AS [ID]
-        ,[T].[Description] AS [Key]
+        ,[T].[MatchingKey] AS [Key]
 ;
 ",
                         SqlParameterFactory.AttendancesUpdate( ProcessID, outEvents),
@@ -830,8 +830,7 @@ WHEN MATCHED THEN
                         // The OUTPUT exposes the deleted row's ID. For an UPDATE this is the same
                         // attendance row, and it is matched back by MatchingKey. Only events whose
                         // MatchingKey equals the returned key get an ID. The returned key comes
-                        // from T.Description, so events where Description differs from MatchingKey
-                        // stay unmatched.
+                        // from T.MatchingKey.
                         EmployeeEvent employeeEvent = outEvents
                             .FirstOrDefault( a => a.MatchingKey == attendance.Key);
 
