@@ -175,8 +175,10 @@ namespace PrisaZa.BriteFen.Database.Repository2
             repository.RegisterModels.Clear();
             repository.ControllerModels.Clear();
             repository.Locations.Clear();
+            repository.SensorModels.Clear();
             repository.Registers?.Clear();
             repository.Sensors?.Clear();
+            repository.Tables?.Clear();
 
             // Uses Add rather than an indexer. Any key still present from an earlier load stops
             // the copy part-way.
@@ -366,14 +368,14 @@ namespace PrisaZa.BriteFen.Database.Repository2
 
         /// <summary>
         /// Shares its split layout with ReadControllerRegisters: ModelID, ControllerID, then the
-        /// sensor columns. The query takes no parameters.
+        /// sensor columns. The query takes the parser name as @ParserName.
         /// </summary>
         private SortedList<long, Sensor> ReadControllerSensors(string sqlQuery,
                                                                      ConcurrentSortedList<long, Controller> controllerList,
                                                                             ConcurrentSortedList<long, SensorModel> sensorModelList)
             => Read<long, long, Sensor, Sensor>(
                 sqlQuery,
-                null,
+                SqlParameterFactory.SensorType(ProcessID, Enum.GetName(typeof(ParserType), ParserType)),
                 "ControllerID, ID",
                 (modelId, controllerId, sensor) =>
                 {
@@ -789,7 +791,8 @@ OUTPUT
     INSERTED.[ControllerID]
     ,INSERTED.[SensorID]
     ,INSERTED.[SensorGUID]
-    ,INSERTED.[Name];",
+    ,INSERTED.[Name]
+    ,INSERTED.[Number];",
                     SqlParameterFactory.SensorsInsert(ProcessID, sensors));
 
                 LogTrace($"New sensors ({sensors.Count}) have been written.");
@@ -803,7 +806,7 @@ OUTPUT
             // Sensors are paired with merged rows by index after sorting both lists by Number,
             // then controller.
             var sensorList = sensors
-              .OrderBy(r => r.Number)
+              .OrderBy(r => r.Number.ToString())
               .ThenBy(r => r.Controller.ID)
               .AsList();
 
@@ -1057,9 +1060,9 @@ ORDER BY
         /// are returned as empty strings.
         /// </summary>
         private const string _SqlQueryLocationReadOneForRepository = @"SELECT TOP( 1 )
-    [LocationID] AS [ID]
+    [BrandID]
+    , [LocationID] AS [ID]
     , [LocationGUID] AS [GUID]
-    , [BrandID]
     , [Name]
     , [DisplayAs] 
     , '' AS [Identification]
@@ -1076,10 +1079,10 @@ WHERE
 ORDER BY LocationID;";
 
         private const string _SqlQueryLocationControllerReadOneForRepository = @"    SELECT
- [ControllerID] AS [ID]
-    , [ControllerGUID] AS [GUID]
+ [ModelID]
     , [LocationID]
-    , [ModelID]
+    , [ControllerID] AS [ID]
+    , [ControllerGUID] AS [GUID]
     , [Name]
 	, CASE WHEN LEN( ISNULL([ControllerInterfaceURL], '') ) > 1 AND RIGHT( ISNULL([ControllerInterfaceURL], ''), 1 ) <> '/' THEN ISNULL([ControllerInterfaceURL], '') + '/' ELSE ISNULL([ControllerInterfaceURL], '') END as ControllerInterfaceURL
 FROM
@@ -1100,10 +1103,10 @@ FROM
         /// Registers without a camera get CameraNumber -1, CameraID -1, and VideoHQ and VideoLQ 0.
         /// </summary>
         private const string _SqlQueryLocationControllerRegisterReadByControllerID = @"SELECT
-        R.[RegisterID] AS [ID]
+        R.[ModelID]
+        , R.[ControllerID]
+        , R.[RegisterID] AS [ID]
 	    , R.[RegisterGUID] AS [GUID]
-        , R.[ControllerID]	
-        , R.[ModelID]
 	    , R.[Name]
         , R.[Number]
 	    , ISNULL(C.[Number], -1) as CameraNumber
@@ -1446,8 +1449,8 @@ ORDER BY
     [LocationID] ASC;";
 
         /// <summary>
-        /// Reads sensors of every model under active controllers and locations, with no parser
-        /// filter. The caller's controller list must hold every such controller.
+        /// Reads sensors whose model name contains the parser name, under active controllers and
+        /// locations. The caller's controller list must hold every such controller.
         /// </summary>
         private const string _SqlQueryLocationControllerSensorRead =
 @"SELECT
@@ -1460,6 +1463,16 @@ ORDER BY
         [Sensor].[Sensors] S WITH(nolock) 
 WHERE
     S.[Status] <> 'N'
+    AND
+    S.[ModelID] IN
+    (
+        SELECT
+            [ModelID]
+        FROM
+            [Sensor].[Models] WITH(nolock)
+        WHERE
+            [Name] LIKE '%'+@ParserName+'%'
+    )
     AND
     S.[ControllerID] IN
     (
