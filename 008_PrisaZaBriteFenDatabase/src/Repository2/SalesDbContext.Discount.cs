@@ -35,16 +35,15 @@ namespace PrisaZa.BriteFen.Database.Repository2
             }
 
             // Results are sorted by the same four keys as the inputs so that row i matches
-            // discount i. Stored names are uppercased, so inputs with lower-case names may sort
-            // differently from their outputs.
-            var ids = mergeResults.OrderBy( d => d.Name )
+            // discount i. Stored names are uppercased, so names are compared without regard to case.
+            var ids = mergeResults.OrderBy( d => d.Name, StringComparer.OrdinalIgnoreCase )
                 .ThenBy( d => d.DiscountCategoryID )
                 .ThenBy( d => d.RegisterModelID )
                 .ThenBy( d => d.BrandID )
                 .AsList();
 
             // Sort and pair
-            var sortedDiscounts = discounts.OrderBy( d => d.Name )
+            var sortedDiscounts = discounts.OrderBy( d => d.Name, StringComparer.OrdinalIgnoreCase )
                 .ThenBy( d => d.Category.ID )
                 .ThenBy( d => d.RegisterModel.ID )
                 .ThenBy( d => d.Brand.ID )
