@@ -308,9 +308,12 @@ ORDER BY
 
         public bool WriteCashOperations(ICollection<CashOperation> cashOperations)
         {
-            // The bool results of both writes are ignored, and this method returns true even when
-            // the entry or receipt merge failed and logged an error.
-            WriteCashOperationEntries(cashOperations);
+            // A failed entry or receipt merge returns false before any payment is written. The bool
+            // result of the payment write is ignored.
+            if (!WriteCashOperationEntries(cashOperations))
+            {
+                return false;
+            }
 
             // Payments are collected only after WriteCashOperationEntries has run, because that
             // call assigns the transaction IDs onto the cash operations.
@@ -469,9 +472,10 @@ WHEN NOT MATCHED THEN
                 .ThenBy(c => c.Register.ID)
                 .ThenBy(c => c.UniqueKey)
                 .ThenBy(c => c.BusinessDayKey)
+                .ThenBy(c => c.Number.ToString())
                 .AsList();
-            // Both lists are sorted on the same leading keys (location, register, unique key,
-            // business day) so that item i of one pairs with item i of the other. This holds only
+            // Both lists are sorted on the same keys (location, register, unique key, business
+            // day, number) so that item i of one pairs with item i of the other. This holds only
             // if the merge returns exactly one row per cash operation and no two operations share
             // those keys.
             var entrymodels = entries
