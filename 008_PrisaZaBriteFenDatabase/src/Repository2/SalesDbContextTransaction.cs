@@ -453,7 +453,7 @@ FROM
                 // Before the insert, any Amount or Change above 214748.3647 is brought down to
                 // that limit or below. The objects in the caller's collection are changed in
                 // place.
-                var outOfRangePayments = transactionPayments.Where(p => p.Amount > 214748.3647m || p.Change < 214748.3647m).AsList();
+                var outOfRangePayments = transactionPayments.Where(p => p.Amount > 214748.3647m || p.Change > 214748.3647m).AsList();
                 if (outOfRangePayments.Any())
                 {
                     foreach (var payment in outOfRangePayments)
@@ -549,7 +549,7 @@ FROM
             {
                 // Applies the same reduction by 214748.3647 as the transaction payments do, on
                 // Amount and Change.
-                var outOfRangePayments = cashOperationPayments.Where(p => p.Amount > 214748.3647m || p.Change < 214748.3647m).AsList();
+                var outOfRangePayments = cashOperationPayments.Where(p => p.Amount > 214748.3647m || p.Change > 214748.3647m).AsList();
                 if (outOfRangePayments.Any())
                 {
                     foreach (var payment in outOfRangePayments)
@@ -639,7 +639,7 @@ FROM
             {
                 // Applies the same in-place reduction of Amount and Change as the other payment
                 // writers.
-                var outOfRangePayments = transactionDeletedPayments.Where(p => p.Amount > 214748.3647m || p.Change < 214748.3647m).AsList();
+                var outOfRangePayments = transactionDeletedPayments.Where(p => p.Amount > 214748.3647m || p.Change > 214748.3647m).AsList();
                 if (outOfRangePayments.Any())
                 {
                     foreach (var payment in outOfRangePayments)
