@@ -3187,7 +3187,7 @@ INNER JOIN (
 	AND M.ClockOut IS NULL
 	AND M.ClockIn < T.[Time]
 	AND DATEDIFF( hour, M.ClockIn, T.[Time] ) < 24
-	GROUP BY T.[Time]
+	GROUP BY T.[Time], T.EmployeeID
 ) T 
 ON EA.EmployeeAttendanceID = T.EmployeeAttendanceID";
             /// <summary>
@@ -3217,7 +3217,7 @@ INNER JOIN (
               --AND M.ClockIn < T.[Time]
               --AND DATEDIFF( hour, M.ClockIn, T.[Time] ) < 24
     AND T.[Description] = M.[Description]
-    GROUP BY T.[Time]
+    GROUP BY T.[Time], T.EmployeeID
 ) T 
 ON EA.EmployeeAttendanceID = T.EmployeeAttendanceID";
             #endregion
