@@ -41,7 +41,7 @@ OUTPUT
 	, ISNULL( [DELETED].[Body], '' ) AS [Body]
 	, [DELETED].[CreatedOn] AS [UtcTime]
     , CAST( 1 AS bit ) AS [IsNew]
-    , 8 AS [Type]
+    , 8 AS [MessageType]
 WHERE
     [ProcessID] IS NULL
 END";
