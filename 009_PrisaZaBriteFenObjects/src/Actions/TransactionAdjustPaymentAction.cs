@@ -27,7 +27,7 @@ namespace PrisaZa.BriteFen.Objects.Actions {
                                     new XAttribute("created_on", this.ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")),
 									new XAttribute("value", this.Amount),
 									new XAttribute("description", ""),
-									new XAttribute("duration", this.Duration));
+									new XAttribute("duration", this.Duration ?? 0));
 		}
 
 		public override string ToString() {
