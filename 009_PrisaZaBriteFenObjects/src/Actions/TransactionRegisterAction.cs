@@ -27,7 +27,7 @@ namespace PrisaZa.BriteFen.Objects.Actions
                            new XAttribute("count", this.Count),
                            new XAttribute("order", this.Order),
                            new XAttribute("created_on", this.ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")),
-                           new XAttribute("value", this.Register.Number),
+                           new XAttribute("value", (object)this.Register?.Number ?? String.Empty),
                            new XAttribute("description", String.Empty),
                            new XAttribute("duration", this.Duration)
             );
