@@ -24,7 +24,7 @@ namespace PrisaZa.BriteFen.Objects.Actions
 				new XAttribute("created_on", ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")),
 				new XAttribute("value", string.Empty),
 				new XAttribute("description", string.Empty),
-				new XAttribute("duration", Duration));
+				new XAttribute("duration", Duration ?? 0));
 		}
 
 		public override string ToString()
