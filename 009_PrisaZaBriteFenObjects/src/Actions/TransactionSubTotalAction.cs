@@ -25,7 +25,7 @@ namespace PrisaZa.BriteFen.Objects.Actions
                            new XAttribute("created_on", this.ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")),
                            new XAttribute("value", this.SubTotal),
                            new XAttribute("description", String.Empty),
-                           new XAttribute("duration", this.Duration)
+                           new XAttribute("duration", this.Duration ?? 0)
             );
         }
 
