@@ -26,7 +26,7 @@ namespace PrisaZa.BriteFen.Objects.Actions
 				new XAttribute("created_on", ActionDateTime.ToString("yyyy-MM-dd HH:mm:ss")),
 				new XAttribute("value", Total),
 				new XAttribute("description", string.Empty),
-				new XAttribute("duration", Duration));
+				new XAttribute("duration", Duration ?? 0));
 		}
 
 		public override string ToString()
