@@ -81,9 +81,9 @@ namespace PrisaZa.BriteFen.Objects.Configurations
             // when every value here is set.
             var result = new DeepBIPusherConfiguration();
 
-            // Values set here win; unset ones come from the argument. MaxJsonMessageSize is not
-            // carried over and is always null in the result.
+            // Values set here win; unset ones come from the argument.
             result.Enabled = this.Enabled ?? deepBIPusherConfiguration.Enabled;
+            result.MaxJsonMessageSize = this.MaxJsonMessageSize ?? deepBIPusherConfiguration.MaxJsonMessageSize;
             result.PushingInterval = this.PushingInterval ?? deepBIPusherConfiguration.PushingInterval;
             // Whitespace-only text counts as unset, so "  " is replaced by the argument's value.
             result.ApiAddress = string.IsNullOrWhiteSpace(this.ApiAddress) ? deepBIPusherConfiguration.ApiAddress : this.ApiAddress;
