@@ -1047,6 +1047,9 @@ namespace PrisaZa.BriteFen.Objects.Configurations
 			if (TimerInterval == null)
 				TimerInterval = TimerIntervalDefault;
 
+			if (MaxReprocessNotificationDaysDiff == null)
+				MaxReprocessNotificationDaysDiff = MaxReprocessNotificationDaysDiffDefault;
+
 			if (DatabaseTimeout == null)
 				DatabaseTimeout = DatabaseTimeoutDefault;
 
@@ -1131,6 +1134,9 @@ namespace PrisaZa.BriteFen.Objects.Configurations
 
 			if (TransactionDumperConfiguration == null)
 				TransactionDumperConfiguration = TransactionDumperConfigurationDefault;
+
+			if (PusherConfiguration == null)
+				PusherConfiguration = PusherConfigurationDefault;
 
 			if (BusinessDateRangeValidationEnabled == null)
 				BusinessDateRangeValidationEnabled = BusinessDateRangeValidationEnabledDefault;
