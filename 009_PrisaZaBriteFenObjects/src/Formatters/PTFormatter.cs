@@ -92,8 +92,8 @@ namespace PrisaZa.BriteFen.Objects.Formatters
                 return ((IFormattable)arg).ToString(format, this.culture);
             }
 
-            // Non-formattable values use their own ToString; a null arg throws here.
-            return arg.ToString();
+            // Non-formattable values use their own ToString; a null arg yields an empty string.
+            return arg?.ToString() ?? string.Empty;
         }
     }
 }
