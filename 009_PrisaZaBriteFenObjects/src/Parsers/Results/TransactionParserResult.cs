@@ -56,11 +56,27 @@ namespace PrisaZa.BriteFen.Objects.Parsers.Results
 
         /// <summary>
         /// Only constructors of this class can assign the get-only collections, from
-        /// LocationProducts through OtherTransactions. This one assigns none, so they stay null,
-        /// and the settable ones stay null until a caller sets them.
+        /// LocationProducts through OtherTransactions. This one starts every collection and the
+        /// dictionary empty, as the other constructor does.
         /// </summary>
         public TransactionParserResult(ParserResult parserResult, ParserType parserType) : base(parserResult, parserType)
         {
+            LocationProducts = new Collection<Tuple<Location, Product>>();
+            LocationDiscounts = new Collection<Tuple<Location, Discount>>();
+            LocationPayments = new Collection<Tuple<Location, Payment>>();
+            ProductCategories = new Collection<ProductCategory>();
+            ProductSubcategories = new Collection<ProductSubCategory>();
+            Products = new Collection<Product>();
+            DiscountCategories = new Collection<DiscountCategory>();
+            Discounts = new Collection<Discount>();
+            Payments = new Collection<Payment>();
+            Taxes = new Collection<Tax>();
+            OtherTransactions = new Collection<Transaction>();
+            UpdatedTransactions = new Collection<TransactionAddendum>();
+            Tables = new Collection<Table>();
+            Splits = new Collection<TransactionSplit>();
+            RegisterEvents = new Collection<RegisterEvent>();
+            TransactionTypeUpdate = new Dictionary<TransactionOrigin, TransactionType>();
         }
 
         /// <summary>
