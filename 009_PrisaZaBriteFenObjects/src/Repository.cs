@@ -128,7 +128,12 @@ namespace PrisaZa.BriteFen.Objects
 
 			DictionaryStorage.ClearAll();
 
+			Registers.Clear();
+			Sensors.Clear();
+			Employees.Clear();
+			Managers.Clear();
 			Tables.Clear();
+			Cameras.Clear();
 		}
 		public override string ToString()
 		{
