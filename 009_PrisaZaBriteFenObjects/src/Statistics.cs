@@ -69,12 +69,16 @@ namespace PrisaZa.BriteFen.Objects
             SentActions = 0;
             SentCashOperations = 0;
             SentTransactions = 0;
+            SentTimeClocks = 0;
+            SentData = 0;
 
             QueueAction = 0;
             QueueCashOperation = 0;
             QueueTimeClock = 0;
             QueueTransaction = 0;
             QueueData = 0;
+
+            ParsedReports = 0;
 
             // DateTime.MinValue marks a run that has not started or stopped.
             Started = DateTime.MinValue;
