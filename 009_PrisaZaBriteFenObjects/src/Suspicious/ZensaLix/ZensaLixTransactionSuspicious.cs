@@ -5,6 +5,7 @@ namespace PrisaZa.BriteFen.Objects.Suspicious.ZensaLix
 	using Newtonsoft.Json;
 	using Newtonsoft.Json.Linq;
 	using System;
+	using System.Globalization;
 
 	public class ZensaLixTransactionSuspicious : ITransactionSuspicious
 	{
@@ -19,13 +20,13 @@ namespace PrisaZa.BriteFen.Objects.Suspicious.ZensaLix
 				var hasVoidStr = obj.Value<string>("hasVoid"); // Suspicious if hasVoid is `true`
 
 				// A missing or unparsable value makes its clause false, and numbers parse with the
-				// current culture. Any true clause flags the transaction. False is also written,
+				// invariant culture. Any true clause flags the transaction. False is also written,
 				// which replaces an earlier flag. Example: amount "0.50" flags it even when
 				// hasVoid is "false".
 				transaction.IsSuspicious =
 					(bool.TryParse(hasVoidStr, out var hasVoid) && hasVoid) ||
-					(decimal.TryParse(amountStr, out var amount) && amount < 1) ||
-					(decimal.TryParse(voidAmountStr, out var voidAmount) && voidAmount > 5);
+					(decimal.TryParse(amountStr, NumberStyles.Number, CultureInfo.InvariantCulture, out var amount) && amount < 1) ||
+					(decimal.TryParse(voidAmountStr, NumberStyles.Number, CultureInfo.InvariantCulture, out var voidAmount) && voidAmount > 5);
 			}
 			else
 			{
