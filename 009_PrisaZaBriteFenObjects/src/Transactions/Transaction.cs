@@ -245,7 +245,7 @@ namespace PrisaZa.BriteFen.Objects.Transactions
 
 			// Scalar values are copied. Reference members such as Employee, Location, Manager,
 			// Parent, Register and Receipt are shared with the source, not cloned.
-			var result = new Transaction
+			var result = new Transaction(_textOverlayVideoTimeOffset, _videoTimeOffset)
 			{
 				BusinessDate = BusinessDate,
 				BusinessDayKey = BusinessDayKey,
