@@ -109,8 +109,8 @@ namespace PrisaZa.BriteFen.Objects.Transactions
                     for (int Q = 0; Q < (int)productItem.Quantity; Q++)
                     {
                         // GroupOrder is counted before the meal is added to flattedProducts, so
-                        // the first unit gets 0. This count reads SubCategory.Name without a null
-                        // check, unlike the assignment above it.
+                        // the first unit gets 0. This count reads SubCategory.Name with a null
+                        // check, like the assignment above it.
                         FlatProductItem meal = new FlatProductItem()
                         {
                             IsMealSet = true,
@@ -121,7 +121,7 @@ namespace PrisaZa.BriteFen.Objects.Transactions
                             SubCategory = productItem.Product.SubCategory?.Name,
                             Category = productItem.Product.Category?.Name,
                             GroupID = groupOrder,
-                            GroupOrder = flattedProducts.Count(f => f.IsMealSet == true && f.IsQualifier == false && f.PLU == productItem.Product.PLU && f.SubCategory == productItem.Product.SubCategory.Name),
+                            GroupOrder = flattedProducts.Count(f => f.IsMealSet == true && f.IsQualifier == false && f.PLU == productItem.Product.PLU && f.SubCategory == productItem.Product.SubCategory?.Name),
                         };
 
                         //Check if combo has ingredients
@@ -219,7 +219,7 @@ namespace PrisaZa.BriteFen.Objects.Transactions
                             SubCategory = productItem.Product.SubCategory?.Name,
                             Category = productItem.Product.Category?.Name,
                             GroupID = groupOrder,
-                            GroupOrder = flattedProducts.Count(f => f.IsMealSet == false && f.IsQualifier == false && f.PLU == productItem.Product.PLU && f.SubCategory == productItem.Product.SubCategory.Name),
+                            GroupOrder = flattedProducts.Count(f => f.IsMealSet == false && f.IsQualifier == false && f.PLU == productItem.Product.PLU && f.SubCategory == productItem.Product.SubCategory?.Name),
                         };
 
                         //Check if product has modifiers
@@ -245,7 +245,7 @@ namespace PrisaZa.BriteFen.Objects.Transactions
                                         SubCategory = qualifierItem.Product.SubCategory?.Name,
                                         Category = qualifierItem.Product.Category?.Name,
                                         GroupID = groupOrderForQualifier,
-                                        GroupOrder = flatProductItem.Products.Count(f => f.IsMealSet == false && f.IsQualifier == true && f.PLU == qualifierItem.Product.PLU && f.SubCategory == qualifierItem.Product.SubCategory.Name),
+                                        GroupOrder = flatProductItem.Products.Count(f => f.IsMealSet == false && f.IsQualifier == true && f.PLU == qualifierItem.Product.PLU && f.SubCategory == qualifierItem.Product.SubCategory?.Name),
                                     };
 
                                     flatProductItem.Products.Add(flatQualifier);
@@ -685,9 +685,9 @@ namespace PrisaZa.BriteFen.Objects.Transactions
             {
                 foreach (DiscountItem secondDiscountItem in secondItemDiscounts)
                 {
-                    // The match reads Discount.Category, Parent.Product and SubCategory without
-                    // null checks, except on Category.
-                    DiscountItem firstDiscountItem = firstItemDiscounts.FirstOrDefault(x => x.Name == secondDiscountItem.Name && x.Order == secondDiscountItem.Order && x.Discount.Category.Name == secondDiscountItem.Discount.Category.Name && x.Parent.Product.PLU == secondDiscountItem.Parent.Product.PLU && x.Parent.Product.Category?.Name == secondDiscountItem.Parent.Product.Category?.Name && x.Parent.Product.SubCategory.Name == secondDiscountItem.Parent.Product.SubCategory.Name);
+                    // The match reads Discount.Category and Parent.Product without null checks;
+                    // Category and SubCategory are read with null checks.
+                    DiscountItem firstDiscountItem = firstItemDiscounts.FirstOrDefault(x => x.Name == secondDiscountItem.Name && x.Order == secondDiscountItem.Order && x.Discount.Category.Name == secondDiscountItem.Discount.Category.Name && x.Parent.Product.PLU == secondDiscountItem.Parent.Product.PLU && x.Parent.Product.Category?.Name == secondDiscountItem.Parent.Product.Category?.Name && x.Parent.Product.SubCategory?.Name == secondDiscountItem.Parent.Product.SubCategory?.Name);
                     if (firstDiscountItem == null)
                     {
                         //Discount added, the second discount does not exist on the first discounts
