@@ -53,12 +53,21 @@ namespace PrisaZa.EventBasedCommunication
         {
             var type = typeof(T);
 
-            if (this.subscribers.ContainsKey(type))
+            List<Subscription<T>> subscribtionsCopy = null;
+            lock (this.subscribers)
+            {
+                if (this.subscribers.ContainsKey(type))
+                {
+                    subscribtionsCopy = new List<Subscription<T>>(this.subscribers[type].Cast<Subscription<T>>());
+                }
+            }
+
+            if (subscribtionsCopy != null)
             {
                 // Iterates over a copy, so a handler that subscribes or unsubscribes while being
                 // called does not change the list being walked and cannot cause a
                 // collection-modified exception.
-                foreach (Subscription<T> subscribtions in new List<Subscription<T>>(this.subscribers[type].Cast<Subscription<T>>()))
+                foreach (Subscription<T> subscribtions in subscribtionsCopy)
                 {
                     subscribtions.Action(message);
                 }
@@ -71,18 +80,21 @@ namespace PrisaZa.EventBasedCommunication
 
             var subscribtion = new Subscription<T>(action, this);
 
-            IList subscription;
-            if (!this.subscribers.TryGetValue(type, out subscription))
+            lock (this.subscribers)
             {
-                // The first subscriber for a type creates the list, later ones are appended; a
-                // duplicate action gets its own subscription.
-                subscription = new List<Subscription<T>> { subscribtion };
+                IList subscription;
+                if (!this.subscribers.TryGetValue(type, out subscription))
+                {
+                    // The first subscriber for a type creates the list, later ones are appended; a
+                    // duplicate action gets its own subscription.
+                    subscription = new List<Subscription<T>> { subscribtion };
 
-                this.subscribers.Add(type, subscription);
-            }
-            else
-            {
-                subscription.Add(subscribtion);
+                    this.subscribers.Add(type, subscription);
+                }
+                else
+                {
+                    subscription.Add(subscribtion);
+                }
             }
             
             return subscribtion;
@@ -92,10 +104,13 @@ namespace PrisaZa.EventBasedCommunication
         {
             var type = typeof(T);
 
-            if (this.subscribers.ContainsKey(type))
+            lock (this.subscribers)
             {
-                // Removing a subscription that is not in the list does nothing.
-                this.subscribers[type].Remove(subscription);
+                if (this.subscribers.ContainsKey(type))
+                {
+                    // Removing a subscription that is not in the list does nothing.
+                    this.subscribers[type].Remove(subscription);
+                }
             }
         }
     }
