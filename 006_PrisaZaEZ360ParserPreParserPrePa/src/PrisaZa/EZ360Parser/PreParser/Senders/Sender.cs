@@ -272,6 +272,7 @@ namespace PrisaZa.EZ360Parser.PreParser.Senders
             catch (Exception e)
             {
                 _logger.Warning($"Sending {request} to {address} failed: {e.Message}");
+                (e as WebException)?.Response?.Close();
                 return false;
             }
         }
