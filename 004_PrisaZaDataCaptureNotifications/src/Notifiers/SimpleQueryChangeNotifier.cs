@@ -114,6 +114,12 @@ namespace PrisaZa.DataCaptureNotifications.Notifiers
         {
             try
             {
+                // A rejected subscription would be rejected again, so it is not renewed.
+                if (e.Type == SqlNotificationType.Subscribe)
+                {
+                    throw new InvalidOperationException($"Query notification subscription failed: {e.Info}.");
+                }
+
                 var info = e.Info;
                 // Only update and delete are raised; before raising one, the dependency is
                 // re-created, so further changes are reported.
