@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -325,7 +326,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony.Creators
                 return;
             }
 
-            decimal.TryParse(value, out var result);
+            decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out var result);
 
             if (result == 0)
             {
