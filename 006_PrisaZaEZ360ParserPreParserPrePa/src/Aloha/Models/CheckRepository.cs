@@ -73,11 +73,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
 
             if (dateParseSucc)
             {
-                // This aligns the day of the month the same way as the other repositories and has
-                // the same month-boundary behaviour.
+                // When the received day differs, the date is moved by the whole-day gap between
+                // the two dates, so across a month end it moves by one day.
                 if (parsedETime.Day != checkInstance.TransactionDate.Day)
                 {
-                    checkInstance.TransactionDate = checkInstance.TransactionDate.AddDays(parsedETime.Day - checkInstance.TransactionDate.Day);
+                    checkInstance.TransactionDate = checkInstance.TransactionDate.AddDays((parsedETime.Date - checkInstance.TransactionDate.Date).Days);
                 }
                 else if (parsedETime < checkInstance.TransactionDate)
                 {
