@@ -63,11 +63,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
             var transactionDate = Models.Helpers.ModelHelper.ExtractTime(0, localTime, eventTime, out workedTimeClock);
             if (dateParseSucc)
             {
-                // Only the day of the month is aligned to ReceivedOn, with the same month-boundary
-                // behaviour as the other repositories.
+                // When the received day differs, the date is moved by the whole-day gap between
+                // the two dates, so across a month end it moves by one day.
                 if (parsedETime.Day != transactionDate.Day)
                 {
-                    transactionDate = transactionDate.AddDays(parsedETime.Day - transactionDate.Day);
+                    transactionDate = transactionDate.AddDays((parsedETime.Date - transactionDate.Date).Days);
                 }
             }
 
