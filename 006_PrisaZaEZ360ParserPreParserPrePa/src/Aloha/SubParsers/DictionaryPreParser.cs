@@ -80,11 +80,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                 if (xmlElement != null && !XNode.DeepEquals(xmlElement, _alohaDictionaries.ItemCategoryXml) &&
                     !_alohaDictionaries.DictionaryParts.Any(part => XNode.DeepEquals(xmlElement, part)))
                 {
-                    var backupXml = new XElement(_alohaDictionaries.ItemCategoryXml);
+                    var backupXml = _alohaDictionaries.ItemCategoryXml == null
+                        ? null
+                        : new XElement(_alohaDictionaries.ItemCategoryXml);
 
-                    // Unlike promotions, there is no null check on the current XML before choosing
-                    // between replace and merge.
-                    if (_alohaDictionaries.ItemCategoryBackupTime.Day != message.UtcTime.Day)
+                    if (_alohaDictionaries.ItemCategoryXml == null ||
+                        _alohaDictionaries.ItemCategoryBackupTime.Day != message.UtcTime.Day)
                     {
                         _alohaDictionaries.ItemCategoryXml = xmlElement;
                     }
@@ -114,9 +115,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
                 if (xmlElement != null && !XNode.DeepEquals(xmlElement, _alohaDictionaries.TaxDictionaryMessageXml) &&
                     !_alohaDictionaries.DictionaryParts.Any(part => XNode.DeepEquals(xmlElement, part)))
                 {
-                    var backupXml = new XElement(_alohaDictionaries.TaxDictionaryMessageXml);
+                    var backupXml = _alohaDictionaries.TaxDictionaryMessageXml == null
+                        ? null
+                        : new XElement(_alohaDictionaries.TaxDictionaryMessageXml);
 
-                    if (_alohaDictionaries.TaxBackupTime.Day != message.UtcTime.Day)
+                    if (_alohaDictionaries.TaxDictionaryMessageXml == null ||
+                        _alohaDictionaries.TaxBackupTime.Day != message.UtcTime.Day)
                     {
                         _alohaDictionaries.TaxDictionaryMessageXml = xmlElement;
                     }
