@@ -17,9 +17,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros.Models.Helpers
 	    {
 	        var result = new List<XElement>();
 	        var addInfos = new List<NumberInfo>();
-	        var chkNumber = ((XElement)((XElement)message.FirstNode)?.FirstNode)?.Element("chk_num")?.Value ?? string.Empty;
-            var uwsNumber = ((XElement)((XElement)message?.FirstNode)?.FirstNode)?.Element("uws_trans_num")?.Value ?? string.Empty;
-	        var pymnt_ttl = ((XElement)((XElement)message?.FirstNode)?.FirstNode)?.Element("pymnt_ttl")?.Value ?? string.Empty;
+	        var chkNumber = ((message.FirstNode as XElement)?.FirstNode as XElement)?.Element("chk_num")?.Value ?? string.Empty;
+            var uwsNumber = ((message?.FirstNode as XElement)?.FirstNode as XElement)?.Element("uws_trans_num")?.Value ?? string.Empty;
+	        var pymnt_ttl = ((message?.FirstNode as XElement)?.FirstNode as XElement)?.Element("pymnt_ttl")?.Value ?? string.Empty;
 
             // Splitting happens only when the leading entry has a check number; otherwise the list
             // is empty and the message is untouched.
