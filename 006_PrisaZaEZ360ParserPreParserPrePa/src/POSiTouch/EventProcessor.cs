@@ -77,9 +77,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
             matchingTransaction.AddEntry(journalEntry);
 
             // Only card and check payments can complete a sale, so the payment balance is checked
-            // just after one of these is added.
-            if (journalEntry.FunctionName.Contains("Credit/Other Cards") ||
-                journalEntry.FunctionName.Contains("Check Payment"))
+            // just after one of these is added. Names are matched without spaces, because entries
+            // split from a combined message have lost theirs.
+            if (journalEntry.FunctionName.Replace(" ", string.Empty).Contains("Credit/OtherCards") ||
+                journalEntry.FunctionName.Replace(" ", string.Empty).Contains("CheckPayment"))
             {
                 // Spaces are removed and case is folded, so "Start Check" and "START CHECK" both
                 // count here, while the sums below match the exact casing.
@@ -94,23 +95,23 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
                 decimal discountsTotal = 0;
                 decimal changeDueTotal = 0;
 
-                if (journalEntry.FunctionName.Contains("Credit/Other Cards"))
+                if (journalEntry.FunctionName.Replace(" ", string.Empty).Contains("Credit/OtherCards"))
                 {
                     // For card payments the total is the sum of CheckTotal over "Send Order"
                     // entries; e.g. two orders of 12.00 and 8.00 give 20.00.
-                    total = matchingTransaction.Actions.Where(x => x.FunctionName.Contains("Send Order")).ToList()
+                    total = matchingTransaction.Actions.Where(x => x.FunctionName.Replace(" ", string.Empty).Contains("SendOrder")).ToList()
                         .Sum(x => x.CheckTotal);
                     changeDueTotal = matchingTransaction.Actions.Sum(x => x.IssueAmount);
-                    discountsTotal = matchingTransaction.Actions.Where(x => x.FunctionName.Contains("Pay Check")).ToList()
+                    discountsTotal = matchingTransaction.Actions.Where(x => x.FunctionName.Replace(" ", string.Empty).Contains("PayCheck")).ToList()
                         .Sum(x => x.CheckTotal);
                 }
-                else if (journalEntry.FunctionName.Contains("Check Payment"))
+                else if (journalEntry.FunctionName.Replace(" ", string.Empty).Contains("CheckPayment"))
                 {
                     // For check payments the total is the Amount of every entry in the
                     // transaction, not only the payments.
                     total = matchingTransaction.Actions.Sum(x => x.Amount);
                     changeDueTotal = matchingTransaction.Actions.Sum(x => x.IssueAmount);
-                    discountsTotal = matchingTransaction.Actions.Where(x => x.FunctionName.Contains("Pay Check")).ToList()
+                    discountsTotal = matchingTransaction.Actions.Where(x => x.FunctionName.Replace(" ", string.Empty).Contains("PayCheck")).ToList()
                         .Sum(x => x.CheckTotal);
                 }
 
