@@ -161,6 +161,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Xpient
             {
                 _logger.Warning("Transaction has no close tag. Sending incomplete transaction.");
                 _messageSender.SendTransaction(register.CurrentTransaction);
+                _transactionRepository.DeleteTransaction(register.CurrentTransaction);
                 register.SetCurrentTransaction(transaction);
             }
             else if (register.CurrentTransaction == null)
