@@ -140,7 +140,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Overlay.Creators
 				case EventType.AddSideItem:
 				case EventType.AddCondimentItem:
 					var overlayItem = _overlayLineCreator.CreateSideItemLine(radiantEvent, _stringBuilder);
-					radiantEventPacket.RadiantOverlayProducts.Add(overlayItem);
+					if (overlayItem != null)
+						radiantEventPacket.RadiantOverlayProducts.Add(overlayItem);
 					break;
 				case EventType.CancelTran:
 					_stringBuilder.Append($"Cancel Transaction ");
