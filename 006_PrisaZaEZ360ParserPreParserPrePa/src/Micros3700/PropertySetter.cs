@@ -11,13 +11,13 @@ using PrisaZa.BriteFen.Objects.Transactions;
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros3700
 {
     /// <summary>
-    /// Fills register and raw XML data of pre-parser objects; the logger and parser are static, so
-    /// the last constructed instance sets them for all.
+    /// Fills register and raw XML data of pre-parser objects; the logger is static, so the last
+    /// constructed instance sets it for all, while each instance keeps its own parser.
     /// </summary>
     internal class PropertySetter : IPropertySetter
     {
         private static ILogging _logger;
-        private static Micros3700PreParser _baseParser;
+        private Micros3700PreParser _baseParser;
 
         public PropertySetter(Micros3700PreParser baseParser)
         {
