@@ -14,7 +14,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 			var basicMessage = maitreDObject.Messages.First();
 			T preParserObject = new T
 			{
-				NumberRaw = basicMessage.UtcTime.ToString("yyMMddhhmmssff"),
+				NumberRaw = basicMessage.UtcTime.ToString("yyMMddHHmmssff"),
 				Utc = basicMessage.Utc,
 				UtcTime = basicMessage.UtcTime,
 				LocalTime = basicMessage.LocalTime,

@@ -20,10 +20,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD.XMLProcessor
 
         public string GetNumber(XElement xElement)
         {
-            // Without an InvoiceNumber, the current local time is used instead. The "hh" gives a
-            // 12-hour clock, so morning and evening times look the same, e.g. 01 for both 1 AM and
+            // Without an InvoiceNumber, the current local time is used instead. The "HH" gives a
+            // 24-hour clock, so morning and evening times differ, e.g. 01 for 1 AM and 13 for
             // 1 PM.
-            return xElement?.Element("InvoiceNumber")?.Value ?? DateTime.Now.ToString("yyyyMMddhhmmss");
+            return xElement?.Element("InvoiceNumber")?.Value ?? DateTime.Now.ToString("yyyyMMddHHmmss");
         }
 
         public XElement GetXElement(Message message)

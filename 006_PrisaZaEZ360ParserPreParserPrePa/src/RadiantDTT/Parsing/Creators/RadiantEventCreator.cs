@@ -45,7 +45,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing.Creators
 		}
 		/// <summary>
 		/// Register-level events get a number built from the date digits. For example, 3 Jul
-		/// 14:05:09 gives "0703020509" (hh is the 12-hour field), which parses to 703020509. Every
+		/// 14:05:09 gives "0703140509" (HH is the 24-hour field), which parses to 703140509. Every
 		/// other type gets 0.
 		/// </summary>
 		private static long GenerateId(EventType eventType, DateTime date)
@@ -59,7 +59,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing.Creators
 				case EventType.CashDrawerOpened:
 				case EventType.CashDrawerClosed:
 				case EventType.SvcBalanceInquiry:
-					return $"{date:MMddhhmmss}".GetParameter<long>();
+					return $"{date:MMddHHmmss}".GetParameter<long>();
 				default:
 					return 0;
 			}

@@ -16,9 +16,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Uniwell
         {
             var message = uniwellObject.Messages.First();
             var uniwellEntity = new T();
-            // "hh" is the 12-hour clock, so morning and evening times can give the same number,
-            // e.g. 01:00 and 13:00 both give "01".
-            uniwellEntity.NumberRaw = message.UtcTime.ToString("yyMMddhhmmssff");
+            // "HH" is the 24-hour clock, so morning and evening times give different numbers,
+            // e.g. 01:00 gives "01" and 13:00 gives "13".
+            uniwellEntity.NumberRaw = message.UtcTime.ToString("yyMMddHHmmssff");
             uniwellEntity.Utc = message.Utc;
             uniwellEntity.UtcTime = message.UtcTime;
             uniwellEntity.LocalTime = message.LocalTime;
