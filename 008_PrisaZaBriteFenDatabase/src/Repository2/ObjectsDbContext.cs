@@ -1352,8 +1352,7 @@ WHERE
     );";
 
         /// <summary>
-        /// The "=" subquery needs exactly one sensor model whose name contains the parser name. If
-        /// two match, SQL Server raises an error.
+        /// Every sensor model whose name contains the parser name is matched.
         /// </summary>
         private const string _SqlQueryLocationControllerReadBySensor =
 @"
@@ -1380,7 +1379,7 @@ WHERE
         WHERE
             --[Status] = 'Y'
             --AND
-            [ModelID] =
+            [ModelID] IN
             (
                 SELECT
                     [ModelID]
