@@ -1194,6 +1194,8 @@ WHERE
         [Register].[Registers] R WITH(nolock) 
     LEFT OUTER JOIN Camera.Cameras C WITH(nolock) ON R.CameraID = C.CameraID
 WHERE
+    R.[Status] <> 'N'
+    AND
     R.[ModelID] IN
     (
         SELECT
