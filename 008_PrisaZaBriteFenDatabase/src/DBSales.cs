@@ -925,6 +925,7 @@ FROM
                             }
                             else {
                                 logger.Error( $"{this.type}: Can't delete transactions' actions.", this.ParserType, this.ProcessID );
+                                return false;
                             }
                         }
                     }
