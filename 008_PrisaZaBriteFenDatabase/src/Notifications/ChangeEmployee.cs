@@ -65,7 +65,7 @@ namespace PrisaZa.BriteFen.Database.Notifications
             else
             {
                 var employee = repository.Employees[ID];
-                action?.Invoke($"EMPLOYEE: {employee.Name}({employee.ID}) has already been loaded into repository.");
+                action?.Invoke($"EMPLOYEE: {employee?.Name}({ID}) has already been loaded into repository.");
             }
         }
         /// <summary>
