@@ -196,7 +196,7 @@ WHEN NOT MATCHED THEN
              INNER JOIN [EZ360Controllers].[Controller].[Services] S ON SV.ServiceID = S.ServiceID 
              INNER JOIN [EZ360Controllers].[Controller].[ServiceTypes] ST ON S.ServiceTypeID = ST.ServiceTypeID
              INNER JOIN [EZ360Controllers].[Controller].[ControllerServices] CS ON CS.ServiceVersionID = SV.ServiceVersionID 
-             INNER JOIN [EZ360Objects].[Location].[Controllers] C ON C.LocationID = CS.LocationID
+             INNER JOIN [EZ360Objects].[Location].[Controllers] C ON C.LocationID = CS.LocationID AND C.ControllerID = CS.ControllerID
             WHERE ST.Name = 'POSDATA'
                 AND C.[ModelID] NOT IN (0, 10, 100) -- UNDEFINED, ZENSALIXNVR, SERVER
                 AND SystemID = 1
@@ -212,7 +212,7 @@ WHEN NOT MATCHED THEN
              INNER JOIN [EZ360Controllers].[Controller].[Services] S ON SV.ServiceID = S.ServiceID 
              INNER JOIN [EZ360Controllers].[Controller].[ServiceTypes] ST ON S.ServiceTypeID = ST.ServiceTypeID
              INNER JOIN [EZ360Controllers].[Controller].[ControllerServices] CS ON CS.ServiceVersionID = SV.ServiceVersionID 
-             INNER JOIN [EZ360Objects].[Location].[Controllers] C ON C.LocationID = CS.LocationID
+             INNER JOIN [EZ360Objects].[Location].[Controllers] C ON C.LocationID = CS.LocationID AND C.ControllerID = CS.ControllerID
             WHERE ST.Name = 'POSDATA'
                 AND C.[ModelID] NOT IN (0, 10, 100) -- UNDEFINED, ZENSALIXNVR, SERVER
 			    AND SystemID = 1";
@@ -1407,7 +1407,7 @@ WHERE
      AND
      [Data] like '<SpyMessage%'
      AND
-     DATEDIFF(hour, [CreatedOn], Getdate()) < @PastHours";
+     DATEDIFF(hour, [CreatedOn], GETUTCDATE()) < @PastHours";
 
             /// <summary>
             /// Takes only the single newest GNDData message with status 1, ordered by CreatedOn
@@ -2399,8 +2399,8 @@ OUTPUT
             #region COMMANDS
 
             /// <summary>
-            /// Matches registers by parser model under controllers of locations whose
-            /// Identification fits the LIKE pattern. The register's own status is not filtered.
+            /// Matches active registers by parser model under controllers of locations whose
+            /// Identification fits the LIKE pattern.
             /// </summary>
             internal const string IDENTIFICATION_SELECT =
 @"SELECT
@@ -2417,6 +2417,8 @@ FROM
 	[Register].[Registers] R WITH(nolock) 
 LEFT OUTER JOIN Camera.Cameras C WITH(nolock) ON R.CameraID = C.CameraID
 WHERE
+    R.[Status] <> 'N'
+    AND
     R.[ModelID] IN
 	(
 		SELECT

@@ -11,9 +11,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
             #region IDENTIFICATION SELECT
 
             /// <summary>
-            /// Unlike SELECT_BY_PARSER_NAME, this read does not filter out registers with Status
-            /// 'N'. Only their controller and location must be active and match the identification
-            /// pattern.
+            /// Like SELECT_BY_PARSER_NAME, this read skips registers with Status 'N'. Their
+            /// controller and location must be active and match the identification pattern.
             /// </summary>
             internal const string IDENTIFICATION_SELECT = @"SELECT
         R.[ModelID]
@@ -30,6 +29,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
         [Register].[Registers] R WITH(nolock) 
     LEFT OUTER JOIN Camera.Cameras C WITH(nolock) ON R.CameraID = C.CameraID
 WHERE
+    R.[Status] <> 'N'
+    AND
     R.[ModelID] IN
     (
         SELECT
