@@ -82,8 +82,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 return false;
             }
 
-            var sortedCategories = categories.OrderBy( c => c.Name ).AsList();
-            var sortedMergeResults = mergeResults.OrderBy( c => c.Name ).AsList();
+            var sortedCategories = categories.OrderBy( c => c.Name, StringComparer.OrdinalIgnoreCase ).AsList();
+            var sortedMergeResults = mergeResults.OrderBy( c => c.Name, StringComparer.OrdinalIgnoreCase ).AsList();
 
             for ( int i = 0; i < sortedCategories.Count; i++ )
             {

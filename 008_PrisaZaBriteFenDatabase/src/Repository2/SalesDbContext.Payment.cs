@@ -34,9 +34,9 @@ namespace PrisaZa.BriteFen.Database.Repository2
             }
 
             // Input and output must sort into the same order. Output names are uppercased on
-            // insert, so mixed-case input names can pair with the wrong row.
-            var sortedPayments = payments.OrderBy( p => p.Name ).AsList();
-            var sortedMergeResults = mergeResults.OrderBy( p => p.Name ).AsList();
+            // insert, so names are compared without regard to case.
+            var sortedPayments = payments.OrderBy( p => p.Name, StringComparer.OrdinalIgnoreCase ).AsList();
+            var sortedMergeResults = mergeResults.OrderBy( p => p.Name, StringComparer.OrdinalIgnoreCase ).AsList();
 
             for ( int i = 0; i < sortedPayments.Count; i++ )
             {

@@ -60,14 +60,14 @@ OUTPUT
 
             // Merge IDs from Merge OUTPUT clause into the product subcategories.
             var orderedSubcollection = productSubCategories
-                .OrderBy( s => s.Name )
+                .OrderBy( s => s.Name, StringComparer.OrdinalIgnoreCase )
                 .ThenBy( s => s.Category.ID )
                 .ToList();
 
             // Both lists are sorted by name and then by category, so position i in one pairs with
             // position i in the other.
             var orderedRowSubcollection = rowSubcollection
-                .OrderBy( s => s.Name )
+                .OrderBy( s => s.Name, StringComparer.OrdinalIgnoreCase )
                 .ThenBy( s => s.CategoryID )
                 .ToList();
 

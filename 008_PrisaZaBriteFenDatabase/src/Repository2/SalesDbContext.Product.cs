@@ -82,8 +82,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 return false;
             }
 
-            var sortedProductCategories = productCategories.OrderBy( p => p.Name ).ThenBy( p => p.Brand.ID ).AsList();
-            var sortedMergeResults = mergeResults.OrderBy( p => p.Name ).ThenBy( p => p.BrandID ).AsList();
+            var sortedProductCategories = productCategories.OrderBy( p => p.Name, StringComparer.OrdinalIgnoreCase ).ThenBy( p => p.Brand.ID ).AsList();
+            var sortedMergeResults = mergeResults.OrderBy( p => p.Name, StringComparer.OrdinalIgnoreCase ).ThenBy( p => p.BrandID ).AsList();
 
             for ( int i = 0; i < sortedProductCategories.Count; i++ )
             {

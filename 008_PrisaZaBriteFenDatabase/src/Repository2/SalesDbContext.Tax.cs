@@ -33,10 +33,10 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 return false;
             }
 
-            // The stored name is uppercased, so pairing by sort order holds only while inputs and
-            // outputs sort alike.
-            var sortedTaxes = taxes.OrderBy( t => t.Name ).AsList();
-            var sortedMergeResults = mergeResults.OrderBy( t => t.Name ).AsList();
+            // The stored name is uppercased, so names are compared without regard to case to make
+            // inputs and outputs sort alike.
+            var sortedTaxes = taxes.OrderBy( t => t.Name, StringComparer.OrdinalIgnoreCase ).AsList();
+            var sortedMergeResults = mergeResults.OrderBy( t => t.Name, StringComparer.OrdinalIgnoreCase ).AsList();
 
             for ( int i = 0; i < sortedTaxes.Count; i++ )
             {
