@@ -42,7 +42,7 @@ namespace PrisaZa.BriteFen.Database
                     obj = new Message
                     {
                         ID = id,
-                        MessageType = (MessageType)r.AsInt32("Type"),
+                        MessageType = (MessageType)r.AsInt32("MessageType"),
                         LocationID = r.AsInt64("LocationID"),
                         DeviceID = r.AsInt64("DeviceID"),
                         ControllerID = r.AsInt64("ControllerID"),
