@@ -132,11 +132,11 @@ namespace PrisaZa.BriteFen.Objects.Formatters
 
                 default:
                     // For any unrecognised format, arg is formatted with Turkish culture when it
-                    // is IFormattable. A null arg reaches arg.ToString() here and throws.
+                    // is IFormattable. A null arg yields an empty string.
                     if (arg is IFormattable)
                         return ((IFormattable)arg).ToString(format, culture);
                     else
-                        return arg.ToString();
+                        return arg?.ToString() ?? string.Empty;
             }
         }
 

@@ -155,11 +155,11 @@ namespace PrisaZa.BriteFen.Objects.Formatters
 					return GetString("TIP:", string.Format(culture, UseBrackets ? CURRENCY_PATTERN_WITH_BRACKETS : CURRENCY_PATTERN, (decimal)arg));
 				default:
 					// Unrecognised formats fall back to the argument's own formatting in en-US; a
-					// null arg throws here.
+					// null arg yields an empty string.
 					if (arg is IFormattable)
 						return ((IFormattable)arg).ToString(format, culture);
 					else
-						return arg.ToString();
+						return arg?.ToString() ?? string.Empty;
 			}
 		}
 
