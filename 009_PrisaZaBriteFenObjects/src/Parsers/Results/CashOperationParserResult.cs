@@ -36,11 +36,15 @@ namespace PrisaZa.BriteFen.Objects.Parsers.Results
 
         /// <summary>
         /// LocationPayments, CashOperations and Payments have no setter, so only constructors of
-        /// this class can assign them. This one assigns none, so they stay null, and RegisterEvents
-        /// stays null until a caller sets it.
+        /// this class can assign them. This one starts every collection empty, as the other
+        /// constructor does.
         /// </summary>
         public CashOperationParserResult(ParserResult parserResult, ParserType parserType) : base(parserResult, parserType)
         {
+            this.CashOperations = new Collection<CashOperation>();
+            this.Payments = new Collection<PrisaZa.BriteFen.Objects.Payments.Payment>();
+            LocationPayments = new Collection<Tuple<Location, PrisaZa.BriteFen.Objects.Payments.Payment>>();
+            RegisterEvents = new Collection<RegisterEvent>();
         }
 
 
