@@ -592,7 +592,7 @@ namespace PrisaZa.BriteFen.Objects.Transactions
 			var productsDictionary = new Dictionary<ProductItem, ProductItem>();
 			var discountsDictionary = new Dictionary<DiscountItem, DiscountItem>();
 			var paymentsDictionary = new Dictionary<PaymentItem, PaymentItem>();
-			var result = new Transaction
+			var result = new Transaction(_textOverlayVideoTimeOffset, _videoTimeOffset)
 			{
 				BusinessDate = BusinessDate,
 				BusinessDayKey = BusinessDayKey,
