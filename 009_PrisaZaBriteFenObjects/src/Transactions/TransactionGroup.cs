@@ -153,7 +153,7 @@ namespace PrisaZa.BriteFen.Objects.Transactions
                                         SubCategory = ingredient.Product.SubCategory?.Name,
                                         Category = ingredient.Product.Category?.Name,
                                         GroupID = groupOrderForIngredient,
-                                        GroupOrder = meal.Products.Count(f => f.IsMealSet == false && f.IsQualifier == false && f.PLU == ingredient.Product.PLU && f.SubCategory == ingredient.Product.SubCategory.Name),
+                                        GroupOrder = meal.Products.Count(f => f.IsMealSet == false && f.IsQualifier == false && f.PLU == ingredient.Product.PLU && f.SubCategory == ingredient.Product.SubCategory?.Name),
                                     };
 
                                     //Check if internal item has modifiers
@@ -180,7 +180,7 @@ namespace PrisaZa.BriteFen.Objects.Transactions
                                                     SubCategory = qualifier.Product.SubCategory?.Name,
                                                     Category  = qualifier.Product.Category?.Name,
                                                     GroupID = groupOrderForQualifier,
-                                                    GroupOrder = flatIngredient.Products.Count(f => f.IsMealSet == false && f.IsQualifier == true && f.PLU == qualifier.Product.PLU && f.SubCategory == qualifier.Product.SubCategory.Name),
+                                                    GroupOrder = flatIngredient.Products.Count(f => f.IsMealSet == false && f.IsQualifier == true && f.PLU == qualifier.Product.PLU && f.SubCategory == qualifier.Product.SubCategory?.Name),
                                                 };
 
                                                 flatIngredient.Products.Add(flatQualifier);
