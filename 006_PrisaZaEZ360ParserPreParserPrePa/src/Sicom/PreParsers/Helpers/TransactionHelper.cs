@@ -368,7 +368,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                                                 // otherwise the item would count itself. Example:
                                                 // three identical "extra cheese" qualifiers get
                                                 // GroupOrder 1, 2, 3.
-                                                qualifierProductItem.GroupOrder = subProductItem.Products.Count(i => i.Product.IsQualifier && i.Product.PLU == qualifierProductItem.Product.PLU && i.Product.SubCategory.Name == qualifierProductItem.Product.SubCategory.Name) + 1;
+                                                qualifierProductItem.GroupOrder = subProductItem.Products.Count(i => i.Product.IsQualifier && i.Product.PLU == qualifierProductItem.Product.PLU && i.Product.SubCategory?.Name == qualifierProductItem.Product.SubCategory?.Name) + 1;
 
                                                 subProductItem.Products.Add(qualifierProductItem);
                                             }
@@ -378,7 +378,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                                     // Counts earlier siblings in this meal with the same PLU and
                                     // subcategory name, so identical components of one meal get 1,
                                     // 2, ... This must run before the Add that follows.
-                                    subProductItem.GroupOrder = mealProductItem.Products.Count(i => i.Product.PLU == subProductItem.Product.PLU && i.Product.SubCategory.Name == subProductItem.Product.SubCategory.Name) + 1;
+                                    subProductItem.GroupOrder = mealProductItem.Products.Count(i => i.Product.PLU == subProductItem.Product.PLU && i.Product.SubCategory?.Name == subProductItem.Product.SubCategory?.Name) + 1;
 
                                     mealProductItem.Products.Add(subProductItem);
                                 }
@@ -388,7 +388,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                         // Only meal-set products already in the transaction are counted here, so a
                         // meal and a single with the same PLU and subcategory are numbered
                         // independently. Computed before the Add so the first occurrence gets 1.
-                        mealProductItem.GroupOrder = transaction.Products.Count(i =>  i.Product.IsMealSet && i.Product.PLU == mealProductItem.Product.PLU && i.Product.SubCategory.Name == mealProductItem.Product.SubCategory.Name) + 1;
+                        mealProductItem.GroupOrder = transaction.Products.Count(i =>  i.Product.IsMealSet && i.Product.PLU == mealProductItem.Product.PLU && i.Product.SubCategory?.Name == mealProductItem.Product.SubCategory?.Name) + 1;
 
                         transaction.Products.Add(mealProductItem);
                     }
@@ -427,7 +427,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                                 {
                                     var qualifierProductItem = CreateProductItem(transaction, message, qualifierElement, qualifier, singleProductItem, ++nQualifierOrder);
 
-                                    qualifierProductItem.GroupOrder = singleProductItem.Products.Count(i => i.Product.IsQualifier && i.Product.PLU == qualifierProductItem.Product.PLU && i.Product.SubCategory.Name == qualifierProductItem.Product.SubCategory.Name) + 1;
+                                    qualifierProductItem.GroupOrder = singleProductItem.Products.Count(i => i.Product.IsQualifier && i.Product.PLU == qualifierProductItem.Product.PLU && i.Product.SubCategory?.Name == qualifierProductItem.Product.SubCategory?.Name) + 1;
 
                                     singleProductItem.Products.Add(qualifierProductItem);
                                 }
@@ -436,7 +436,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
 
                         // Mirrors the meal count with !IsMealSet, so singles are numbered only
                         // against other singles of the same PLU and subcategory.
-                        singleProductItem.GroupOrder = transaction.Products.Count(i => !i.Product.IsMealSet && i.Product.PLU == singleProductItem.Product.PLU && i.Product.SubCategory.Name == singleProductItem.Product.SubCategory.Name) + 1;
+                        singleProductItem.GroupOrder = transaction.Products.Count(i => !i.Product.IsMealSet && i.Product.PLU == singleProductItem.Product.PLU && i.Product.SubCategory?.Name == singleProductItem.Product.SubCategory?.Name) + 1;
 
                         transaction.Products.Add(singleProductItem);
                     }
@@ -622,8 +622,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                 {
                     // Products are keyed by PLU plus subcategory name. The name comparison is
                     // case-sensitive, unlike the subcategory lookup. A null subcategory, meaning
-                    // the element has no category, throws when dereferenced here.
-                    product = message.Repository.Products.Values.FirstOrDefault(p => p.PLU == plu && string.Compare(p.SubCategory.Name, subcategory.Name)==0);
+                    // the element has no category, matches a product with no subcategory.
+                    product = message.Repository.Products.Values.FirstOrDefault(p => p.PLU == plu && string.Compare(p.SubCategory?.Name, subcategory?.Name)==0);
 
                     if (product == null)
                     {
