@@ -58,7 +58,7 @@ namespace PrisaZa.BriteFen.Objects.Actions
 
 		#region Public Methods
 		/// <summary>
-		/// Null Duration is written as 0 here, while the subclasses pass Duration as it is.
+		/// Null Duration is written as 0 here, while most subclasses pass Duration as it is.
 		/// </summary>
 		public virtual XElement AsXml()
 		{
