@@ -32,6 +32,25 @@ namespace PrisaZa.Parsers1Tests
         }
 
         [Fact]
+        public void PaidOrderWithProductsWithoutCategoryIsSent()
+        {
+            using (var h = new Harness())
+            {
+                // Two of one product, then the same product on two lines; none has a category.
+                var twice = Harness.Message(1, "<Msg terminal=\"3\" employee_badge=\"7\"><Order number=\"12\" order_time=\"1709632800\" state=\"PAID\">" +
+                    "<MainOrder><ProductDetail><Product plu=\"100\" name=\"FRIES\" qty=\"2\" price=\"199\"/></ProductDetail></MainOrder></Order></Msg>");
+                var twoLines = Harness.Message(2, "<Msg terminal=\"3\" employee_badge=\"7\"><Order number=\"13\" order_time=\"1709632800\" state=\"PAID\">" +
+                    "<MainOrder><ProductDetail><Product plu=\"100\" name=\"FRIES\" qty=\"1\" price=\"199\"/><Product plu=\"100\" name=\"FRIES\" qty=\"1\" price=\"199\"/></ProductDetail></MainOrder></Order></Msg>");
+
+                Harness.Run(new SicomPreParser(h.Repository, h.Configuration.ProcessID), twice, twoLines);
+
+                Assert.Equal(MessageStatus.PARSED, twice.Status);
+                Assert.Equal(MessageStatus.PARSED, twoLines.Status);
+                Assert.Equal(2, h.Sent.Count(s => s.Message.Type == XRequestType.TRANSACTIONS));
+            }
+        }
+
+        [Fact]
         public void OrderStatesDecideWhatIsSent()
         {
             using (var h = new Harness())

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -51,13 +52,24 @@ namespace PrisaZa.ServiceTests
         public void UpdateConfig_WritesTheGivenValues_IntoConfigurationJsonBesideTheProgram()
         {
             var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configuration.json");
-            File.WriteAllText(path, "{ \"Rows\": 500, \"CompressWebRequest\": false, \"HubName\": \"Service\" }");
+            File.WriteAllText(path, "{ \"Rows\": 500, \"CompressWebRequest\": false, \"HubName\": \"Service\", \"Scale\": 1 }");
 
-            new CommandLineParser(ServiceName, new[] { "-updateconfig", "Rows::600@@CompressWebRequest::true" }).Parse().Execute();
+            // A machine whose culture writes decimals with a comma still reads "1.5" as 1.5.
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                new CommandLineParser(ServiceName, new[] { "-updateconfig", "Rows::600@@CompressWebRequest::true@@Scale::1.5" }).Parse().Execute();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             var json = JObject.Parse(File.ReadAllText(path));
             Assert.Equal(600, (int)json["Rows"]);
             Assert.True((bool)json["CompressWebRequest"]);
+            Assert.Equal(1.5, (double)json["Scale"]);
             Assert.Equal("Service", (string)json["HubName"]);
         }
 
