@@ -114,11 +114,18 @@ namespace PrisaZa.DataCaptureNotifications.Notifiers
         {
             try
             {
+                // A rejected subscription would be rejected again, so it is not renewed.
+                if (e.Type == SqlNotificationType.Subscribe)
+                {
+                    throw new InvalidOperationException($"Query notification subscription failed: {e.Info}.");
+                }
+
                 var info = e.Info;
-                // Only update and delete are raised; after raising one, the dependency is not
-                // re-created, so further changes are not reported.
+                // Only update and delete are raised; before raising one, the dependency is
+                // re-created, so further changes are reported.
                 if (info == SqlNotificationInfo.Update || info == SqlNotificationInfo.Delete)
                 {
+                    _ReSetup();
                     this.Log(LogLevel.Debug, () => $"{string.Format("Change: {0}", e.Info.ToString())}");
                     Change?.Invoke(sender, e.Info);
                 }

@@ -13,8 +13,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
     public class CheckRepository
     {
         /// <summary>
-        /// Used in CheckForUnfinishedTasks as a number of calendar days added to the day of the
-        /// month.
+        /// Used in CheckForUnfinishedTasks as a number of calendar days since the last
+        /// modification.
         /// </summary>
         private readonly int timeToProcessInDays = 2;
         private readonly ILogging logger = MainLogger.GetLogger;
@@ -73,11 +73,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
 
             if (dateParseSucc)
             {
-                // This aligns the day of the month the same way as the other repositories and has
-                // the same month-boundary behaviour.
+                // When the received day differs, the date is moved by the whole-day gap between
+                // the two dates, so across a month end it moves by one day.
                 if (parsedETime.Day != checkInstance.TransactionDate.Day)
                 {
-                    checkInstance.TransactionDate = checkInstance.TransactionDate.AddDays(parsedETime.Day - checkInstance.TransactionDate.Day);
+                    checkInstance.TransactionDate = checkInstance.TransactionDate.AddDays((parsedETime.Date - checkInstance.TransactionDate.Date).Days);
                 }
                 else if (parsedETime < checkInstance.TransactionDate)
                 {
@@ -171,7 +171,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
                     {
                         // check added last day of the month ... if newly added session is the first check then it doesn't detect it anyways until after time_to_proccess has passed... 
                         // allow 2 days to pass + explanation above
-                        if (item.LastModification.Day + timeToProcessInDays <= DateTime.Now.Day)
+                        if ((DateTime.Now.Date - item.LastModification.Date).Days >= timeToProcessInDays)
                         {
                             itemsToRemove.Add(item);
                         }
@@ -181,7 +181,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
                     // closed.
                     if (item.IsProcessed)
                     {
-                        if (item.LastModification.Day + timeToProcessInDays <= DateTime.Now.Day)
+                        if ((DateTime.Now.Date - item.LastModification.Date).Days >= timeToProcessInDays)
                         {
                             itemsToRemove.Add(item);
                         }
