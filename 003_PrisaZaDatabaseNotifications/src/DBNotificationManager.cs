@@ -204,14 +204,14 @@ namespace PrisaZa.DatabaseNotifications
                 // T must have a parameterless constructor and derive from DBChange, or the cast
                 // throws at runtime. The class constraint alone does not guarantee either.
                 DBChange publishedEvent = (DBChange)Activator.CreateInstance(typeof(T));
-                (publishedEvent as DBChange).DataSource = dataSource;
-                (publishedEvent as DBChange).FullTableName = tableName;
-                (publishedEvent as DBChange).Time = identityChange.OperationDate;
-                (publishedEvent as DBChange).Operation = this.ConvertToDBOperation(identityChange.Operation);
+                publishedEvent.DataSource = dataSource;
+                publishedEvent.FullTableName = tableName;
+                publishedEvent.Time = identityChange.OperationDate;
+                publishedEvent.Operation = this.ConvertToDBOperation(identityChange.Operation);
 
-                (publishedEvent as DBChange).ID = identityChange.Identity;
+                publishedEvent.ID = identityChange.Identity;
 
-                (publishedEvent as DBChange).Columns = identityChange.ModifiedColumns?.Split(',').Where(x => x.Length > 0).ToList();
+                publishedEvent.Columns = identityChange.ModifiedColumns?.Split(',').Where(x => x.Length > 0).ToList();
                 // ModifiedColumns is split on commas and empty entries are dropped, so "A,,B,"
                 // becomes [A, B]. A null value gives a null Columns list rather than an empty one.
                 yield return publishedEvent as T;
