@@ -294,7 +294,7 @@ namespace PrisaZa.BriteFen.Configurations
                         else
                         {
                             // El objeto no es nulo, se verifica el valor a partir de los valores no soportados
-                            foreach(object notSupportedValue in (object[])vAttribute.NotSupportedValues)
+                            foreach(object notSupportedValue in vAttribute.NotSupportedValues)
                             {
                                 // Enum values are compared by parsing the not-supported names
                                 // case-insensitively.
@@ -303,7 +303,7 @@ namespace PrisaZa.BriteFen.Configurations
                                     var notSuppEnum = Enum.Parse(type, (string)notSupportedValue, true);
                                     if (assignedValue.Equals(notSuppEnum))
                                     {
-                                        var defEnum = Enum.Parse(type, (string)(object)vAttribute.Default, true);
+                                        var defEnum = Enum.Parse(type, (string)vAttribute.Default, true);
                                         prop.SetValue(o, defEnum);
                                         RequiresSave = true;
                                         break; // Se cambió el valor y no es necesario seguir aplicando lo mismo                                                                                                     
