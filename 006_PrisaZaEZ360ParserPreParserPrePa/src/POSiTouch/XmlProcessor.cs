@@ -170,10 +170,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
       }
       string cuttedXML = arr.FirstOrDefault();
       
-      return GProcessournalFromInvalidXML(cuttedXML,  message);
+      return GetJournalFromCutXML(cuttedXML,  message);
     }
 
-    private static JournalEntry GProcessournalFromInvalidXML(string cuttedXML, Message message)
+    private static JournalEntry GetJournalFromCutXML(string cuttedXML, Message message)
     {
       var element = XElement.Parse(cuttedXML).Descendants("JournalEntry").ToList().FirstOrDefault();
       var businessDate = element.Element("BusinessDate")?.Value.Trim();
