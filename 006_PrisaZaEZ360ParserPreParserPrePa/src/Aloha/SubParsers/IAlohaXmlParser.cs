@@ -2,7 +2,6 @@ using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Transactions;
 using System;
 using System.Xml.Linq;
-using Tupple = System.Collections.Generic.KeyValuePair<string, string>;
 using ETransaction = PrisaZa.BriteFen.Objects.Transactions.Transaction;
 using PrisaZa.BriteFen.Objects.CashOperations;
 using PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models.Repositories;
