@@ -19,8 +19,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
 
 			// Adds the UTC time in yyyy/MM/dd HH:mm:ss.fff invariant format. RawData itself is
 			// modified, so a second call throws on a duplicate attribute.
-			XAttribute resultToRemove = new XAttribute("UtcTime", UtcTime.ToString("yyyy/MM/dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
-			RawData.Add(resultToRemove);
+			XAttribute utcTimeAttribute = new XAttribute("UtcTime", UtcTime.ToString("yyyy/MM/dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
+			RawData.Add(utcTimeAttribute);
 			outputXml.Add(RawData);
 
 			return outputXml.ToString();

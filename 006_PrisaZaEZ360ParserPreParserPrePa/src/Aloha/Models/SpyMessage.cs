@@ -59,11 +59,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
 		{
 			// Uses the same invariant format as the action classes, for example 2024/03/15
 			// 13:05:09.120.
-			XAttribute resultToRemove = new XAttribute("UtcTime", UtcTime.ToString("yyyy/MM/dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
+			XAttribute utcTimeAttribute = new XAttribute("UtcTime", UtcTime.ToString("yyyy/MM/dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
 
 			// Added only once, so repeated calls leave an existing UtcTime untouched.
 			if (Body.Attributes().FirstOrDefault(x => x.Name == "UtcTime") == null)
-				Body.Add(resultToRemove);
+				Body.Add(utcTimeAttribute);
 
 			return Body;
 		}

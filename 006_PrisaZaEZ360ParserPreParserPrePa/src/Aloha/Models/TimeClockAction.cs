@@ -16,8 +16,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
 
 			// Like NoSaleAction, this mutates RawData, and a second call would add a duplicate
 			// UtcTime and throw.
-			XAttribute resultToRemove = new XAttribute("UtcTime", UtcTime.ToString("yyyy/MM/dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
-			RawData.Add(resultToRemove);
+			XAttribute utcTimeAttribute = new XAttribute("UtcTime", UtcTime.ToString("yyyy/MM/dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
+			RawData.Add(utcTimeAttribute);
 			outputXml.Add(RawData);
 
 			return outputXml.ToString();
