@@ -238,15 +238,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
 
         private static void ProductsAddedExtension(XElement spyExtended, Check check)
         {
-            var cancelledPromosNode = new XElement("AddedItems");
-            // The node name differs from the variable names; ADD_ITEM actions go into AddedItems.
-            var cancelMessages = check.Actions.Where(a =>
+            var addedItemsNode = new XElement("AddedItems");
+            var addMessages = check.Actions.Where(a =>
                 a.TransactionType == "ADD_ITEM");
-            foreach (var prom in cancelMessages)
+            foreach (var item in addMessages)
             {
-                cancelledPromosNode.Add(prom.AsXml());
+                addedItemsNode.Add(item.AsXml());
             }
-            spyExtended.Add(cancelledPromosNode);
+            spyExtended.Add(addedItemsNode);
         }
 
         private void CancelledPromosExtenstion(XElement spyExtended, Check check)
@@ -312,14 +311,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.SubParsers
 
         private static void ChangeExtension(XElement spyExtended, Check check)
         {
-            var discountsNode = new XElement("Change");
-            var discountsMessages = check.Actions.Where(a =>
+            var changeNode = new XElement("Change");
+            var changeMessages = check.Actions.Where(a =>
                 a.TransactionType == "CHANGE_DUE");
-            foreach (var prom in discountsMessages)
+            foreach (var change in changeMessages)
             {
-                discountsNode.Add(prom.AsXml());
+                changeNode.Add(change.AsXml());
             }
-            spyExtended.Add(discountsNode);
+            spyExtended.Add(changeNode);
         }
     }
 }
