@@ -203,9 +203,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
                     var checkID = ((XElement)((XElement)sm?.Body?.FirstNode)?.FirstNode)?.Elements()?.FirstOrDefault(x => x?.Name == "chk_num")?.Value;
                     checkID ??= ((XElement)((XElement)sm?.Body?.FirstNode)?.FirstNode)?.Elements()?.FirstOrDefault(x => x?.Name == "uws_trans_num")?.Value;
                     checkID ??= "-1";
-                    if (long.TryParse(checkID, out var defectiveChequeId))
+                    if (long.TryParse(checkID, out var parsedCheckId))
                     {
-                        sm.CheckID = defectiveChequeId;
+                        sm.CheckID = parsedCheckId;
                     }
                 }
                 catch (Exception)
