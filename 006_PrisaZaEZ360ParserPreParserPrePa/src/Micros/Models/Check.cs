@@ -58,7 +58,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros.Models
 		public XElement ConvertIntoXml()
 		{
 			var transaction = new XElement("Transaction");
-			var children1 = new List<XElement>
+			var children = new List<XElement>
 			{
 				new XElement("Number", Number),
 				new XElement("Type", Type),
@@ -74,7 +74,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros.Models
 				new XElement("Tax", Tax),
 				new XElement("Total", Total)
 			};
-			transaction.Add(children1);
+			transaction.Add(children);
 
 			// An empty Items list still writes an empty Items element.
 			var items = new XElement("Items");
