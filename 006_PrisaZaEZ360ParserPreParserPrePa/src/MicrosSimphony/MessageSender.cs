@@ -53,11 +53,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
             };
 
             _propertySetter.SetRawData(cashOperation, protoTransaction);
-            var guids = protoTransaction.GetMessagesIDs();
+            var messageIds = protoTransaction.GetMessagesIDs();
             // RawData is always the XML built by SetRawData, so parsing it back gives the event
             // module the same content as an element.
             var xe = XElement.Parse(cashOperation.RawData);
-            _parserEventModule.OnSendCashOperation(_baseParser.ParserType, cashOperation, xe, guids);
+            _parserEventModule.OnSendCashOperation(_baseParser.ParserType, cashOperation, xe, messageIds);
 
             // Set only after the event is raised; if raising throws, the status stays as it was.
             protoTransaction.Status = TransactionStatus.SENT;
@@ -77,9 +77,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
             };
 
             _propertySetter.SetRawData(timeClock, protoTransaction);
-            var guids = protoTransaction.GetMessagesIDs();
+            var messageIds = protoTransaction.GetMessagesIDs();
             var xe = XElement.Parse(timeClock.RawData);
-            _parserEventModule.OnSendTimeClock(_baseParser.ParserType, timeClock, xe, guids);
+            _parserEventModule.OnSendTimeClock(_baseParser.ParserType, timeClock, xe, messageIds);
 
             protoTransaction.Status = TransactionStatus.SENT;
             _logger.Trace($"Time clock has been recognized and parsed. TransID: {protoTransaction.Id}.", _baseParser.ParserType, _baseParser.ProcessID);
@@ -98,9 +98,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
             };
 
             _propertySetter.SetRawData(transaction, protoTransaction);
-            var guids = protoTransaction.GetMessagesIDs();
+            var messageIds = protoTransaction.GetMessagesIDs();
             var xe = XElement.Parse(transaction.RawData);
-            _parserEventModule.OnSendTransaction(_baseParser.ParserType, transaction, xe, guids);
+            _parserEventModule.OnSendTransaction(_baseParser.ParserType, transaction, xe, messageIds);
 
             protoTransaction.Status = TransactionStatus.SENT;
             _logger.Trace($"Transaction has been recognized and parsed. TransID: {protoTransaction.Id}.", _baseParser.ParserType, _baseParser.ProcessID);
