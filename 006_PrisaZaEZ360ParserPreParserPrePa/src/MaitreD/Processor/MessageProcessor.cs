@@ -40,11 +40,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD.Processor
         }
 
         /// <summary>
-        /// Only a status of 0 is replaced, so a status already set by an earlier failure is kept.
+        /// Only a PROCESSING status is replaced, so a status set by an earlier failure is kept.
         /// </summary>
         public void UpdateStatus(Message message)
         {
-            if (message.Status == 0)
+            if (message.Status == PrisaZa.BriteFen.Objects.Messages.MessageStatus.PROCESSING)
             {
                 message.Status = PrisaZa.BriteFen.Objects.Messages.MessageStatus.PARSED;
             }
