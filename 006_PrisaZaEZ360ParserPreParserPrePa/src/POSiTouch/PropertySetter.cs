@@ -50,7 +50,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
 			var mainJouranalEntries = new XElement("MainJournalEntry");
 			foreach (var action in protoTransaction.Actions)
 			{
-				var element = action.ToXmlString();
 				mainJouranalEntries.Add(new XElement("Entry",
 					new XAttribute("transid", action.CheckNumber),
 					new XAttribute("time", action.Timestamp),
