@@ -198,7 +198,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
             {
                 foreach (var timeClock in timeClockMessage.Where(t => t.Item1 == TimeClockType.BREAK_IN && t.Item2.Status == MessageStatus.PROCESSING))
                 {
-                    PreParseBreakOut(timeClock.Item2);
+                    PreParseBreakIn(timeClock.Item2);
                 }
             }
 
@@ -206,7 +206,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
             {
                 foreach (var timeClock in timeClockMessage.Where(t => t.Item1 == TimeClockType.BREAK_OUT && t.Item2.Status == MessageStatus.PROCESSING))
                 {
-                    PreParseBreakIn(timeClock.Item2);
+                    PreParseBreakOut(timeClock.Item2);
                 }
             }
 
@@ -225,7 +225,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
         
 
         #region PreParse Methods
-        public void PreParseBreakIn(Message message)
+        public void PreParseBreakOut(Message message)
         {
             var timeClock = new TimeClock
             {
@@ -243,7 +243,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Par
 
         }
 
-        public void PreParseBreakOut(Message message)
+        public void PreParseBreakIn(Message message)
         {
             var timeClock = new TimeClock
             {
