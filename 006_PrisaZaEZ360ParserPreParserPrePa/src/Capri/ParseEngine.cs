@@ -102,14 +102,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Capri
 
             if (documentElement != null)
             {
-                IRecognition recognition = GetRecognitionStrategy(documentElement.Name.ToString());
+                IRecognition recognition = GetRecognitionStrategy(documentElement.Name);
                 if (recognition != null)
                 {
                     recognition.Recognise(documentElement, message);
                 }
                 else
                 {
-                    _logger.Error($"Cannot parse message body. Unknown message type: {documentElement.Name.ToString()}",
+                    _logger.Error($"Cannot parse message body. Unknown message type: {documentElement.Name}",
                         _baseParser.ParserType, _baseParser.ProcessID);
                     message.Status = MessageStatus.PREPARSER_ERROR_UNKNOWN_MESSAGE_TYPE;
                     return;

@@ -48,7 +48,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
                 if (isMultiple)
                 {
                     var splittedMessages = new List<Message>();
-                    var replacedString = message.Body.ToString();
+                    var replacedString = message.Body;
                     // All spaces are removed, including those inside values and attributes, before
                     // splitting.
                     replacedString = replacedString.Replace(" ", "");

@@ -163,7 +163,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.POSiTouch
 
     private static JournalEntry GetJournalFromInvalidXML(Message message)
     {
-      string[] arr = message.Body.ToString().Replace(" ", string.Empty).Replace("</Journal>", string.Empty).Replace("</JournalEntry>", string.Empty).Replace("<Journal>", string.Empty).Split(new string[] { "<JournalEntry>" }, StringSplitOptions.RemoveEmptyEntries);
+      string[] arr = message.Body.Replace(" ", string.Empty).Replace("</Journal>", string.Empty).Replace("</JournalEntry>", string.Empty).Replace("<Journal>", string.Empty).Split(new string[] { "<JournalEntry>" }, StringSplitOptions.RemoveEmptyEntries);
       for (int i = 0; i < arr.Length; i++)
       {
         arr[i] = "<Journal><JournalEntry>" + arr[i] + "</JournalEntry></Journal>";

@@ -90,7 +90,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
 
         private void GenerateCollection(Message message, string[] matchCollection)
         {
-            var messageParts = message.Body.ToString().Trim().Split(',');
+            var messageParts = message.Body.Trim().Split(',');
             MessageCollection messageCollection = null;
             var parameters = GetParameters(matchCollection);
             string date="";
@@ -250,7 +250,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
         {
             object[] parameters = null;
             var m1 = matchCollection[0].Replace("\u0002", "");
-            if (m1.ToString().Length > 0)
+            if (m1.Length > 0)
             {
                 var eventID = matchCollection[1].GetParameter<int>();
                 string checkDate = "";
@@ -267,9 +267,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
                 seatNumber = matchCollection[3].GetParameter<string>();
 
                 if (checkDate == null)
-                    seatNumber = m1.ToString().GetParameter<string>();
+                    seatNumber = m1.GetParameter<string>();
                 if (seatNumber == null)
-                    seatNumber = m1.ToString().GetParameter<string>();
+                    seatNumber = m1.GetParameter<string>();
 
                 // Index order is what GenerateCollection reads: 0 event, 1 date, 2 raw first
                 // field, 3 seat, 4 generated id, 5 session.
