@@ -434,12 +434,12 @@ WHERE
 
                         if (messages.Any())
                         {
-                            var parserType = _configurationModule.GetConfiguration;
+                            var config = _configurationModule.GetConfiguration;
                             // Compatibility is checked on the whole batch before filtering.
                             // Messages that fail are marked BadConfigured or Invalid, so the New
                             // filter below leaves them out of parsing, but UpdateMessages still
                             // saves their new status.
-                            CheckMessagesCompatibility(parserType, messages);
+                            CheckMessagesCompatibility(config, messages);
 
                             // This Where is lazy and is run again by Count and by each pre-parser
                             // stage in ParseMessages. It reflects the statuses at the moment each
