@@ -651,7 +651,7 @@ WHERE
         private void ParseMessages(IEnumerable<Message> messages)
         {
             // Counted before parsing: parsed messages leave the filtered sequence.
-            _statisticsModule.LogParsedRawData((long)messages.LongCount());
+            _statisticsModule.LogParsedRawData(messages.LongCount());
 
             _parser.BeforeParse(messages);
             _parser.Parse(messages);
