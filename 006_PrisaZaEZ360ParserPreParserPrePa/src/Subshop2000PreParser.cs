@@ -432,7 +432,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers
 
             // Some payment tables are summaries; those go to the summary parser in place of the
             // per-transaction parser.
-            if (part == TransactionPart.PAYMENTS && ((TransactionParser)subParser).IsTransactionPaymentSummary(transactionPartTable, message))
+            if (part == TransactionPart.PAYMENTS && subParser.IsTransactionPaymentSummary(transactionPartTable, message))
             {
                 ParseTransactionSummaryPart(TransactionPart.PAYMENTS, transactionPartTable, message);
             }
