@@ -13,12 +13,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Helpers
 		/// </summary>
 		public static long[] GetRawDataIds(List<Message> dataSet, List<Message> ignoredMessages)
 		{
-			var ids1 = dataSet.Cast<Message>()
+			var ids1 = dataSet
 								.Where(m => m.ID != -1)
 								.Select(m => m.ID)
 								.ToArray();
 
-			var ids2 = ignoredMessages.Cast<Message>()
+			var ids2 = ignoredMessages
 								.Where(m => m.ID != -1)
 								.Select(m => m.ID)
 								.ToArray();
