@@ -306,7 +306,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel
                             var transaction = TransactionPreParser.PreParseTransaction(sendTransaction);
 
                             // Raw data IDs of -1 are left out of the related message list.
-                            var relatedRawData = sendTransaction.Actions.Cast<SpyMessage>().Where(c => c.RawDataID != -1).Select(c => c.RawDataID).ToArray();
+                            var relatedRawData = sendTransaction.Actions.Where(c => c.RawDataID != -1).Select(c => c.RawDataID).ToArray();
                             var message = XElement.Parse(transaction.RawData);
                             parserEventModule.OnSendTransaction(ParserType, transaction, message, relatedRawData);
                             sentTransactions++;
