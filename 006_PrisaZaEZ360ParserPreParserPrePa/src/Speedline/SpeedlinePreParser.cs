@@ -10,7 +10,6 @@ using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
 using PrisaZa.BriteFen.Objects.Transactions;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
@@ -346,8 +345,7 @@ internal class SpeedlinePreParser : PreParser
                         var transaction = TransactionPreParser.PreParseTransaction(check);
                         // Actions with RawDataID -1 are left out of the raw message IDs reported
                         // with the transaction.
-                        var ids = ((IEnumerable) check.Actions)
-                            .Cast<SpyMessage>()
+                        var ids = check.Actions
                             .Where(c => !(c.RawDataID == -1))
                             .Select(c => c.RawDataID)
                             .ToArray();
