@@ -105,7 +105,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
         {
             RecordTransactionStart header = ((RecordTransactionStart)recordObject);
             int transactionID = header.TransactionNumber;
-            int recordID = header.RegisterNumber;
+            int registerID = header.RegisterNumber;
             DateTime recordDate = header.TransactionDate;
             int userID = header.ClerkNumber;
 
@@ -116,7 +116,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
             
             // The transaction's type name is taken from the report type. It stays "UNDEFINED" for
             // everything except fuel reports with header lookups 4 to 8.
-            currentTransaction = new RawTransaction(type, recordID, userID, transactionID, recordDate, currentExport, message)
+            currentTransaction = new RawTransaction(type, registerID, userID, transactionID, recordDate, currentExport, message)
             {
                 RawTransactionType = reportType.ToString()
             };
@@ -174,10 +174,10 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.ProfiTrack.DataGenerators
         {
             RecordBOTransactionStart header = ((RecordBOTransactionStart)recordObject);
             int transactionID = header.InvoiceNumber;
-            int recordID = currentRegister.RegisterNumber;
+            int registerID = currentRegister.RegisterNumber;
             DateTime recordDate = header.TransactionDate;
             int userID = header.ClerkNumber;
-            currentTransaction = new RawTransaction(MessageType.TRANSACTION, recordID, userID, transactionID, recordDate, currentExport, message);
+            currentTransaction = new RawTransaction(MessageType.TRANSACTION, registerID, userID, transactionID, recordDate, currentExport, message);
             currentTransaction.AddEntry(recordObject);
         }
 
