@@ -74,7 +74,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers
         /// </summary>
         public void ParseTransaction(SicomMessage message)
         {
-            XElement unknown = XElement.Parse(message.BaseMessage.Body, LoadOptions.None);
+            XElement body = XElement.Parse(message.BaseMessage.Body, LoadOptions.None);
 
             Transaction transaction = new Transaction
             {
@@ -92,40 +92,40 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers
             // Register, type, date, number and status are required, in this order. The first one
             // that fails ends parsing and the transaction is never grouped, so later setters can
             // rely on the earlier fields.
-            if (!this.TransactionHelper.SetTransactionRegister(transaction, message, unknown))
+            if (!this.TransactionHelper.SetTransactionRegister(transaction, message, body))
             {
                 return;
             }
 
-            if (!this.TransactionHelper.SetTransactionType(transaction, message, unknown))
+            if (!this.TransactionHelper.SetTransactionType(transaction, message, body))
             {
                 return;
             }
 
-            if (!this.TransactionHelper.SetTransactionDate(transaction, message, unknown))
+            if (!this.TransactionHelper.SetTransactionDate(transaction, message, body))
             {
                 return;
             }
 
-            if (!this.TransactionHelper.SetTransactionNumber(transaction, message, unknown))
+            if (!this.TransactionHelper.SetTransactionNumber(transaction, message, body))
             {
                 return;
             }
 
-            if (!this.TransactionHelper.SetTransactionStatus(transaction, message, unknown))
+            if (!this.TransactionHelper.SetTransactionStatus(transaction, message, body))
             {
                 return;
             }
 
             // These setters are optional and their results are ignored, so a transaction with
             // missing employee, products or totals is still grouped.
-            this.TransactionHelper.SetTransactionEmployee(transaction, message, unknown);
-            this.TransactionHelper.SetTransactionManager(transaction, message, unknown);
-            this.TransactionHelper.SetTransactionProducts(transaction, message, unknown);
-            this.TransactionHelper.SetTransactionDiscounts(transaction, message, unknown);
-            this.TransactionHelper.SetTransactionNet(transaction, message, unknown);
-            this.TransactionHelper.SetTransactionGross(transaction, message, unknown);
-            this.TransactionHelper.SetTransactionReason(transaction, message, unknown);
+            this.TransactionHelper.SetTransactionEmployee(transaction, message, body);
+            this.TransactionHelper.SetTransactionManager(transaction, message, body);
+            this.TransactionHelper.SetTransactionProducts(transaction, message, body);
+            this.TransactionHelper.SetTransactionDiscounts(transaction, message, body);
+            this.TransactionHelper.SetTransactionNet(transaction, message, body);
+            this.TransactionHelper.SetTransactionGross(transaction, message, body);
+            this.TransactionHelper.SetTransactionReason(transaction, message, body);
 
             // The group key joins the date to the hour with the raw number and business day key.
             // For example, 2015-03-07 14:05, number 123 and key 7 give "20150307141237".
