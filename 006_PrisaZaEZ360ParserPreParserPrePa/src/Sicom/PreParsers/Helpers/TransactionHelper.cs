@@ -461,14 +461,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
                 {
                     int nDiscountGroupOrder = 0;
 
-                    foreach (var productElement in discountsElements)
+                    foreach (var discountElement in discountsElements)
                     {
                         // Unlike product-level discounts, a null discount is not skipped here, so
                         // a discount without a name still produces a DiscountItem whose Discount
                         // is null.
-                        var discountCategory = CreateDiscountCategory(transaction, message, productElement);
-                        var discount = CreateDiscount(transaction, message, productElement, discountCategory);
-                        var discountItem = CreateDiscountItem(transaction, message, productElement, discount, null, ++nDiscountGroupOrder);
+                        var discountCategory = CreateDiscountCategory(transaction, message, discountElement);
+                        var discount = CreateDiscount(transaction, message, discountElement, discountCategory);
+                        var discountItem = CreateDiscountItem(transaction, message, discountElement, discount, null, ++nDiscountGroupOrder);
                         transaction.Discounts.Add(discountItem);
                     }
                 }
