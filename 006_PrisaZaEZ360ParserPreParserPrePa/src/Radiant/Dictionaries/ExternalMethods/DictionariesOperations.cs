@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 
 namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Dictionaries.ExternalMethods
@@ -138,8 +137,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Dictionaries.External
         /// </summary>
         public bool EndOfTheDataSet(string messageBody, int count)
         {
-            var contions = new List<bool>();
-
             if (dictionaries.dictionaryForEndings.Where(x => messageBody.Contains(x.Key)).Any())
             {
                 return true;
@@ -168,7 +165,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Dictionaries.External
         /// </summary>
         public bool DataToAdd(string messageBody)
         {
-            var contions = new List<bool>();
             if (string.IsNullOrEmpty(messageBody))
             {
                 return false;
