@@ -45,7 +45,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Overlay.Creators
 
 			CreateTransactionInfo(radiantEvent, radiantEventPacket);
 
-			var radiantOverlay = new RadiantOverlay()
+			return new RadiantOverlay()
 			{
 				Key = radiantEvent.Key,
 				RegisterId = radiantEvent.Register.ToString(),
@@ -53,8 +53,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Overlay.Creators
 				LocalDateTime = radiantEvent.Message.LocalTime,
 				Body = _stringBuilder.ToString()
 			};
-
-			return radiantOverlay;
 		}
 
 		/// <summary>

@@ -16,7 +16,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing.Creators
 		{
 			Message message = radiantEventPacket.RadiantEvents.First().Message;
 
-			var parserObject = new T()
+			return new T()
 			{
 				NumberRaw = radiantEventPacket.Number.ToString(),
 				Utc = message.Utc,
@@ -24,8 +24,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing.Creators
 				LocalTime = message.LocalTime,
 				Location = radiantEventPacket.Location
 			};
-
-			return parserObject;
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing.Creators
 
 			// The key joins the number and the register, so equal numbers on different registers
 			// stay distinct.
-			var rdtRadiantEvent = new RadiantEvent()
+			return new RadiantEvent()
 			{
 				Key = $"{id}-{register}",
 				Number = id,
@@ -40,8 +40,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.RadiantDTT.Parsing.Creators
 				Message = message,
 				EventType = eventType,
 			};
-
-			return rdtRadiantEvent;
 		}
 		/// <summary>
 		/// Register-level events get a number built from the date digits. For example, 3 Jul
