@@ -13,7 +13,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel.ActionPreParsers
         /// </summary>
         public TimeClock PreParseTimeClock(TimeClockAction timeClockAction)
         {
-            var timeClockInstance = new TimeClock
+            return new TimeClock
             {
                 Utc = timeClockAction.Utc,
                 UtcTime = timeClockAction.UtcTime,
@@ -24,8 +24,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel.ActionPreParsers
                 RawData = timeClockAction.GenerateOutputRawData(),
                 RawDataID = timeClockAction.RawDataID,
             };
-
-            return timeClockInstance;
         }
 
     }

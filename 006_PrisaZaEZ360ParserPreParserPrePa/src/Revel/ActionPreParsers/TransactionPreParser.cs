@@ -13,7 +13,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel.ActionPreParsers
         /// </summary>
         public Transaction PreParseTransaction(Check check)
         {
-            var transactionInstance = new Transaction
+            return new Transaction
             {
                 NumberRaw = check.CheckID.ToString(),
                 Type = TransactionType.SALE,
@@ -26,8 +26,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revel.ActionPreParsers
                 TransactionDate = check.TransactionDate,
                 RawData = check.GenerateOutputRawData(),
             };
-
-            return transactionInstance;
         }
     }
 }
