@@ -21,7 +21,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Utilities
             where T : IPreParserObject, new()
         {
             var reventionEvent = reventionObject.ReventionEvents.First();
-            var preParserObject = new T
+            return new T
             {
                 NumberRaw = reventionEvent.UtcTime.ToString("yyMMddhhmmsstt"),
                 Utc = reventionEvent.Utc,
@@ -29,8 +29,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Revention.Utilities
                 LocalTime = reventionEvent.LocalTime,
                 Location = _location
             };
-
-            return preParserObject;
         }
     }
 }
