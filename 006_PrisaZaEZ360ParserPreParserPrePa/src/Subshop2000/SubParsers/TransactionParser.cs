@@ -437,8 +437,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
             // 2017 when run in 2017.
             year += (DateTime.Now.Year - year);
 
-            DateTime transactionDateTime = new DateTime(year, month, day, hour, minute, second);
-            return transactionDateTime;
+            return new DateTime(year, month, day, hour, minute, second);
         }
 
         /// <summary>
@@ -478,10 +477,9 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
         public long CreateTransactionId(long? storeId, long transactionNumber, DateTime dateTime)
         {
             StringBuilder sb = new StringBuilder();
-            long key = Convert.ToInt64(
+            return Convert.ToInt64(
                 sb.Append(storeId != null ? storeId.ToString().PadLeft(5, '0') : null)
                   .Append(dateTime.ToString("yyyyMMdd")).Append(transactionNumber.ToString().PadLeft(4, '0')).ToString());
-            return key;
         }
     }
 }
