@@ -18,7 +18,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.WinRest.Creators
         /// </summary>
         public T Create<T>(IWinRestObject winRestObject) where T : IPreParserObject, new()
         {
-            var preParserObject = new T
+            return new T
             {
                 NumberRaw = winRestObject.Number,
                 Utc = winRestObject.Message.Utc,
@@ -26,8 +26,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.WinRest.Creators
                 LocalTime = winRestObject.Message.LocalTime,
                 Location = _location
             };
-
-            return preParserObject;
         }
     }
 }

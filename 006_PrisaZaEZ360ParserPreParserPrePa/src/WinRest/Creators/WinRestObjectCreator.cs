@@ -34,7 +34,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.WinRest.Creators
                 var messageType = GetMessageType(jWinRestObject);
                 var process =  GetProcess(jWinRestObject);
 
-                var winRestObject = new WinRestObject
+                return new WinRestObject
                 {
                     Message = message,
                     Body = message.Body,
@@ -44,8 +44,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.WinRest.Creators
                     Process = process,
                     SourceIds = new List<long>{ message.ID }
                 };
-
-                return winRestObject;
             }
             catch (Exception exception)
             {
