@@ -1204,10 +1204,10 @@ ORDER BY
         {
             switch (exceptionNumber)
             {
-                case -2:    // Timeout Expired Exception
-                case -1:
-                case 0:
-                case 121:   // TCP-IP Exception
+                case SQLEXCEPTION.TIMEOUT_EXPIRED:
+                case SQLEXCEPTION.NETWORK_ERROR:
+                case SQLEXCEPTION.CONNECTION_IS_BROKEN:
+                case SQLEXCEPTION.TRANSPORT_LEVEL_ERROR:
                     return true;
                 default:
                     return false;

@@ -41,7 +41,7 @@ namespace PrisaZa.BriteFen.Database
             catch( SqlException e ) {
                 // SqlClient reports a command timeout as error number -2. Only timeouts are
                 // retried; any other SqlException goes straight to the final throw.
-                if( e.Number == -2 ) {
+                if( e.Number == SQLEXCEPTION.TIMEOUT_EXPIRED ) {
 
                     for( ; databaseReConnectionTries <= databaseConnectionTries; ) {
                         // This check repeats the loop condition, so it is always true inside the
@@ -51,7 +51,7 @@ namespace PrisaZa.BriteFen.Database
                                 return query( connection );
                             }
                             catch( SqlException e1 ) {
-                                if( e1.Number == -2 ) {
+                                if( e1.Number == SQLEXCEPTION.TIMEOUT_EXPIRED ) {
                                     databaseReConnectionTries++;
                                     continue;
                                 }
@@ -88,7 +88,7 @@ namespace PrisaZa.BriteFen.Database
             }
             catch( SqlException e ) {
                 // Same timeout-only retry rule as the synchronous version.
-                if( e.Number == -2 ) {
+                if( e.Number == SQLEXCEPTION.TIMEOUT_EXPIRED ) {
 
                     for( ; databaseReConnectionTries <= databaseConnectionTries; ) {
                         if( databaseReConnectionTries <= databaseConnectionTries ) {
@@ -96,7 +96,7 @@ namespace PrisaZa.BriteFen.Database
                                 return await query( connection );
                             }
                             catch( SqlException e1 ) {
-                                if( e1.Number == -2 ) {
+                                if( e1.Number == SQLEXCEPTION.TIMEOUT_EXPIRED ) {
                                     databaseReConnectionTries++;
                                     continue;
                                 }
@@ -126,7 +126,7 @@ namespace PrisaZa.BriteFen.Database
                 query( connection );
             }
             catch( SqlException e ) {
-                if( e.Number == -2 ) {
+                if( e.Number == SQLEXCEPTION.TIMEOUT_EXPIRED ) {
 
                     for( ; databaseReConnectionTries <= databaseConnectionTries; ) {
                         if( databaseReConnectionTries <= databaseConnectionTries ) {
@@ -135,7 +135,7 @@ namespace PrisaZa.BriteFen.Database
                                 return;
                             }
                             catch( SqlException e1 ) {
-                                if( e1.Number == -2 ) {
+                                if( e1.Number == SQLEXCEPTION.TIMEOUT_EXPIRED ) {
                                     databaseReConnectionTries++;
                                     continue;
                                 }
@@ -165,7 +165,7 @@ namespace PrisaZa.BriteFen.Database
                 await query( connection );
             }
             catch( SqlException e ) {
-                if( e.Number == -2 ) {
+                if( e.Number == SQLEXCEPTION.TIMEOUT_EXPIRED ) {
 
                     for( ; databaseReConnectionTries <= databaseConnectionTries; ) {
                         if( databaseReConnectionTries <= databaseConnectionTries ) {
@@ -174,7 +174,7 @@ namespace PrisaZa.BriteFen.Database
                                 return;
                             }
                             catch( SqlException e1 ) {
-                                if( e1.Number == -2 ) {
+                                if( e1.Number == SQLEXCEPTION.TIMEOUT_EXPIRED ) {
                                     databaseReConnectionTries++;
                                     continue;
                                 }

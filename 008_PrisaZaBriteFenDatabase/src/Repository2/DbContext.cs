@@ -82,7 +82,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
             {
                 // SqlClient reports a client-side timeout as error number -2. Only that case is
                 // retried; any other SqlException is rethrown at once without a retry.
-                if (sqlException.Number == -2)
+                if (sqlException.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                 {
                     // Runs at most DatabaseConnectionTries retries after the first attempt, so a
                     // value of 3 gives four attempts in total. With zero or a negative value the
@@ -103,7 +103,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                             }
                             catch (SqlException s)
                             {
-                                if (s.Number == -2)
+                                if (s.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                                 {
                                     databaseReConnectionTries++;
                                     continue;
@@ -136,7 +136,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
             }
             catch (SqlException sqlException)
             {
-                if (sqlException.Number == -2)
+                if (sqlException.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                 {
                     while (databaseReConnectionTries <= DatabaseConnectionTries)
                     {
@@ -153,7 +153,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                             }
                             catch (SqlException s)
                             {
-                                if (s.Number == -2)
+                                if (s.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                                 {
                                     databaseReConnectionTries++;
                                     continue;
@@ -186,7 +186,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
             }
             catch (SqlException sqlException)
             {
-                if (sqlException.Number == -2)
+                if (sqlException.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                 {
                     while (databaseReConnectionTries <= DatabaseConnectionTries)
                     {
@@ -202,7 +202,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                             }
                             catch (SqlException s)
                             {
-                                if (s.Number == -2)
+                                if (s.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                                 {
                                     databaseReConnectionTries++;
                                     continue;
@@ -235,7 +235,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
             }
             catch (SqlException sqlException)
             {
-                if (sqlException.Number == -2)
+                if (sqlException.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                 {
                     while (databaseReConnectionTries <= DatabaseConnectionTries)
                     {
@@ -251,7 +251,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                             }
                             catch (SqlException s)
                             {
-                                if (s.Number == -2)
+                                if (s.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                                 {
                                     databaseReConnectionTries++;
                                     continue;
@@ -286,7 +286,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
             }
             catch (SqlException sqlException)
             {
-                if (sqlException.Number == -2)
+                if (sqlException.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                 {
                     while (databaseReConnectionTries <= DatabaseConnectionTries)
                     {
@@ -302,7 +302,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                             }
                             catch (SqlException s)
                             {
-                                if (s.Number == -2)
+                                if (s.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                                 {
                                     databaseReConnectionTries++;
                                     continue;
@@ -331,7 +331,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
             }
             catch (SqlException sqlException)
             {
-                if (sqlException.Number == -2)
+                if (sqlException.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                 {
                     while (databaseReConnectionTries <= DatabaseConnectionTries)
                     {
@@ -347,7 +347,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                             }
                             catch (SqlException s)
                             {
-                                if (s.Number == -2)
+                                if (s.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                                 {
                                     databaseReConnectionTries++;
                                     continue;
@@ -377,7 +377,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
             }
             catch (SqlException sqlException)
             {
-                if (sqlException.Number == -2)
+                if (sqlException.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                 {
                     while (databaseReConnectionTries <= DatabaseConnectionTries)
                     {
@@ -393,7 +393,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                             }
                             catch (SqlException s)
                             {
-                                if (s.Number == -2)
+                                if (s.Number == SQLEXCEPTION.TIMEOUT_EXPIRED)
                                 {
                                     databaseReConnectionTries++;
                                     continue;
