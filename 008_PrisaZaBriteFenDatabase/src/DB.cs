@@ -934,7 +934,7 @@ namespace PrisaZa.BriteFen.Database
         }
         public T GetObject<T>(Repository repository, long key, DBOption option) where T : DBObject
         {
-            return (T)GetObjects<T>(repository, new[] { key }, option).Values.FirstOrDefault();
+            return GetObjects<T>(repository, new[] { key }, option).Values.FirstOrDefault();
         }
         public ConcurrentSortedList<long, T> GetObjects<T>(Repository repository, IEnumerable<long> keys) where T : DBObject {
             return GetObjects<T>(repository, keys, DBOption.BY_IDS);
