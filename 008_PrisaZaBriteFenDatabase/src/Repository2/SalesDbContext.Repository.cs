@@ -455,7 +455,7 @@ WHEN NOT MATCHED THEN
             {
                 // The merge result is read as rows because the OUTPUT clause returns one row per
                 // inserted or updated transaction.
-                entries = Read<CashOperationsMergeModel>(cashOperationMerge, (object)SqlParameterFactory.CashOperationsInsert(ProcessID, cashOperations));
+                entries = Read<CashOperationsMergeModel>(cashOperationMerge, SqlParameterFactory.CashOperationsInsert(ProcessID, cashOperations));
                 LogTrace($"New cashoperations ({cashOperations.Count}) have been written.");
             }
             catch (Exception ex)
