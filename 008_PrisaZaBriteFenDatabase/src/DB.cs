@@ -1092,7 +1092,6 @@ ORDER BY
                              PARAMS.Prepare<long>(ProcessID, keys));
                   })
                   .Case<Register>(x => {
-                      var rc = repository.Controllers.AsConcurrentSortedList<Controller>();
                       // Registers are returned only if their controller is active and belongs to
                       // an active location. A register without a camera gets CameraNumber -1 and
                       // zero video flags from the outer join.
