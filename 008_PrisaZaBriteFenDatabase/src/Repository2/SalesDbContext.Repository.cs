@@ -505,7 +505,7 @@ WHEN NOT MATCHED THEN
             {
                 try
                 {
-                    int count = Execute(cashOperationReceiptMerge, SqlParameterFactory.ReceiptInsert(ProcessID, cashReceipts));
+                    Execute(cashOperationReceiptMerge, SqlParameterFactory.ReceiptInsert(ProcessID, cashReceipts));
                     LogTrace($"New cash operations' receipts ({cashReceipts.Count}) have been written.");
                 }
                 catch (Exception ex)
@@ -548,7 +548,7 @@ WHERE
 
             try
             {
-                int count = Execute(locationProductInsert, SqlParameterFactory.LocationProductsInsert(base.ProcessID, locationProducts));
+                Execute(locationProductInsert, SqlParameterFactory.LocationProductsInsert(base.ProcessID, locationProducts));
                 LogTrace($"New location-product pairs ({locationProducts.Count}) have been written.");
 
                 return true;
