@@ -52,8 +52,8 @@ namespace PrisaZa.BriteFen.Database.Notifications
             }
             else
             {
-                var register = repository.Discounts[ID];
-                action?.Invoke($"DISCOUNT: {register.Name}({register.ID}) has already been loaded into repository.");
+                var discount = repository.Discounts[ID];
+                action?.Invoke($"DISCOUNT: {discount.Name}({discount.ID}) has already been loaded into repository.");
             }
         }
         /// <summary>
