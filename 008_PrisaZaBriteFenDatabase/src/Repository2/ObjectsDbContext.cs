@@ -903,14 +903,14 @@ OUTPUT
              .ThenBy(t => t.Name)
              .AsList();
 
-            var mergedRegisters = _tablesResult
+            var mergedTables = _tablesResult
                 .OrderBy(t => t.ControllerID)
                 .ThenBy(t => t.Name)
                  .AsList();
 
             for (var i = 0; i < tableList.Count; i++)
             {
-                tableList[i].ID = mergedRegisters[i].TableID;
+                tableList[i].ID = mergedTables[i].TableID;
             }
 
             return true;
