@@ -466,19 +466,19 @@ namespace PrisaZa.BriteFen.Objects.Transactions
 
 			foreach (var pi in Payments)
 			{
-				PaymentItem cDiscountItem = null;
+				PaymentItem cPaymentItem = null;
 				if (paymentsDictionary.ContainsKey(pi))
 				{
-					cDiscountItem = paymentsDictionary[pi];
+					cPaymentItem = paymentsDictionary[pi];
 				}
 				else
 				{
-					cDiscountItem = pi.Clone(result);
-					paymentsDictionary.Add(pi, cDiscountItem);
+					cPaymentItem = pi.Clone(result);
+					paymentsDictionary.Add(pi, cPaymentItem);
 
 				}
 
-				result.Payments.Add(cDiscountItem);
+				result.Payments.Add(cPaymentItem);
 			}
 
 			foreach (var ppc in ProductPropertyChanges)
@@ -666,19 +666,19 @@ namespace PrisaZa.BriteFen.Objects.Transactions
 
 			foreach (var pi in Payments)
 			{
-				PaymentItem cDiscountItem = null;
+				PaymentItem cPaymentItem = null;
 				if (paymentsDictionary.ContainsKey(pi))
 				{
-					cDiscountItem = paymentsDictionary[pi];
+					cPaymentItem = paymentsDictionary[pi];
 				}
 				else
 				{
-					cDiscountItem = pi.CloneNegative(result);
-					paymentsDictionary.Add(pi, cDiscountItem);
+					cPaymentItem = pi.CloneNegative(result);
+					paymentsDictionary.Add(pi, cPaymentItem);
 
 				}
 
-				result.Payments.Add(cDiscountItem);
+				result.Payments.Add(cPaymentItem);
 			}
 
 			foreach (var pi in Products)
