@@ -19,7 +19,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
         /// </summary>
         public List<ServiceDetails> LoadServicesVersion()
         {
-            var messageTypes = Read<ServiceDetails>(
+            var services = Read<ServiceDetails>(
                 @"SELECT SV.[ServiceVersionID]
                 , CS.[LocationID]
                 , CS.[ControllerID]
@@ -35,11 +35,11 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 LEFT OUTER JOIN [EZ360Controllers].[Controller].[ConnectionURLs] CU ON C.ControllerInterfaceURL = CU.Name", null).AsList();
 
             // ID is the hash code of Identifier. Two different identifiers can share an ID.
-            if (messageTypes != null)
-                foreach (var messageType in messageTypes)
-                    messageType.ID = messageType.Identifier.GetHashCode();
+            if (services != null)
+                foreach (var service in services)
+                    service.ID = service.Identifier.GetHashCode();
 
-            return messageTypes;
+            return services;
         }
     }
 }
