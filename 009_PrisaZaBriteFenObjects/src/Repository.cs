@@ -137,8 +137,7 @@ namespace PrisaZa.BriteFen.Objects
 		}
 		public override string ToString()
 		{
-			var result = $"[Repository: Brands={Brands.Count}, Locations={Locations.Count}, Registers={Registers.Count()}, Employees={Employees.Count()}, ProductCategories={ProductCategories.Count}, ProductSubcategories={ProductSubcategories.Count}, Products={Products.Count()}, DiscountCategories={DiscountCategories.Count}, Discounts={Discounts.Count}, PaymentCategories={PaymentCategories.Count}, Payments={Payments.Count}, Taxes={Taxes.Count}, Actions={Actions.Count}, ReportTypes={ReportTypes.Count}, Tables={Tables.Count}";
-			return result;
+			return $"[Repository: Brands={Brands.Count}, Locations={Locations.Count}, Registers={Registers.Count()}, Employees={Employees.Count()}, ProductCategories={ProductCategories.Count}, ProductSubcategories={ProductSubcategories.Count}, Products={Products.Count()}, DiscountCategories={DiscountCategories.Count}, Discounts={Discounts.Count}, PaymentCategories={PaymentCategories.Count}, Payments={Payments.Count}, Taxes={Taxes.Count}, Actions={Actions.Count}, ReportTypes={ReportTypes.Count}, Tables={Tables.Count}";
 		}
 	}
 }
