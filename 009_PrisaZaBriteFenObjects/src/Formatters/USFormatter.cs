@@ -229,12 +229,11 @@ namespace PrisaZa.BriteFen.Objects.Formatters
 		private string GetSimpleNameValueLine(string name, string value)
 		{
 			var sb = new StringBuilder();
-			string values = value.ToString();
 
 			var requiredSpaces = LineLength - name.Length;
 
 			sb.Append(name);
-			sb.Append(values.PadLeft(requiredSpaces, ' '));
+			sb.Append(value.PadLeft(requiredSpaces, ' '));
 
 			return sb.ToString();
 		}
