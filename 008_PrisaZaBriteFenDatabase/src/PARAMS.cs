@@ -387,8 +387,6 @@ namespace PrisaZa.BriteFen.Database
                 // transaction is set.
                 case IEnumerable<Transaction> transactions:
                     {
-                        var transactionsList = transactions;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -425,7 +423,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        foreach (var transaction in transactionsList)
+                        foreach (var transaction in transactions)
                         {
                             // Like the product flags, these start as null and are only ever set to
                             // true. False is sent as NULL, so the table type holds only true or
@@ -531,8 +529,6 @@ namespace PrisaZa.BriteFen.Database
                 // name, decides which kind it gets.
                 case IEnumerable<ReportReceipt> reportReceipts:
                     {
-                        var reportReceiptsList = reportReceipts;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -544,7 +540,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        reportReceiptsList.ForEach(r =>
+                        reportReceipts.ForEach(r =>
                         {
                             // The ReportID column is taken from ReceiptObject.ID, so each report
                             // receipt must reference a loaded report object.
@@ -574,8 +570,6 @@ namespace PrisaZa.BriteFen.Database
                 // BusinessTimeKey and Comment. The row below must supply six values in this order.
                 case IEnumerable<Receipt> receipts:
                     {
-                        var receiptsList = receipts;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -589,7 +583,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        receiptsList.ForEach(r =>
+                        receipts.ForEach(r =>
                         {
                             // BusinessDayKey and BusinessTimeKey come from the linked transaction
                             // (ReceiptObject), not from the receipt itself.
@@ -618,8 +612,6 @@ namespace PrisaZa.BriteFen.Database
 
                 case IEnumerable<Payment> payments:
                     {
-                        var paymentsList = payments;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -630,7 +622,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        paymentsList.ForEach(c => { table.Rows.Add(c.ID, c.Category.ID, c.Name); });
+                        payments.ForEach(c => { table.Rows.Add(c.ID, c.Category.ID, c.Name); });
 
                         result = new SqlParameter[]
                         {
@@ -653,8 +645,6 @@ namespace PrisaZa.BriteFen.Database
 
                 case IEnumerable<Tax> taxes:
                     {
-                        var taxesList = taxes;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -664,7 +654,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        taxesList.ForEach(c => { table.Rows.Add(c.ID, c.Name); });
+                        taxes.ForEach(c => { table.Rows.Add(c.ID, c.Name); });
 
                         result = new SqlParameter[]
                         {
@@ -689,8 +679,6 @@ namespace PrisaZa.BriteFen.Database
                 // one of them derives from the other.
                 case IEnumerable<DiscountCategory> categories:
                     {
-                        var categoriesList = categories;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -700,7 +688,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        categoriesList.ForEach(c => { table.Rows.Add(c.ID, c.Name); });
+                        categories.ForEach(c => { table.Rows.Add(c.ID, c.Name); });
 
                         result = new SqlParameter[]
                         {
@@ -725,8 +713,6 @@ namespace PrisaZa.BriteFen.Database
                 // that are filled differently. See below.
                 case IEnumerable<Discount> discounts:
                     {
-                        var discountsList = discounts;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -742,7 +728,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        foreach (var d in discountsList)
+                        foreach (var d in discounts)
                         {
                             // IsTransactionDiscount is true or NULL. IsEmployeeMeal is passed as a
                             // plain bool, so that column does get real false values.
@@ -789,8 +775,6 @@ namespace PrisaZa.BriteFen.Database
                 // transaction needs Location, Register and Employee set.
                 case IEnumerable<ProductItem> productItems:
                     {
-                        var productItemsList = productItems;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -813,7 +797,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        productItemsList.ForEach(p =>
+                        productItems.ForEach(p =>
                         {
                             // Quantity goes into a float column and may carry fractions such as
                             // 0.5 for weighed goods. Parent?.ID is NULL for top-level items.
@@ -860,8 +844,6 @@ namespace PrisaZa.BriteFen.Database
                 // items.
                 case IEnumerable<DiscountItem> discountItems:
                     {
-                        var discountItemsList = discountItems;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -882,7 +864,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        discountItemsList.ForEach(d =>
+                        discountItems.ForEach(d =>
                         {
                             // ParentID is the last column. Parent?.ID leaves it NULL for discounts
                             // not attached to another line.
@@ -927,8 +909,6 @@ namespace PrisaZa.BriteFen.Database
                 // line up with the eleven columns.
                 case IEnumerable<TaxItem> taxItems:
                     {
-                        var taxItemsList = taxItems;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -947,7 +927,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        taxItemsList.ForEach(p =>
+                        taxItems.ForEach(p =>
                         {
                             table.Rows.Add(
                                 p.Transaction.ID,
@@ -986,8 +966,6 @@ namespace PrisaZa.BriteFen.Database
                 // 17.50 sale is stored as Amount 20 and Change 2.50, not as a net figure.
                 case IEnumerable<PaymentItem> paymentItems:
                     {
-                        var paymentItemsList = paymentItems;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -1008,7 +986,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        paymentItemsList.ForEach(p =>
+                        paymentItems.ForEach(p =>
                         {
                             table.Rows.Add(
                                 p.Transaction.ID,
@@ -1050,8 +1028,6 @@ namespace PrisaZa.BriteFen.Database
                 // register, location and type come from its parent transaction.
                 case IEnumerable<TransactionAction> transactionActions:
                     {
-                        var transactionActionsList = transactionActions;
-
                         var table = new DataTable
                         {
                             Columns =
@@ -1076,7 +1052,7 @@ namespace PrisaZa.BriteFen.Database
                             }
                         };
 
-                        transactionActionsList.ForEach(a =>
+                        transactionActions.ForEach(a =>
                         {
                             // Count and Order go into smallint columns, so values outside
                             // -32768..32767 fail when the row is added.
@@ -1538,8 +1514,6 @@ namespace PrisaZa.BriteFen.Database
                 #region Transaction Definitions
                 case IEnumerable<Transaction> transactions:
                 {
-                    var transactionsList = transactions;
-
                     var table = new DataTable
                     {
                         Columns =
@@ -1551,7 +1525,7 @@ namespace PrisaZa.BriteFen.Database
                         }
                     };
 
-                    foreach (var transaction in transactionsList)
+                    foreach (var transaction in transactions)
                     {
                         // IsNew is passed straight from the transaction, so this column holds real
                         // false values, unlike the flags in Prepare.
@@ -1580,8 +1554,6 @@ namespace PrisaZa.BriteFen.Database
                 #region Transaction Items
                 case IEnumerable<ProductItem> productItems:
                 {
-                    var productItemsList = productItems;
-
                     var table = new DataTable
                     {
                         Columns =
@@ -1607,7 +1579,7 @@ namespace PrisaZa.BriteFen.Database
                         }
                     };
 
-                    productItemsList.ForEach(p =>
+                    productItems.ForEach(p =>
                     {
                         // isDeleted sits between ParentID and CorrectionTypeID to follow the
                         // ParserCache column order. DefinitionID on the transaction must already
@@ -1649,8 +1621,6 @@ namespace PrisaZa.BriteFen.Database
 
                 case IEnumerable<DiscountItem> discountItems:
                 {
-                    var discountItemsList = discountItems;
-
                     var table = new DataTable
                     {
                         Columns =
@@ -1674,7 +1644,7 @@ namespace PrisaZa.BriteFen.Database
                         }
                     };
 
-                    discountItemsList.ForEach(d =>
+                    discountItems.ForEach(d =>
                     {
                         // Same layout as the product cache rows, minus price and correction type.
                         // isDeleted still lands in IsCorrected.
@@ -1713,8 +1683,6 @@ namespace PrisaZa.BriteFen.Database
 
                 case IEnumerable<TaxItem> taxItems:
                 {
-                    var taxItemsList = taxItems;
-
                     var table = new DataTable
                     {
                         Columns =
@@ -1735,7 +1703,7 @@ namespace PrisaZa.BriteFen.Database
                         }
                     };
 
-                    taxItemsList.ForEach(p =>
+                    taxItems.ForEach(p =>
                     {
                         // Tax cache rows have no IsCorrected column, so a delete is not flagged
                         // for tax items.
@@ -1770,8 +1738,6 @@ namespace PrisaZa.BriteFen.Database
 
                 case IEnumerable<PaymentItem> paymentItems:
                 {
-                    var paymentItemsList = paymentItems;
-
                     var table = new DataTable
                     {
                         Columns =
@@ -1795,7 +1761,7 @@ namespace PrisaZa.BriteFen.Database
                         }
                     };
 
-                    paymentItemsList.ForEach(p =>
+                    paymentItems.ForEach(p =>
                     {
                         // isDeleted fills IsCorrected after the business keys and before the
                         // definition ID.
@@ -1834,8 +1800,6 @@ namespace PrisaZa.BriteFen.Database
 
                 case IEnumerable<TransactionAction> transactionActions:
                 {
-                    var transactionActionsList = transactionActions;
-
                     var table = new DataTable
                     {
                         Columns =
@@ -1862,7 +1826,7 @@ namespace PrisaZa.BriteFen.Database
                         }
                     };
 
-                    transactionActionsList.ForEach(a =>
+                    transactionActions.ForEach(a =>
                     {
                         // Action cache rows take no deletion flag. Their last two columns are the
                         // definition ID and the creating process.
