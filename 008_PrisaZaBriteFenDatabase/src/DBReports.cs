@@ -76,11 +76,10 @@ namespace PrisaZa.BriteFen.Database
             where T : DBObject
         {
             bool result = false;
-            var objects = list;
 
             // Only a sequence that is also IEnumerable<Report> is accepted. Any other T throws
             // rather than returning false.
-            if(objects is IEnumerable<Report> reports)
+            if(list is IEnumerable<Report> reports)
             {
                 result = this.WriteReports(reports);
             }
