@@ -1183,8 +1183,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
             return parameters;
         }
         /// <summary>
-        /// Overload for key pairs that are already computed. Convert.ToInt32 on an Int32 returns
-        /// the value unchanged.
+        /// Overload for key pairs that are already computed.
         /// </summary>
         internal static DynamicParameters BusinessDayKeyAndId(long processID, IEnumerable<(Int64 ID, Int32 BusinessDayKey)> idsAndBdk)
         {
@@ -1195,7 +1194,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 new DataColumn("BusinessDayKey", typeof(int)),
             });
 
-            idsAndBdk.ForEach(idsbdk => dataTable.Rows.Add(idsbdk.ID, Convert.ToInt32(idsbdk.BusinessDayKey)));
+            idsAndBdk.ForEach(idsbdk => dataTable.Rows.Add(idsbdk.ID, idsbdk.BusinessDayKey));
 
             var parameters = new DynamicParameters();
             parameters.Add("@ProcessID", processID, DbType.Int64);
