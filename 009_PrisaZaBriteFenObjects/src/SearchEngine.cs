@@ -59,7 +59,7 @@ namespace PrisaZa.BriteFen.Objects
         /// The ID search ignores the pattern and the name search ignores the ID. Each defaults to
         /// its parameter value when the caller leaves it out.
         /// </summary>
-        public static ControllerModel SearchControllerModel(ParserType parser, IEnumerable<ControllerModel> models, SearchBy searchBy, long idPattern = 1L, string pattern = "Legacy360iQ")
+        public static ControllerModel SearchControllerModel(ParserType parser, IEnumerable<ControllerModel> models, SearchBy searchBy, long idPattern = ControllerModel.DEFAULT_MODEL_ID, string pattern = ControllerModel.DEFAULT_MODEL)
         {
             ControllerModel model = null;
 

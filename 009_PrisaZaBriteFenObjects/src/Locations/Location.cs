@@ -76,7 +76,7 @@ namespace PrisaZa.BriteFen.Objects.Locations
         /// Get first controller based on controller model ID. Default is 1 (Legacy360iQ).
         /// <para>if not exist, will proceed to return first controller on the list excluding models: 0, 10, 100 </para>
         /// </summary>
-        public Controller GetController(long id = 1)
+        public Controller GetController(long id = ControllerModel.DEFAULT_MODEL_ID)
         {
             // Ordered by model ID, then controller ID, so the fallback is the lowest eligible
             // model. Example: models 2 and 5 with no 1 gives the model 2 controller. A controller
