@@ -75,7 +75,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Micros
             {
                 foreach (var i in duplicates)
                 {
-                    // This selects by checksum among messages still in Entry status only.
+                    // This selects by checksum among messages still in PROCESSING status only.
                     incomingMessages.Where(m => m.Status == MessageStatus.PROCESSING && m.Checksum == i.Key).Take(i.Count - 1).ForEach(m =>
                     {
                         m.Status = MessageStatus.PREPARSER_ERROR_DUPLICATE_DATA;
