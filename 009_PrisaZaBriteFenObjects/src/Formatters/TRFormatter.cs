@@ -27,7 +27,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
         /// The second value carries a literal "$" inside its custom format, so the new price prints
         /// with both "$" and "₺".
         /// </summary>
-        const string PRICE_CHANGE_PATTERN = "({0:#,0.00 ₺} > {1:$#,0.00 ₺})";
+        const string PRICE_CHANGE_PATTERN = "({0:#,0.00 ₺} > {1:#,0.00 ₺})";
         const string QUANTITY_CHANGE_PATTERN = "({0:0.##} > {1:0.##})";
 
         const string SUFFIX = "...";
@@ -162,9 +162,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
             }
             else
             {
-                // When the price is unchanged, this shows From.Amount, not From.Price, with a
-                // literal "$" and no lira sign.
-                p2 = string.Format(culture, "{0:$#,0.00}", ppc.From.Amount);
+                p2 = string.Format(culture, CURRENCY_PATTERN, ppc.From.Price);
             }
 
             if (ppc.From.Quantity != ppc.To.Quantity)
