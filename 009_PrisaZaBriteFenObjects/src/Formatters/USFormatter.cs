@@ -214,8 +214,8 @@ namespace PrisaZa.BriteFen.Objects.Formatters
 			}
 
 			// Can be zero or negative; PadLeft with a width not above the value length returns the
-			// value unchanged, while a negative width throws ArgumentOutOfRangeException.
-			var requiredSpaces = LineLength - prefix.Length;
+			// value unchanged, so a negative width is taken as zero.
+			var requiredSpaces = Math.Max(LineLength - prefix.Length, 0);
 			var values = string.Format(culture, CURRENCY_PATTERN, cashInAmount.Amount);
 			result.Append(prefix);
 			result.Append(values.PadLeft(requiredSpaces, ' '));
@@ -230,7 +230,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
 		{
 			var sb = new StringBuilder();
 
-			var requiredSpaces = LineLength - name.Length;
+			var requiredSpaces = Math.Max(LineLength - name.Length, 0);
 
 			sb.Append(name);
 			sb.Append(value.PadLeft(requiredSpaces, ' '));
