@@ -5,6 +5,8 @@ using PrisaZa.BriteFen.Objects.Dictionaries;
 using PrisaZa.BriteFen.Objects.Discounts;
 using PrisaZa.BriteFen.Objects.Products;
 using PrisaZa.BriteFen.Objects.Transactions;
+using PrisaZa.BriteFen.Objects.CashOperations;
+using PrisaZa.BriteFen.Objects.Formatters;
 using Xunit;
 
 namespace PrisaZa.ModelTests
@@ -43,6 +45,18 @@ namespace PrisaZa.ModelTests
             Assert.Equal(new[] { "EN-GB", "EN-US", "ES-MX" }, storage.Dictionaries.Keys.ToArray());
             Assert.Equal("Total", storage.GetLanguageDictionary("EN-GB").GetWord("TOTAL"));
             Assert.Equal("Importe", storage.GetLanguageDictionary("es-mx").GetWord("TOTAL"));
+        }
+
+        [Fact]
+        public void ReceiptFormattersPrintTheUnitPriceAndOverlongCashInLines()
+        {
+            var from = new ProductItem(true) { CustomDisplayAs = "Fries", Price = 2.5m, Amount = 5m, Quantity = 2 };
+            var to = new ProductItem(true) { CustomDisplayAs = "Fries", Price = 2.5m, Amount = 7.5m, Quantity = 3 };
+            var change = string.Format(new TRFormatter(40), "{0}", new ProductPropertyChange { From = from, To = to });
+            Assert.EndsWith("(2 > 3) x 2,50 ₺", change);
+
+            var cashIn = string.Format(new USFormatter(10), "{0}", new CashInPrice("Drawer", 5m, "Cash in"));
+            Assert.Equal("Cash in DRAWER$5.00", cashIn);
         }
     }
 }
