@@ -107,7 +107,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Radiant.Helpers
         /// The trailing empty alternative matches at every position and replaces nothing.
         /// </summary>
         private static readonly string FIRST_CLEAN = "\0|\n|\x1bG|\u001bd|\x01|\u001ba0|\x0B|\x1d!|\x11|\u001ba0|\x02|\x10|\x02|\x1dV0|\u001bd|\u001ba0|\x01|\x1d|";
-        private static readonly string SECOND_CLEAN = @"[^\x09\x0A\x0D\x20-\xD7FF\xE000-\xFFFD\x10000-x10FFFF]";
+        private static readonly string SECOND_CLEAN = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]";
         private static readonly string SET_BLANK_SPACE = "\u001bd\x01\u001ba0";
         #endregion
 
