@@ -64,5 +64,18 @@ namespace PrisaZa.Parsers2Tests
                 Assert.Equal(new long[] { 1, 2, 3, 4, 5, 6 }, sent.RawDataIDs.OrderBy(i => i));
             }
         }
+
+        [Fact]
+        public void ReceiptLineKeepsLettersAndSignsAboveLatin1()
+        {
+            using (var h = new Harness())
+            {
+                // Z with dot above (U+017B) and the euro sign (U+20AC).
+                var lines = Lines(1, Receipt.Take(3).Concat(new[] { "1 \u017BUREK \u20AC5.00" }).Concat(Receipt.Skip(4)).ToArray());
+                Harness.Run(h.Create(ParserType.RADIANT), lines);
+
+                Assert.Contains("<Element>1 \u017BUREK \u20AC5.00</Element>", h.Single(XRequestType.TRANSACTIONS).Body);
+            }
+        }
     }
 }
