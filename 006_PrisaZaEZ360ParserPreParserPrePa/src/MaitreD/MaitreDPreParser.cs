@@ -49,10 +49,11 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 				catch (System.Exception e)
 				{
 					_logger.Error("Message sending error.", e);
+					maitreDObject.Messages.ForEach(x => _messageProcessor.UpdateMessage(x, MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA));
 				}
 			}
-			// Only messages still Unknown become Parsed, so error statuses set during grouping are
-			// kept.
+			// Only messages still Unknown become Parsed, so error statuses set during grouping or
+			// sending are kept.
 			_messageProcessor.UpdateMessages(messages);
 		}
 
