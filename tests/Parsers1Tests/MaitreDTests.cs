@@ -49,5 +49,21 @@ namespace PrisaZa.Parsers1Tests
                 Assert.Equal(new long[] { 2 }, h.Single(XRequestType.TRANSACTIONS).RawDataIDs);
             }
         }
+
+        [Fact]
+        public void GroupThatCannotBeSentIsNotMarkedParsed()
+        {
+            using (var h = new Harness())
+            {
+                // The register comes from the fourth dot-separated part of the source, which this
+                // one lacks, so building the punch's raw data throws.
+                var punch = Harness.Message(1, "PUNCH IN 5", source: "till4:9100");
+
+                Harness.Run(new MaitreDPreParser(h.Repository, h.Configuration.ProcessID), punch);
+
+                Assert.Empty(h.Sent);
+                Assert.Equal(MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA, punch.Status);
+            }
+        }
     }
 }
