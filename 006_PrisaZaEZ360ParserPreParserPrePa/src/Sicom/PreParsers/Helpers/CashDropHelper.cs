@@ -146,16 +146,17 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Sicom.PreParsers.Helpers
         }
 
         /// <summary>
-        /// All three dates come from the message's UTC time, not from the XML, and the business
-        /// date is its calendar day. For example, 23:30 UTC on the 7th gives business date the 7th
-        /// whatever the local day.
+        /// The dates come from the message's time, not from the XML: the transaction date is its
+        /// local time and the business date that local calendar day, while CreatedOn keeps the UTC
+        /// time. For example, 02:00 UTC on the 8th at a store five hours west of UTC gives business
+        /// date the 7th.
         /// </summary>
         public void SetCashDropDate(CashOperation cashDrop, SicomMessage message, XElement xmlElement)
         {
-            DateTime localTransactionDate = message.BaseMessage.UtcTime;
+            DateTime localTransactionDate = message.BaseMessage.LocalTime;
             cashDrop.BusinessDate = new DateTime(localTransactionDate.Year, localTransactionDate.Month, localTransactionDate.Day);
             cashDrop.TransactionDate = localTransactionDate;
-            cashDrop.CreatedOn = localTransactionDate;
+            cashDrop.CreatedOn = message.BaseMessage.UtcTime;
         }
 
         /// <summary>
