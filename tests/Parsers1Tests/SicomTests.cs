@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using PrisaZa.BriteFen.Objects.CashOperations;
 using PrisaZa.BriteFen.Objects.Messages;
@@ -108,6 +109,24 @@ namespace PrisaZa.Parsers1Tests
                 Assert.Equal(h.Register.ID, sent.Message.DeviceID);
                 Assert.IsType<CashDrop>(sent.CashOperation);
                 Assert.Equal(25.50m, sent.CashOperation.Net);
+            }
+        }
+
+        [Fact]
+        public void EveningSkimWestOfUtcIsBookedToItsLocalDay()
+        {
+            using (var h = new Harness())
+            {
+                // 21:00 on the 5th at a store five hours west of UTC is 02:00 UTC on the 6th.
+                var message = Harness.Message(1, "<Msg terminal=\"3\" employee_badge=\"7\"><Skim amount=\"2550\" manager=\"9\"/></Msg>", new DateTime(2024, 3, 6, 2, 0, 0));
+                message.Utc = -300;
+                message.LocalTime = new DateTime(2024, 3, 5, 21, 0, 0);
+
+                Harness.Run(new SicomPreParser(h.Repository, h.Configuration.ProcessID), message);
+
+                var sent = (ParserCashOperationSendEventArgs)Assert.Single(h.Sent);
+                Assert.Equal(new DateTime(2024, 3, 5), sent.CashOperation.BusinessDate);
+                Assert.Equal(message.LocalTime, sent.CashOperation.TransactionDate);
             }
         }
     }
