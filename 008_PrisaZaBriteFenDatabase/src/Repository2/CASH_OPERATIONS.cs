@@ -35,7 +35,7 @@ WHEN MATCHED THEN
            [EmployeeID] = [X].[EmployeeID]
             , [Gross] = [X].[Net]
             , [Net] = [X].[Net]
-            , [Tax] = [X].[Net]
+            , [Tax] = 0
             , [VideoDateTime] = [X].[VideoDateTime]
             , [ModifiedBy] = @ProcessID
             , [ModifiedOn] = GETUTCDATE()
@@ -73,7 +73,7 @@ WHEN NOT MATCHED THEN
         , [Number]
         , [Net]
         , [Net]
-        , [Net]
+        , 0
         , [UniqueKey]
         , [VideoDateTime]
         , @ProcessID

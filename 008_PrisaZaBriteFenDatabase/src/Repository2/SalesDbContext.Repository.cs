@@ -351,7 +351,7 @@ WHEN MATCHED THEN
            [EmployeeID] = [X].[EmployeeID]
             , [Gross] = [X].[Net]
             , [Net] = [X].[Net]
-            , [Tax] = [X].[Net]
+            , [Tax] = 0
             , [VideoDateTime] = [X].[VideoDateTime]
             , [ModifiedBy] = @ProcessID
             , [ModifiedOn] = GETUTCDATE()
@@ -389,7 +389,7 @@ WHEN NOT MATCHED THEN
         , [Number]
         , [Net]
         , [Net]
-        , [Net]
+        , 0
         , [UniqueKey]
         , [VideoDateTime]
         , @ProcessID
