@@ -217,9 +217,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
         }
 
         /// <summary>
-        /// Releases every claimed row with Status 0 or 1 and IsSent null by clearing ProcessID and
-        /// Status, so GetLocalMessages can claim it again. The rawDataIds argument is not used in
-        /// the statement, which affects rows of all processes.
+        /// Sets IsSent on the raw data rows whose IDs are given. IDs of -1 are skipped, so they can
+        /// stand in the array without matching any row.
         /// </summary>
         public bool UpdateLocalMessagesAsSent(long[] rawDataIds)
         {
@@ -228,35 +227,19 @@ namespace PrisaZa.BriteFen.Database.Repository2
             try
             {
                 Execute(
-                    "\n" +
-                    "IF EXISTS\n" +
-                    "(\n" +
-                    "    SELECT 1\n" +
-                    "    FROM\n" +
-                    "        [IN].[_RAWDATA] WTH(nolock)\n" +
-                    "    WHERE\n" +
-                    "        [ProcessID] IS NOT NULL\n" +
-                    "        AND\n" +
-                    "        [Status] IN ( 0, 1 )\n" +
-                    "        AND\n" +
-                    "        [IsSent] IS NULL\n" +
-                    ")\n" +
-                    "BEGIN\n" +
-                    "    UPDATE\n" +
-                    "        [IN].[_RAWDATA]\n" +
-                    "    SET\n" +
-                    "        [ProcessID] = NULL\n" +
-                    "        , [Status] = NULL\n" +
-                    "        , [ModifiedBy] = @ProcessID\n" +
-                    "        , [ModifiedOn] = GETUTCDATE()\n" +
-                    "    WHERE\n" +
-                    "        [ProcessID] IS NOT NULL\n" +
-                    "        AND\n" +
-                    "        [Status] IN ( 0, 1 )\n" +
-                    "        AND\n" +
-                    "        [IsSent] IS NULL\n" +
-                    "END\n",
-                    SqlParameterFactory.ProcessID(ProcessID));
+                    "UPDATE\n" +
+                    "    [IN].[_RAWDATA]\n" +
+                    "SET\n" +
+                    "    [IsSent] = 1\n" +
+                    "    , [ModifiedBy] = @ProcessID\n" +
+                    "    , [ModifiedOn] = GETUTCDATE()\n" +
+                    "FROM\n" +
+                    "    [IN].[_RAWDATA] AS [T] WITH(nolock)\n" +
+                    "        INNER JOIN\n" +
+                    "            @Keys AS [K]\n" +
+                    "                ON [K].[ID] = [T].[INRawDataID]\n" +
+                    "                WHERE [K].[ID] != -1;",
+                    SqlParameterFactory.MessagesUpdateAsSent(ProcessID, rawDataIds));
 
             }
             catch (Exception e)
@@ -269,8 +252,9 @@ namespace PrisaZa.BriteFen.Database.Repository2
         }
 
         /// <summary>
-        /// Runs the same release statement as UpdateLocalMessagesAsSent and logs the row count the
-        /// command returns. Errors are logged and not rethrown.
+        /// Releases every claimed row with Status 0 or 1 and IsSent null by clearing ProcessID and
+        /// Status, so GetLocalMessages can claim it again, and logs the row count the command
+        /// returns. It affects rows of all processes. Errors are logged and not rethrown.
         /// </summary>
         public void VerifyLocalMessages()
         {
