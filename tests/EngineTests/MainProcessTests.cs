@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using PrisaZa.BriteFen.Database.Repository2;
 using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Communication;
 using PrisaZa.BriteFen.Objects.Messages;
@@ -104,6 +105,22 @@ namespace PrisaZa.EngineTests
 
                 lock (engine.Sql.Database.Lock)
                     Assert.Equal(new[] { (8, "TOTAL 5.00"), (108, "TOTAL 5.00") }, engine.Sql.Database[Database.VideoText].Rows.Select(r => (Convert.ToInt32(r["CameraID"]), (string)r["Message"])));
+            }
+        }
+
+        [Fact]
+        public void CommunicationContext_MarksTheGivenRowsSent_AndLeavesOtherClaimsAlone()
+        {
+            using (var engine = new Engine(false, "SICOM", ("SICOM", "<a/>"), ("SICOM", "<b/>")))
+            {
+                var ids = engine.RawData().Select(r => r.ID).ToArray();
+                lock (engine.Sql.Database.Lock)
+                    foreach (var row in engine.Sql.Database[Database.RawData].Rows) { row["ProcessID"] = 7L; row["Status"] = 1; }
+                var context = new CommunicationDbContext(4242, $"Data Source=127.0.0.1,{engine.Sql.Port};Initial Catalog=EZ360Communication;User ID=sa;Password=stub;Encrypt=false", 30, 0, ParserType.SICOM, 1, 0);
+
+                Assert.True(context.UpdateLocalMessagesAsSent(new[] { ids[0], -1L }));
+
+                Assert.Equal(new[] { (ids[0], (int?)1, (bool?)true), (ids[1], (int?)1, (bool?)null) }, engine.RawData());
             }
         }
     }
