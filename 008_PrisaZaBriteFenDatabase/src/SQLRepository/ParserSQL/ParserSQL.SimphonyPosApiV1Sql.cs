@@ -3,8 +3,8 @@ using PrisaZa.BriteFen.Objects.Parsers;
 namespace PrisaZa.BriteFen.Database.SQLRepository.ParserSQL
 {
     /// <summary>
-    /// SQL for the Micros tables. Only transactions have a Verify, so unfinished cash-operation and
-    /// time-clock claims are never released here.
+    /// SQL for the Micros tables. Cash operations, time clocks and transactions each have a Verify
+    /// that releases unfinished claims.
     /// </summary>
     internal class MicrosSQL : ParserSQL
     {
@@ -73,6 +73,37 @@ FROM
             }
         }
 
+        protected override string CashOperationVerify
+        {
+            get
+            {
+                // Resets cash operations stuck at Status 0 so a later run can claim them.
+                return @"IF EXISTS
+(
+	SELECT 1
+	FROM
+		[IN].[Micros_CashOperations] WITH(nolock)
+	WHERE
+		[ProcessID] IS NOT NULL
+		AND
+		[Status] = 0
+)
+BEGIN
+	UPDATE
+		[IN].[Micros_CashOperations]
+	SET
+		[ProcessID] = NULL
+        , [Status] = NULL
+        , [ModifiedBy] = @ProcessID
+        , [ModifiedOn] = GETUTCDATE()
+	WHERE
+		[ProcessID] IS NOT NULL
+		AND
+		[Status] = 0
+END;";
+            }
+        }
+
         protected override string TimeClockSelect
         {
             get
@@ -121,6 +152,37 @@ FROM
 			@Messages AS [M]
 				ON [M].[ID] = [T].[MicrosTimeClockID];
 ";
+            }
+        }
+
+        protected override string TimeClockVerify
+        {
+            get
+            {
+                // Resets time clocks stuck at Status 0 so a later run can claim them.
+                return @"IF EXISTS
+(
+	SELECT 1
+	FROM
+		[IN].[Micros_TimeClocks] WITH(nolock)
+	WHERE
+		[ProcessID] IS NOT NULL
+		AND
+		[Status] = 0
+)
+BEGIN
+	UPDATE
+		[IN].[Micros_TimeClocks]
+	SET
+		[ProcessID] = NULL
+        , [Status] = NULL
+        , [ModifiedBy] = @ProcessID
+        , [ModifiedOn] = GETUTCDATE()
+	WHERE
+		[ProcessID] IS NOT NULL
+		AND
+		[Status] = 0
+END;";
             }
         }
 
