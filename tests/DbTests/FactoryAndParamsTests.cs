@@ -116,5 +116,15 @@ namespace PrisaZa.DbTests
             Assert.Equal(string.Empty, none.GetQuery(MessageType.TRANSACTION, QueryType.SELECT));
             Assert.Empty(none.GetQueries(QueryType.UPDATE));
         }
+
+        [Fact]
+        public void MicrosVerifyReleasesClaimsOfCashOperationsAndTimeClocksToo()
+        {
+            var verify = SqlRepositoryFactory.CreateSqlRepository(ParserType.MICROS).GetQueries(QueryType.VERIFY);
+
+            // Only verify statements reset ProcessID; without them claimed rows stay claimed.
+            Assert.Contains(verify, q => q.Contains("[IN].[Micros_CashOperations]"));
+            Assert.Contains(verify, q => q.Contains("[IN].[Micros_TimeClocks]"));
+        }
     }
 }
