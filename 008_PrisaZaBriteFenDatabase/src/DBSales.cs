@@ -392,7 +392,9 @@ OUTPUT
 	, [INSERTED].[PLU]
 	, [INSERTED].[SubCategoryID]
     , [INSERTED].[RegisterModelID]
-    , [INSERTED].[BrandID];
+    , [INSERTED].[BrandID]
+    , [INSERTED].[IsMealSet]
+    , [INSERTED].[IsModifier];
 "
                         , PARAMS.Prepare( this.ProcessID, productsAndMealSets )
                         , productsAndMealSets

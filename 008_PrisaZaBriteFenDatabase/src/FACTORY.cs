@@ -760,7 +760,7 @@ namespace PrisaZa.BriteFen.Database
                 var brandID = r.AsInt64("BrandID");
                 var item = list.Cast<Product>().FirstOrDefault(
                     p => string.Equals(p.PLU, plu, StringComparison.OrdinalIgnoreCase) && p.SubCategory.ID == subcategoryID && p.RegisterModel.ID == registerModelID &&
-                         p.Brand.ID == brandID);
+                         p.Brand.ID == brandID && p.IsMealSet == r.AsBoolean("IsMealSet") && p.IsQualifier == r.AsBoolean("IsModifier"));
                 if (item != null)
                     item.ID = r.AsInt64("ProductID");
                 else

@@ -12,7 +12,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
     {
         /// <summary>
         /// Merges products and copies the stored ProductID onto each object. Products are paired
-        /// with result rows by sorting both on PLU, subcategory, register model and brand.
+        /// with result rows by sorting both on PLU, subcategory, register model, brand and the
+        /// meal-set and modifier flags.
         /// </summary>
         public bool WriteProducts( ICollection<Product> products )
         {
@@ -39,6 +40,8 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 .ThenBy( p => p.SubcategoryID )
                 .ThenBy( p => p.RegisterModelID )
                 .ThenBy( p => p.BrandID )
+                .ThenBy( p => p.IsMealSet )
+                .ThenBy( p => p.IsModifier )
                 .AsList();
 
             // SubCategory, RegisterModel and Brand must be set on every product, or the sort
@@ -47,10 +50,10 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 .ThenBy( p => p.SubCategory.ID )
                 .ThenBy( p => p.RegisterModel.ID )
                 .ThenBy( p => p.Brand.ID )
+                .ThenBy( p => p.IsMealSet )
+                .ThenBy( p => p.IsQualifier )
                 .AsList();
 
-            // Two inputs with the same four keys but different meal-set or modifier flags sort
-            // next to each other in no guaranteed order, so their ids may swap.
             for ( int i = 0; i < sortedProducts.Count; i++ )
             {
                 sortedProducts[ i ].ID = ids[ i ].ProductID;
@@ -156,7 +159,9 @@ OUTPUT
     , [INSERTED].[PLU]
     , [INSERTED].[SubCategoryID]
     , [INSERTED].[RegisterModelID]
-    , [INSERTED].[BrandID];
+    , [INSERTED].[BrandID]
+    , [INSERTED].[IsMealSet]
+    , [INSERTED].[IsModifier];
 ";
 
         /// <summary>
