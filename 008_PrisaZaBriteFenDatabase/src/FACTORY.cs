@@ -872,9 +872,10 @@ namespace PrisaZa.BriteFen.Database
             else if (type == typeof(Report))
             {
                 var uniqueKey = r.AsString("Key");
-                // The report key is compared exactly, with case.
+                // The report key is compared exactly, with case; a missing report type reads as 0.
                 var item = list.Cast<Report>().FirstOrDefault(
-                    d => (d.Key.Equals(uniqueKey.ToString())));
+                    d => (d.Key.Equals(uniqueKey.ToString())) && d.BusinessDayKey == r.AsInt32("BusinessDayKey") && d.Location.ID == r.AsInt64("LocationID") &&
+                         d.Register.ID == r.AsInt64("RegisterID") && (d.ReportType?.ID ?? 0) == r.AsInt64("ReportTypeID"));
                 if (item != null)
                 {
                     try

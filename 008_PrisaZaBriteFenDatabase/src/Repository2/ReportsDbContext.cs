@@ -185,12 +185,20 @@ ORDER BY
             // Enhance reports...
             var reportsOrdered = reports
                     .OrderBy((r) => r.Key)
+                    .ThenBy((r) => r.BusinessDayKey)
+                    .ThenBy((r) => r.Location.ID)
+                    .ThenBy((r) => r.Register.ID)
+                    .ThenBy((r) => r.ReportType?.ID)
                 .AsList();
 
-            // OUTPUT rows come back in no guaranteed order, so they are sorted by the same Key as
+            // OUTPUT rows come back in no guaranteed order, so they are sorted by the same keys as
             // the reports before IDs are matched up.
             var resultsOrdered = results
                 .OrderBy((r) => r.Key)
+                .ThenBy((r) => r.BusinessDayKey)
+                .ThenBy((r) => r.LocationID)
+                .ThenBy((r) => r.RegisterID)
+                .ThenBy((r) => r.ReportTypeID)
             .AsList();
 
             // Loops over the report count, not the result count; fewer result rows than reports
@@ -198,9 +206,9 @@ ORDER BY
             for (int i = 0; i < reportsOrdered.Count; i++)
             {
                 // Pairs each report with its merge output by position after both lists were sorted
-                // by Key. This holds only when every report produced exactly one output row and
-                // Keys order the same way in both lists; a duplicate Key in the input can hand IDs
-                // to the wrong reports.
+                // by Key, business day, location, register and type. This holds only when every
+                // report produced exactly one output row and the keys order the same way in both
+                // lists; reports that differ only in Number can still swap IDs.
                 reportsOrdered[i].ID = resultsOrdered[i].ReportID;
             }
 
