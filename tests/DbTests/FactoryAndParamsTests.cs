@@ -9,6 +9,7 @@ using PrisaZa.BriteFen.Objects;
 using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
+using PrisaZa.BriteFen.Objects.Products;
 using Xunit;
 
 namespace PrisaZa.DbTests
@@ -75,6 +76,26 @@ namespace PrisaZa.DbTests
             Assert.Same(model, controller.Model);
             Assert.Equal(guid, controller.GUID);
             Assert.Same(controller, location.Controllers.Single());
+        }
+
+        [Fact]
+        public void ProductMergeRowsGoToTheProductWithTheSameFlags()
+        {
+            var (sub, model, brand) = (new ProductSubCategory { ID = 2 }, new RegisterModel { ID = 3 }, new Brand { ID = 4 });
+            var plain = new Product { PLU = "10", SubCategory = sub, RegisterModel = model, Brand = brand };
+            var mealSet = new Product { PLU = "10", SubCategory = sub, RegisterModel = model, Brand = brand, IsMealSet = true };
+            var table = new DataTable();
+            foreach (var c in new[] { "ProductID", "SubCategoryID", "RegisterModelID", "BrandID" }) table.Columns.Add(c, typeof(long));
+            table.Columns.Add("PLU", typeof(string));
+            table.Columns.Add("IsMealSet", typeof(bool));
+            table.Columns.Add("IsModifier", typeof(bool));
+            table.Rows.Add(21L, 2L, 3L, 4L, "10", true, DBNull.Value);
+            table.Rows.Add(20L, 2L, 3L, 4L, "10", DBNull.Value, DBNull.Value);
+
+            using (var reader = table.CreateDataReader())
+                while (reader.Read()) FACTORY.Update(reader, new[] { plain, mealSet });
+
+            Assert.Equal((20L, 21L), (plain.ID, mealSet.ID));
         }
 
         [Fact]
