@@ -10,6 +10,7 @@ using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
 using PrisaZa.BriteFen.Objects.Products;
+using PrisaZa.BriteFen.Objects.Reports;
 using Xunit;
 
 namespace PrisaZa.DbTests
@@ -96,6 +97,25 @@ namespace PrisaZa.DbTests
                 while (reader.Read()) FACTORY.Update(reader, new[] { plain, mealSet });
 
             Assert.Equal((20L, 21L), (plain.ID, mealSet.ID));
+        }
+
+        [Fact]
+        public void ReportMergeRowsWithOneKeyGoToTheReportOfTheirRegister()
+        {
+            var location = new Location { ID = 1 };
+            var first = new Report { Key = "Z", Location = location, Register = new Register { ID = 5 } };
+            var second = new Report { Key = "Z", Location = location, Register = new Register { ID = 6 } };
+            var table = new DataTable();
+            foreach (var c in new[] { "ReportID", "LocationID", "RegisterID", "ReportTypeID" }) table.Columns.Add(c, typeof(long));
+            table.Columns.Add("BusinessDayKey", typeof(int));
+            table.Columns.Add("Key", typeof(string));
+            table.Rows.Add(31L, 1L, 6L, 0L, 0, "Z");
+            table.Rows.Add(30L, 1L, 5L, 0L, 0, "Z");
+
+            using (var reader = table.CreateDataReader())
+                while (reader.Read()) FACTORY.Update(reader, new[] { first, second });
+
+            Assert.Equal((30L, 31L), (first.ID, second.ID));
         }
 
         [Fact]
