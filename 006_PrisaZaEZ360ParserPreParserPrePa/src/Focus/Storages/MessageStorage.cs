@@ -225,9 +225,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
                     }
                 }
                 message.Status = MessageStatus.PARSED;
-                // Reached with a null collection for an ungrouped event, so the dereference throws
-                // and the message is marked CharacterPosError by the caller.
-                if (messageCollection.StartCheckDateTime != DateTime.MinValue)
+                // An event outside the grouped range has no collection and is only marked parsed.
+                if (messageCollection != null && messageCollection.StartCheckDateTime != DateTime.MinValue)
                 {
                     messageCollection.RemoveMessage(Convert.ToDateTime(parameters[2]),messageCollection.StartCheckDateTime);
                 }
