@@ -137,50 +137,12 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
                          messageCollection = new MessageCollection();
                          MessageCollection.Add(Convert.ToInt64(string.Concat(1, parameters[3]) + parameters[5] + parameters[1] + date),
                              messageCollection);
-                         if (Convert.ToInt64(parameters[0]) == (int)EventTypes.PickupInformation)
-                         {
-                             messageCollection.foundPaymentInCollection = true;
-                             messageCollection.changeDueCount++;
-                         }
-                         if (Convert.ToInt64(parameters[0]) == (int)EventTypes.SeatRequest)
-                         {
-                             messageCollection.foundStartCheckOrAccess = true;
-                         }
-                         //Code for time clocks or data requests
-                         if (Enum.IsDefined(typeof(EventTypesNotTransaction), (EventTypesNotTransaction)Convert.ToInt64(parameters[0])))
-                         {
-                             messageCollection.isTimeClockOrData = true;
-                         }
-                         if (Convert.ToInt64(parameters[0]) == (int)EventTypes.CheckSeatChanged)
-                         {
-                             messageCollection.newSeatCount++;
-                         }
-                        //If payment type is card, adding amount to array
-                        if (Convert.ToInt64(parameters[0])==(int)EventTypes.PaymentCheckProcess && !messageParts[12].Trim().ToLower().Contains("$") && !messageParts[12].Trim().ToLower().Contains("cash") && !messageParts[12].Trim().ToLower().Contains("char") && !messageParts[12].Trim().ToLower().Contains("even") && !messageParts[12].Trim().ToLower().Contains("gift"))
-                        {
-                            messageCollection.cardPaymentValue.Add(Convert.ToDouble(messageParts[2]));
-                        }
-                        if (Convert.ToInt64(parameters[0]) == (int)EventTypes.CheckBalance && messageCollection.cardPaymentValue.Any())
-                        {
-                            messageCollection.balanceDueValue.Add(Convert.ToDouble(messageParts[2]));
-                        }
-                        //Code that check the payment and balance due can be automaticlly paid by card
-                        if (messageCollection.cardPaymentValue.Any() && messageCollection.balanceDueValue.Any())
-                        {
-                            // A card is treated as paying the check when the latest card amount
-                            // covers the latest balance due.
-                            if (messageCollection.cardPaymentValue.Last() >= messageCollection.balanceDueValue.Last())
-                            {
-                                messageCollection.cardPyamnetDetected = true;
-                            }
-                        }
                         // Any new collection marks every stored collection ready to send, not just
                         // this one.
                         UpdateOldcollectionStatus();
                     }
                 }
-                // Flags are set again here for the same message, so a new collection counts
-                // PickupInformation and CheckSeatChanged twice.
+                // Flags, counters and card amounts are set once here, for new and existing collections.
                 if (messageCollection != null)
                 {
                     if (Convert.ToInt64(parameters[0]) == (int)EventTypes.SeatRequest)
