@@ -32,7 +32,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
         }
 
         /// <summary>
-        /// Sent entries are only removed from the dictionary. A header-only cash operation gets
+        /// Sent entries are left in the dictionary as they are. A header-only cash operation gets
         /// empty sections but is not sent, so it waits for later parts.
         /// </summary>
         private void ProcessUnfinishedTransaction(long id, Message message)
@@ -43,7 +43,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
 
             if (unfinishedTransaction.IsSent)
             {
-                unfinishedTransactions.Remove(id);
+                return;
             }
             else
             {
@@ -298,8 +298,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
         }
 
         /// <summary>
-        /// Unlike the base version, this ignores processedIds and removes the entry once sent. A
-        /// later part for the same key is then treated as a new transaction, not as a duplicate.
+        /// Unlike the base version, this ignores processedIds. The entry stays with IsSent set, so
+        /// a later summary holding the same key does not send it again.
         /// </summary>
         protected override void OnSendTransaction(long id, Transaction transaction, long[] ids)
         {
@@ -307,7 +307,6 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
 
             preparserResultSender.OnSendTransaction(transaction, transactionNode, ids.Distinct().ToArray<long>());
             unfinishedTransactions[id].IsSent = true;
-            unfinishedTransactions.Remove(id);
         }
     }
 }
