@@ -151,15 +151,14 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
         }
 
         /// <summary>
-        /// Records the date of the newest summary header. Only the date of the first dictionary
-        /// entry is returned, and Dictionary enumeration order is not sorted by key.
+        /// Records the date of the newest summary header. The date of the oldest unfinished
+        /// transaction is returned, or with none that newest header date.
         /// </summary>
         private DateTime[] GetDatesToSummary(Message message)
         {
             XElement header = transactionSummaryHolder.GetSummaryPart(TransactionPart.HEADER).Elements().Last();
             lastSummaryDate = CreateTransactionDate(header, message);
-            // First() throws when no unfinished transactions exist yet.
-            DateTime fromDate = GetDateFromUniqueKey(unfinishedTransactions.First().Key);
+            DateTime fromDate = unfinishedTransactions.Any() ? unfinishedTransactions.Keys.Min(key => GetDateFromUniqueKey(key)) : lastSummaryDate;
 
             return new DateTime[] { fromDate };
         }
