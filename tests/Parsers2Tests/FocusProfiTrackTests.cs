@@ -50,6 +50,19 @@ namespace PrisaZa.Parsers2Tests
         }
 
         [Fact]
+        public void FocusEventOutsideTheGroupedRangeIsParsedAndNotSent()
+        {
+            using (var h = new Harness())
+            {
+                var message = Harness.Message(1, Focus("10:00:00", "0.00", 37));
+                Harness.Run(h.Create(ParserType.FOCUS), message);
+
+                Assert.Empty(h.Sent);
+                Assert.Equal(MessageStatus.PARSED, message.Status);
+            }
+        }
+
+        [Fact]
         public void ProfiTrackTransactionRowsAreSentAsTransactionOfTheRegister()
         {
             using (var h = new Harness())
