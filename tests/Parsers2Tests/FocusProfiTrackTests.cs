@@ -63,6 +63,20 @@ namespace PrisaZa.Parsers2Tests
         }
 
         [Fact]
+        public void FocusChangeDueThatOpensTheCheckIsCountedOnce()
+        {
+            using (var h = new Harness())
+            {
+                // The change due opens the collection; the seat request of 10:00 follows it.
+                Harness.Run(h.Create(ParserType.FOCUS),
+                    Harness.Message(1, Focus("10:02:00", "0.00", 22)),
+                    Harness.Message(2, Focus("10:00:00", "0.00", 16)));
+
+                Assert.Equal("1111000305", h.Single(XRequestType.TRANSACTIONS).Number);
+            }
+        }
+
+        [Fact]
         public void ProfiTrackTransactionRowsAreSentAsTransactionOfTheRegister()
         {
             using (var h = new Harness())
