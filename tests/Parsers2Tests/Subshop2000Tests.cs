@@ -18,6 +18,18 @@ namespace PrisaZa.Parsers2Tests
                 + fields + "</row></" + table + "></Data></Transmission>";
         }
 
+        /// <summary>
+        /// A periodic summary: header, item and payment tables, each with a row for sales 12 and 13.
+        /// </summary>
+        private static string Summary()
+        {
+            string Table(string table, string fields) => "<Data received_on=\"03/05/2024 10:00:01\"><" + table + ">"
+                + string.Concat(new[] { "12", "13" }.Select(n => "<row><transN>" + n + "</transN><storeN>1</storeN><regN>3</regN><tdate>03/05/24</tdate><sdate>03/05/24</sdate><tim>10:00:00</tim>" + fields + "</row>"))
+                + "</" + table + "></Data>";
+            return "<Transmission sent_on=\"03/05/2024 10:00:05\">" + Table("salesjrhTable", "<trtype>s</trtype>")
+                + Table("salesjrdTable", "<plu>10</plu>") + Table("salesjrtTable", "<amount>5.00</amount>") + "</Transmission>";
+        }
+
         [Fact]
         public void SaleIsSentOnceHeaderItemsAndPaymentsHaveArrived()
         {
@@ -76,6 +88,17 @@ namespace PrisaZa.Parsers2Tests
                 Assert.Equal(new long[] { 2 }, h.Single(XRequestType.REPORTS).RawDataIDs);
                 Assert.Equal(MessageStatus.PREPARSER_ERROR_UNKNOWN_MESSAGE_TYPE, unknown.Status);
                 Assert.Equal(MessageStatus.PARSED, report.Status);
+            }
+        }
+
+        [Fact]
+        public void SummaryWithNoUnfinishedTransactionSendsItsSales()
+        {
+            using (var h = new Harness())
+            {
+                Harness.Run(h.Create(ParserType.SUBSHOP2000), Harness.Message(1, Summary()));
+
+                Assert.Equal(new[] { "12", "13" }, h.Sent.Where(m => m.Type == XRequestType.TRANSACTIONS).Select(m => m.Number));
             }
         }
     }
