@@ -101,5 +101,20 @@ namespace PrisaZa.Parsers2Tests
                 Assert.Equal(new[] { "12", "13" }, h.Sent.Where(m => m.Type == XRequestType.TRANSACTIONS).Select(m => m.Number));
             }
         }
+
+        [Fact]
+        public void SaleInALaterSummaryAgainIsNotSentTwice()
+        {
+            using (var h = new Harness())
+            {
+                var parser = h.Create(ParserType.SUBSHOP2000);
+                // Sale 11 waits for its items, so the summaries are read from its date on.
+                Harness.Run(parser, Harness.Message(1, Transmission("dalesjrhTable", "03/05", "11", "<trtype>s</trtype>")));
+                for (var id = 2; id <= 4; id++)
+                    Harness.Run(parser, Harness.Message(id, Summary()));
+
+                Assert.Equal(new[] { "12", "13" }, h.Sent.Where(m => m.Type == XRequestType.TRANSACTIONS).Select(m => m.Number));
+            }
+        }
     }
 }
