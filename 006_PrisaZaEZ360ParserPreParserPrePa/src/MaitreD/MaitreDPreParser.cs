@@ -52,7 +52,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MaitreD
 					maitreDObject.Messages.ForEach(x => _messageProcessor.UpdateMessage(x, MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA));
 				}
 			}
-			// Only messages still Unknown become Parsed, so error statuses set during grouping or
+			// Only messages still PROCESSING become PARSED, so error statuses set during grouping or
 			// sending are kept.
 			_messageProcessor.UpdateMessages(messages);
 		}
