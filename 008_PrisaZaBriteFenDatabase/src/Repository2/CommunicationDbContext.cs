@@ -226,20 +226,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
 
             try
             {
-                Execute(
-                    "UPDATE\n" +
-                    "    [IN].[_RAWDATA]\n" +
-                    "SET\n" +
-                    "    [IsSent] = 1\n" +
-                    "    , [ModifiedBy] = @ProcessID\n" +
-                    "    , [ModifiedOn] = GETUTCDATE()\n" +
-                    "FROM\n" +
-                    "    [IN].[_RAWDATA] AS [T] WITH(nolock)\n" +
-                    "        INNER JOIN\n" +
-                    "            @Keys AS [K]\n" +
-                    "                ON [K].[ID] = [T].[INRawDataID]\n" +
-                    "                WHERE [K].[ID] != -1;",
-                    SqlParameterFactory.MessagesUpdateAsSent(ProcessID, rawDataIds));
+                Execute(SQL2.LOCAL.UPDATE_SENT, SqlParameterFactory.MessagesUpdateAsSent(ProcessID, rawDataIds));
 
             }
             catch (Exception e)
