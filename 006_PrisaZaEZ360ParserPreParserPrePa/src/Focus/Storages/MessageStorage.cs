@@ -180,6 +180,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus.Storages
                     //Code that check the payment and balance due can be automaticlly paid by card
                     if (messageCollection.cardPaymentValue.Any() && messageCollection.balanceDueValue.Any())
                     {
+                        // A card is treated as paying the check when the latest card amount
+                        // covers the latest balance due.
                         if (messageCollection.cardPaymentValue.Last() >= messageCollection.balanceDueValue.Last())
                         {
                             messageCollection.cardPyamnetDetected = true;

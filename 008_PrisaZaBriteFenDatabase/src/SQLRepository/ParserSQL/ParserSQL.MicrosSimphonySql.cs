@@ -3,8 +3,8 @@ using PrisaZa.BriteFen.Objects.Parsers;
 namespace PrisaZa.BriteFen.Database.SQLRepository.ParserSQL
 {
     /// <summary>
-    /// SQL for the MicrosSimphony tables. This is the only parser shown with Verify statements for
-    /// all three record kinds.
+    /// SQL for the MicrosSimphony tables, with Verify statements for all three record kinds, as
+    /// the Micros tables have.
     /// </summary>
     internal class MicrosSimphonySQL : ParserSQL
     {
