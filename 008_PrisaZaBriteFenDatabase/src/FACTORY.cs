@@ -862,7 +862,7 @@ namespace PrisaZa.BriteFen.Database
                 var brandID = r.AsInt64("BrandID");
                 var item = list.Cast<Discount>().FirstOrDefault(
                     d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase) && d.Category.ID == categoryID && d.RegisterModel.ID == registerModelID &&
-                         d.Brand.ID == brandID);
+                         d.Brand.ID == brandID && d.IsTransactionDiscount == r.AsBoolean("IsTransactionDiscount"));
                 if (item != null)
                     item.ID = r.AsInt64("DiscountID");
                 else

@@ -6,6 +6,7 @@ using PrisaZa.BriteFen.Database;
 using PrisaZa.BriteFen.Database.SQLRepository;
 using PrisaZa.BriteFen.Database.SQLRepository.Enums;
 using PrisaZa.BriteFen.Objects;
+using PrisaZa.BriteFen.Objects.Discounts;
 using PrisaZa.BriteFen.Objects.Locations;
 using PrisaZa.BriteFen.Objects.Messages;
 using PrisaZa.BriteFen.Objects.Parsers;
@@ -97,6 +98,25 @@ namespace PrisaZa.DbTests
                 while (reader.Read()) FACTORY.Update(reader, new[] { plain, mealSet });
 
             Assert.Equal((20L, 21L), (plain.ID, mealSet.ID));
+        }
+
+        [Fact]
+        public void DiscountMergeRowsGoToTheDiscountWithTheSameTransactionFlag()
+        {
+            var (category, model, brand) = (new DiscountCategory { ID = 2 }, new RegisterModel { ID = 3 }, new Brand { ID = 4 });
+            var item = new Discount { Name = "STAFF", Category = category, RegisterModel = model, Brand = brand };
+            var whole = new Discount { Name = "STAFF", Category = category, RegisterModel = model, Brand = brand, IsTransactionDiscount = true };
+            var table = new DataTable();
+            foreach (var c in new[] { "DiscountID", "CategoryID", "RegisterModelID", "BrandID" }) table.Columns.Add(c, typeof(long));
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("IsTransactionDiscount", typeof(bool));
+            table.Rows.Add(41L, 2L, 3L, 4L, "STAFF", true);
+            table.Rows.Add(40L, 2L, 3L, 4L, "STAFF", DBNull.Value);
+
+            using (var reader = table.CreateDataReader())
+                while (reader.Read()) FACTORY.Update(reader, new[] { item, whole });
+
+            Assert.Equal((40L, 41L), (item.ID, whole.ID));
         }
 
         [Fact]

@@ -34,12 +34,13 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 return false;
             }
 
-            // Results are sorted by the same four keys as the inputs so that row i matches
+            // Results are sorted by the same five keys as the inputs so that row i matches
             // discount i. Stored names are uppercased, so names are compared without regard to case.
             var ids = mergeResults.OrderBy( d => d.Name, StringComparer.OrdinalIgnoreCase )
                 .ThenBy( d => d.DiscountCategoryID )
                 .ThenBy( d => d.RegisterModelID )
                 .ThenBy( d => d.BrandID )
+                .ThenBy( d => d.IsTransactionDiscount )
                 .AsList();
 
             // Sort and pair
@@ -47,6 +48,7 @@ namespace PrisaZa.BriteFen.Database.Repository2
                 .ThenBy( d => d.Category.ID )
                 .ThenBy( d => d.RegisterModel.ID )
                 .ThenBy( d => d.Brand.ID )
+                .ThenBy( d => d.IsTransactionDiscount )
                 .AsList();
 
             // Indexing ids by i assumes the merge returned at least as many rows as discounts were
@@ -143,9 +145,10 @@ WHEN NOT MATCHED THEN
 OUTPUT
     [INSERTED].[DiscountID]
     , [INSERTED].[Name]
-    , [INSERTED].[CategoryID]
+    , [INSERTED].[CategoryID] AS [DiscountCategoryID]
     , [INSERTED].[RegisterModelID]
-    , [INSERTED].[BrandID];
+    , [INSERTED].[BrandID]
+    , [INSERTED].[IsTransactionDiscount];
 ";
 
         /// <summary>
