@@ -54,6 +54,8 @@ namespace PrisaZa.ModelTests
             var to = new ProductItem(true) { CustomDisplayAs = "Fries", Price = 2.5m, Amount = 7.5m, Quantity = 3 };
             var change = string.Format(new TRFormatter(40), "{0}", new ProductPropertyChange { From = from, To = to });
             Assert.EndsWith("(2 > 3) x 2,50 ₺", change);
+            var refund = new ProductItem(true) { CustomDisplayAs = "Fries", Price = -2.5m, Quantity = 1 };
+            Assert.EndsWith(" 1 x(2,50 ₺)", string.Format(new TRFormatter(40, true), "{0}", new ProductDeleted { Item = refund }));
 
             var cashIn = string.Format(new USFormatter(10), "{0}", new CashInPrice("Drawer", 5m, "Cash in"));
             Assert.Equal("Cash in DRAWER$5.00", cashIn);

@@ -16,7 +16,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
         /// Negative values drop their minus sign and are shown in brackets, and the trailing space
         /// in the positive section keeps both forms aligned on the right.
         /// </summary>
-        const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(# ₺,0.00 ₺)}";
+        const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(#,0.00 ₺)}";
         const string PAYMENT_ITEM_PATTERN = "{0:#,0.00 ₺}";
         const string PAYMENT_ITEM_PATTERN_WITH_BRACKETS = "{0:#,0.00 ₺ ;(#,0.00 ₺)}";
         const string DISCOUNT_PATTERN = "{0:#,0.00 ₺}";
@@ -24,8 +24,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
         const string CURRENCY_PATTERN = "{0:#,0.00 ₺}";
         const string CURRENCY_PATTERN_WITH_BRACKETS = "{0:#,0.00 ₺ ;(#,0.00 ₺)}";
         /// <summary>
-        /// The second value carries a literal "$" inside its custom format, so the new price prints
-        /// with both "$" and "₺".
+        /// Old and new price, e.g. "(3,00 ₺ > 3,50 ₺)".
         /// </summary>
         const string PRICE_CHANGE_PATTERN = "({0:#,0.00 ₺} > {1:#,0.00 ₺})";
         const string QUANTITY_CHANGE_PATTERN = "({0:0.##} > {1:0.##})";
@@ -213,7 +212,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
             const string PRODUCT_ITEM_PATTERN = " {0} x {1:#,0.00 ₺}";
             // These locals hide the class-level constants with the same names, so editing the
             // fields has no effect here.
-            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(# ₺,0.00 ₺)}";
+            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(#,0.00 ₺)}";
             string pattern = this.UseBrackets ? PRODUCT_ITEM_PATTERN_WITH_BRACKETS : PRODUCT_ITEM_PATTERN;
 
             string p1 = string.Empty;
@@ -263,7 +262,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
         private string GetDeletedProductItemString(ProductDeleted pd)
         {
             const string PRODUCT_ITEM_PATTERN = " {0} x {1:#,0.00 ₺}";
-            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(# ₺,0.00 ₺)}";
+            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(#,0.00 ₺)}";
             string pattern = this.UseBrackets ? PRODUCT_ITEM_PATTERN_WITH_BRACKETS : PRODUCT_ITEM_PATTERN;
 
             string p1 = pd.Item.DisplayAs;
@@ -298,7 +297,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
         private string GetProductUpgradeItemString(ProductChange pc)
         {
             const string PRODUCT_ITEM_PATTERN = " {0} x {1:#,0.00 ₺}";
-            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(# ₺,0.00 ₺)}";
+            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(#,0.00 ₺)}";
             string pattern = this.UseBrackets ? PRODUCT_ITEM_PATTERN_WITH_BRACKETS : PRODUCT_ITEM_PATTERN;
 
             string p1 = string.Format("{0} {1} {2}", pc.From.DisplayAs, PREFIX, pc.To.DisplayAs);
@@ -330,7 +329,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
         private string GetMealChangeItemString(MealChange mc)
         {
             const string PRODUCT_ITEM_PATTERN = " {0} x {1:#,0.00 ₺}";
-            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(# ₺,0.00 ₺)}";
+            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(#,0.00 ₺)}";
             string pattern = this.UseBrackets ? PRODUCT_ITEM_PATTERN_WITH_BRACKETS : PRODUCT_ITEM_PATTERN;
 
             string p1 = string.Format("{0} {1} {2}", mc.From.DisplayAs, PREFIX, mc.To.DisplayAs);
@@ -366,7 +365,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
         private string GetMealIngredientChangeItemString(MealIngredientChange mic)
         {
             const string PRODUCT_ITEM_PATTERN = " {0} x {1:#,0.00 ₺}";
-            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(# ₺,0.00 ₺)}";
+            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(#,0.00 ₺)}";
             string pattern = this.UseBrackets ? PRODUCT_ITEM_PATTERN_WITH_BRACKETS : PRODUCT_ITEM_PATTERN;
 
             string p1 = string.Empty;
@@ -502,7 +501,7 @@ namespace PrisaZa.BriteFen.Objects.Formatters
         private string GetMNUnknownItemString(MNUnknownItem ui)
         {
             const string PRODUCT_ITEM_PATTERN = " {0} x {1:#,0.00 ₺}";
-            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(# ₺,0.00 ₺)}";
+            const string PRODUCT_ITEM_PATTERN_WITH_BRACKETS = " {0} {1:x #,0.00 ₺ ;x(#,0.00 ₺)}";
             const string CURRENCY_PATTERN = "{0:#,0.00 ₺}";
             const string CURRENCY_PATTERN_WITH_BRACKETS = "{0:#,0.00 ₺ ;(#,0.00 ₺)}";
 
