@@ -37,6 +37,25 @@ namespace PrisaZa.Parsers2Tests
         }
 
         [Fact]
+        public void FocusCheckThatCannotBeSentIsNotMarkedParsed()
+        {
+            using (var h = new Harness())
+            {
+                // A printer escape code is no XML character, so the check's raw data cannot be written.
+                var messages = new[]
+                {
+                    Harness.Message(1, Focus("10:00:00", "0.00", 16)),
+                    Harness.Message(2, Focus("10:01:00", "10.00", 20, "VI\u001bSA")),
+                    Harness.Message(3, Focus("10:02:00", "10.00", 21))
+                };
+                Harness.Run(h.Create(ParserType.FOCUS), messages);
+
+                Assert.Empty(h.Sent);
+                Assert.All(messages, m => Assert.Equal(MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA, m.Status));
+            }
+        }
+
+        [Fact]
         public void FocusLineWithoutFourteenFieldsIsRejected()
         {
             using (var h = new Harness())

@@ -45,7 +45,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus
 
             foreach (var val in parsedMessages)
             {
-                // An error on one object is logged and the loop goes on with the next.
+                // An error on one object is logged, its messages get an error status and the loop
+                // goes on with the next.
                 try
                 {
                     // The updated message set is kept for the next object of the loop.
@@ -55,6 +56,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Focus
                 catch (Exception e)
                 {
                     _logger.Error("Message sending error.", e);
+                    val.MessageCollection.UpdateStatuses(MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA);
                 }
             }
         }

@@ -35,8 +35,8 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Uniwell
         protected override MessageType SupportedMessageTypes => MessageType.TRANSACTION | MessageType.DATA;
 
         /// <summary>
-        /// A failure in one object is logged and skipped so the others are still sent; all messages
-        /// are marked processed afterwards either way.
+        /// A failure in one object is logged and its messages get an error status, so the others
+        /// are still sent; the remaining messages are marked processed afterwards.
         /// </summary>
         public override void Parse(IEnumerable<Message> messages)
         {
@@ -51,6 +51,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Uniwell
                 catch (Exception ex)
                 {
                     _logger.Error("Message sending error.", ex);
+                    uniwellObject.Messages.ForEach(x => x.Status = MessageStatus.PREPARSER_ERROR_INVAILD_INPUT_DATA);
                 }
             }
 
