@@ -103,6 +103,21 @@ namespace PrisaZa.Parsers2Tests
         }
 
         [Fact]
+        public void SaleWithOnlyItsHeaderTakesItemsAndPaymentsFromTheSummary()
+        {
+            using (var h = new Harness())
+            {
+                var parser = h.Create(ParserType.SUBSHOP2000);
+                Harness.Run(parser, Harness.Message(1, Transmission("dalesjrhTable", "03/05", "12", "<trtype>s</trtype>")));
+                Harness.Run(parser, Harness.Message(2, Summary()));
+
+                var sale = h.Sent.First(m => m.Type == XRequestType.TRANSACTIONS && m.Number == "12");
+                Assert.Contains("<plu>10</plu>", sale.Body);
+                Assert.Contains("<amount>5.00</amount>", sale.Body);
+            }
+        }
+
+        [Fact]
         public void SaleInALaterSummaryAgainIsNotSentTwice()
         {
             using (var h = new Harness())

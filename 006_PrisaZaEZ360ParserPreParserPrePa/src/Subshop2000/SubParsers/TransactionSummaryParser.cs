@@ -164,8 +164,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
         }
 
         /// <summary>
-        /// Fills in only the parts that are missing for each known status combination. A status
-        /// that is not listed, such as HEADER alone, is left unchanged.
+        /// Fills in only the parts that are missing for each known status combination.
         /// </summary>
         private void CompleteTransactionFromSummary(long summaryKey, UnfinishedTransaction unfinishedTransaction, Message message,
             IDictionary<long, XElement> headersSummary, IDictionary<long, XElement> itemsSummary, IDictionary<long, XElement> paymentsSummary)
@@ -211,6 +210,17 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Subshop2000.SubParsers
                 if (itemsSummary.ContainsKey(summaryKey))
                 {
                     ParseTransactionPart(TransactionPart.ITEMS, unfinishedTransaction, itemsSummary[summaryKey], message);
+                }
+            }
+            else if (unfinishedTransaction.Status == TransactionPart.HEADER)
+            {
+                if (itemsSummary.ContainsKey(summaryKey))
+                {
+                    ParseTransactionPart(TransactionPart.ITEMS, unfinishedTransaction, itemsSummary[summaryKey], message);
+                }
+                if (paymentsSummary.ContainsKey(summaryKey))
+                {
+                    ParseTransactionPart(TransactionPart.PAYMENTS, unfinishedTransaction, paymentsSummary[summaryKey], message);
                 }
             }
         }
