@@ -42,7 +42,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.MicrosSimphony
 
         public void ProcessMessages(IList<Message> messages)
         {
-            // Transactions marked SAVE in the previous batch become STORED before the new batch is
+            // Transactions marked NEW in the previous batch become STORED before the new batch is
             // processed.
             foreach (var transaction in _transactions.Where(transaction => transaction.Status == TransactionStatus.NEW))
             {
