@@ -9,7 +9,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
     /// <summary>
     /// A repository responsible for storing incoming CashDrops.
     /// </summary>
-    public class CashDropRepository
+    internal class CashDropRepository
     {
         private readonly ILogging logger = MainLogger.GetLogger;
 

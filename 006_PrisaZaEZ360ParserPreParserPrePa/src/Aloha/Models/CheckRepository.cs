@@ -10,7 +10,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
     /// <summary>
     /// A repository responsible for storing incoming checks.
     /// </summary>
-    public class CheckRepository
+    internal class CheckRepository
     {
         /// <summary>
         /// Used in CheckForUnfinishedTasks as a number of calendar days since the last

@@ -9,7 +9,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
     /// <summary>
     /// A repository responsible for storing incoming NoSales.
     /// </summary>
-    public class NoSaleRepository
+    internal class NoSaleRepository
     {
         private readonly ILogging logger = MainLogger.GetLogger;
 

@@ -7,7 +7,7 @@ namespace PrisaZa.EZ360Parser.PreParser.PreParsers.Aloha.Models
     /// <summary>
     /// A repository responsible for storing incoming TimeClocks.
     /// </summary>
-    public class TimeClockRepository
+    internal class TimeClockRepository
     {
         /// <summary>
         /// Public constructor for the class.
