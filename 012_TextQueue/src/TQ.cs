@@ -169,7 +169,7 @@ namespace TextQueue
                     message = queue.Peek(TimeSpan.FromMilliseconds(5));
                     if (DateTime.Now.Subtract(message.SentTime) > m_DeleteOlderThen)
                     {
-                        queue.Receive();
+                        queue.ReceiveById(message.Id, TimeSpan.FromMilliseconds(5));
                     }
                 }
             }
@@ -182,6 +182,11 @@ namespace TextQueue
                 {
                     throw;
                 }
+            }
+            catch (InvalidOperationException)
+            {
+                // The peeked message was taken by another reader before ReceiveById: MSMQ reports
+                // that as IOTimeout above, Mono's provider as "Message not available".
             }
         }
 
